@@ -1,0 +1,14 @@
+namespace Lorvomex.Detal.Server.Auth.Abstractions;
+
+public readonly struct PolicyDescription
+{
+    public string Guid { get; }
+
+    public string Name { get; }
+
+    public PolicyDescription(Guid guid, string name)
+    {
+        Guid = guid.ToString().ToUpperInvariant();
+        Name = name;
+    }
+}

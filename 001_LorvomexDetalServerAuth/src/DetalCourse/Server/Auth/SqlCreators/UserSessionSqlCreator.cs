@@ -1,0 +1,35 @@
+using System.Data;
+using Lorvomex.Detal.DataAccess.Definitions;
+using Lorvomex.Detal.DataAccess.Services;
+
+namespace Lorvomex.Detal.Server.Auth.SqlCreators
+{
+    public class UserSessionSqlCreator : SqlCreatorDefinition, ISqlCreatorDefinition
+    {
+        private readonly IProcedureCreator procedureCreator;
+        private readonly ITableCreator tableCreator;
+
+        public UserSessionSqlCreator(IProcedureCreator procedureCreator, ITableCreator tableCreator)
+        {
+            this.procedureCreator = procedureCreator;
+            this.tableCreator = tableCreator;
+            AddForVersion(5, ForVersion_5);
+        }
+
+        private void ForVersion_5()
+        {
+            tableCreator.CreateTable(TableDefinition);
+
+            procedureCreator.AlterProcedureDefinition(TableDefinition.Name,
+                TableDefinition.Schema, excludeInsertIdReturn: false);
+
+            procedureCreator.AlterProcedureDefinitionOneKey(
+                TableDefinition.Name, TableDefinition.Schema,
+                "UserId", SqlDbType.Int, false);
+
+            procedureCreator.AlterProcedureDefinitionTwoKeys(
+                TableDefinition.Name, TableDefinition.Schema,
+                "UserId", SqlDbType.Int, "Sid", SqlDbType.UniqueIdentifier, false);
+        }
+    }
+}

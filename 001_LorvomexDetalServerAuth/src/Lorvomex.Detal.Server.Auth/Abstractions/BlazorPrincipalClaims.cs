@@ -1,0 +1,7 @@
+namespace Lorvomex.Detal.Server.Auth.Abstractions
+{
+    public class BlazorPrincipalClaims
+    {
+        public IReadOnlyList<KeyValuePair<string, string>> Claims { get; set; }
+    }
+}

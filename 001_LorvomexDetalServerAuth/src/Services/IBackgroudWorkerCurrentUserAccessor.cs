@@ -1,0 +1,6 @@
+namespace Lorvomex.Detal.Server.Auth.Services;
+
+public interface IBackgroudWorkerCurrentUserAccessor
+{
+    Abstractions.CurrentAppUser? CurrentUser { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Lorvomex.Detal.Server.Auth.Services;
+
+public interface IBackgroudWorkerCurrentWorkstationAccessor
+{
+    Abstractions.CurrentWorkstation? CurrentWorkstation { get; set; }
+}

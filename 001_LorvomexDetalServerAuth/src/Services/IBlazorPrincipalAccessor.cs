@@ -1,0 +1,6 @@
+namespace Lorvomex.Detal.Server.Auth.Services;
+
+public interface IBlazorPrincipalAccessor
+{
+    IReadOnlyList<KeyValuePair<string, string>>? PrincipalClaims { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Lorvomex.Detal.Server.Auth.Services;
+
+public interface ICurrentWorkstationService
+{
+    Abstractions.CurrentWorkstation? Workstation();
+}

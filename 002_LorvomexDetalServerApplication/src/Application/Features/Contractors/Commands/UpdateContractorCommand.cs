@@ -1,0 +1,32 @@
+using MediatR;
+using Lorvomex.Detal.Server.Application.Features.Contractors.Responses;
+using Lorvomex.Detal.Server.Shared.Interfaces;
+using Lorvomex.Detal.Server.Shared.Wrappers;
+using Lorvomex.Detal.Server.Shared.WellKnown;
+
+namespace Lorvomex.Detal.Server.Application.Features.Contractors.Commands;
+
+public class UpdateContractorCommand : IRequest<IResult<ContractorResponse>>, IHasNip, IHasPesel
+{
+	public int Id { get; init; }
+	public string Name { get; init; }
+	public string FirstName { get; init; }
+	public string Surname { get; init; }
+	public LorvomexEnums.ContractorKindType ContractorKindType { get; init; }
+	public string Nip { get; init; }
+	public string Pesel { get; init; }
+	public string Regon { get; init; }
+	public string Country { get; init; }
+	public string Province { get; init; }
+	public string Commune { get; init; }
+	public string City { get; init; }
+	public string District { get; init; }
+	public string Street { get; init; }
+	public string HouseNo { get; init; }
+	public string ApartmentNo { get; init; }
+	public string PostCode { get; init; }
+	public string PostOffice { get; init; }
+	public string PostOfficeBox { get; init; }
+	public string Email { get; init; }
+	public string Phone { get; init; }
+}

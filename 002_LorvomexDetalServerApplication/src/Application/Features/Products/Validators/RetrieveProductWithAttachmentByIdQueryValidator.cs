@@ -1,0 +1,14 @@
+using FluentValidation;
+
+using Lorvomex.Detal.Server.Application.Features.Products.Queries;
+using Lorvomex.Detal.Server.Shared.Extensions;
+
+namespace Lorvomex.Detal.Server.Application.Features.Products.Validators;
+
+public class RetrieveProductWithAttachmentByIdQueryValidator : AbstractValidator<RetrieveProductWithAttachmentByIdQuery>
+{
+  public RetrieveProductWithAttachmentByIdQueryValidator()
+  {
+    RuleFor(x => x.Id).Id();
+  }
+}

@@ -1,0 +1,76 @@
+namespace Lorvomex.Detal.Server.Application.Features;
+
+public static class ErrorCode
+{
+    public const int FAILED_VALIDATION = 400;
+    public const int UNAUTHORIZED = 401;
+    public const int INVALID_LICENCE = 402;
+    public const int FORBIDDEN = 403;
+    public const int NOT_FOUND = 404;
+    public const int INVALID_VERSION = 412;
+    public const int INTERAL_ERROR = 500;
+    public const int UNAVAILABLE = 503;
+    public const int UNSUFFICIENT_PERMISSION = 504;
+
+    public const int SETUP_EMPTY_CONNECTION_STRING = 11000;
+    public const int SETUP_DB_UNAVAILABLE = 11001;
+    public const int SETUP_CONNECTION_BROKEN = 11002;
+    public const int SETUP_API_NOT_INIT = 11003;
+    public const int SETUP_SERVER_INSTALLATION_NOT_VERIFIRED = 11004;
+    public const int SETUP_LORVOMEX_VERSION_NOT_VERIFIED = 11005;
+    public const int SETUP_LORVOMEX_VERSION_INVALID = 11005;
+    public const int SETUP_UNEXCPECT_ERROR = 11999;
+
+    public const int AUTH_INVALID_PASSWORD = 20400;
+    public const int AUTH_INVALID_TOKEN = 20401;
+    public const int AUTH_FAILED_REFRESH_TOKEN_GENERATION = 20500;
+    public const int AUTH_FAILED_SESSION_SAVING = 20501;
+    public const int AUTH_USER_INACTIVE = 21402;
+    public const int AUTH_CARD_NUMBER_ALREADY_USED = 21403;
+    public const int AUTH_USER_NOT_FOUND = 21404;
+    public const int AUTH_WRONG_USER_CARD_SCANNED = 21405;
+    public const int AUTH_INSUFFICIENT_PERMISSION = 22403;
+    public const int AUTH_INVALID_LICENCE = 22400;
+    public const int AUTH_SESSION_LIMIT_EXCEEDED = 22402;
+    public const int AUTH_LICENCE_VERIFICATION_EXCEPTION = 22500;
+    public const int AUTH_SQL_NOT_RESPONDING = 23500;
+    public const int AUTH_SERVER_NOT_INITIALIZED = 23426;
+    public const int AUTH_ADMIN_NOT_INITIALIZED = 23427;
+    public const int SETTINGS_NOT_INIT = 30400;
+    public const int WITHDRAWAL_IN_MINUS = 40409;
+    public const int WITHDRAWAL_EXCEED_LIMIT = 40419;
+    public const int WITHDRAWAL_FAILED_ISSUE = 40500;
+    public const int DEPOSIT_FAILED_ISSUE = 40501;
+    public const int INVOICE_NEW_EMPTY_FAILED = 50400;
+    public const int INVOICE_ADD_BUFFER_FAILED = 51400;
+    public const int INVOICE_OBJECT_NOT_FOUND = 50404;
+    public const int INVOICE_ALREADY_FISCALIZED = 52400;
+    public const int CONTRACTOR_CODE_DUPLICATE = 60409;
+    public const int CONTRACTOR_OBJECT_NOT_FOUND = 60404;
+    public const int ADDITIONAL_PAYMENT_CONFIGURATION_DISABLED = 70409;
+    public const int ADDITIONAL_PAYMENT_CONFIGURATION_NOT_FOUND = 70404;
+    public const int ADDITIONAL_PAYMENT_CONFIGURATION_SETTINGS_NOT_FOUND = 71404;
+    public const int GIFT_CARD_CONFIGURATION_DISABLED = 72409;
+    public const int GIFT_CARD_CONFIGURATION_NOT_FOUND = 72404;
+    public const int GIFT_CARD_CONFIGURATION_SETTINGS_NOT_FOUND = 73404;
+    public const int RECEIPT_NEW_EMPTY_FAILED = 80400;
+    public const int RECEIPT_ADD_BUFFER_FAILED = 81400;
+    public const int RECEIPT_OBJECT_NOT_FOUND = 80404;
+    public const int WAREHOUSE_DOCUMENT_NEW_EMPTY_FAILED = 90400;
+    public const int WAREHOUSE_DOCUMENT_ADD_BUFFER_FAILED = 91400;
+    public const int WAREHOUSE_DOCUMENT_PRODUCT_NOT_FOUND = 92404;
+    public const int WAREHOUSE_SETTINGS_NOT_FOUND = 93404;
+    public const int WAREHOUSE_DOCUMENT_INSUFFICIENT_STOCK = 94409;
+    public const int WAREHOUSE_DOCUMENT_ISSUE_FAILED = 95409;
+    public const int WAREHOUSE_DOCUMENT_CONFIGURATION_INVALID = 96422;
+    public const int WAREHOUSE_DOCUMENT_DISABLED = 97403;
+    public const int GIFT_CARD_ALREADY_RELEASED = 100404;
+    public const int GIFT_CARD_INSUFFICIENT_BALANCE = 101404;
+    public const int GIFT_CARD_DELETION_ALREADY_IN_USE = 102404;
+    public const int CLIENT_CARD_ALREADY_IN_USE = 110409;
+    public const int SALE_DOCUMENT_CORRECTION_NEW_EMPTY_FAILED = 120400;
+    public const int SALE_DOCUMENT_NOT_ISSUED = 121400;
+    public const int WAREHOUSE_DOCUMENT_NOT_ISSUED = 122400;
+    public const int SALE_DOCUMENT_ALREADY_CORRECTED = 123400;
+    public const int SALE_DOCUMENT_CORRECTION_TYPE_NOT_FOUND = 124400;
+}

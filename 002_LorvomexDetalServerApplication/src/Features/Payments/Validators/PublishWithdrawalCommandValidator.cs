@@ -1,0 +1,15 @@
+using FluentValidation;
+
+using Lorvomex.Detal.Server.Application.Features.Payments.Commands;
+using Lorvomex.Detal.Server.Shared.WellKnown;
+
+namespace Lorvomex.Detal.Server.Application.Features.Payments.Validators;
+
+public class PublishWithdrawalCommandValidator : AbstractValidator<PublishWithdrawalCommand>
+{
+    public PublishWithdrawalCommandValidator()
+    {
+        RuleFor(x => x.Value).GreaterThan(0);
+        RuleFor(x => x.PaymentType).IsInEnum();
+    }
+}

@@ -1,0 +1,9 @@
+using MediatR;
+using Lorvomex.Detal.Server.Application.Features.Common.Responses;
+using Lorvomex.Detal.Server.Shared.Wrappers;
+
+namespace Lorvomex.Detal.Server.Application.Features.Common.Queries;
+
+public class RetrieveAllPaymentRegistriesQuery : IRequest<IResult<RetrieveAllPaymentRegistriesQueryReponse>>
+{
+}

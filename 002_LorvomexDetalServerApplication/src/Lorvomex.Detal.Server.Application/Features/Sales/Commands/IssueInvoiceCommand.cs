@@ -1,0 +1,48 @@
+using Lorvomex.Detal.Server.Shared.WellKnown;
+
+namespace Lorvomex.Detal.Server.Application.Features.Sales.Commands;
+
+public class IssueInvoiceCommand : IRequest<IResult<IssueInvoiceCommandResponse>>
+{
+    public Guid Guid { get; set; }
+    public DateTime IssueDateUtc { get; set; }
+    public Contractor? Buyer { get; set; }
+    public LorvomexEnums.SalePriceType PriceType { get; set; }
+    public decimal ValueNet { get; set; }
+    public decimal ValueGross { get; set; }
+    public decimal ValueVat { get; set; }
+    public string? ClientCardNumber { get; set; }
+    public IReadOnlyList<Payment> Payments { get; set; }
+    public IReadOnlyList<Position> Positions { get; set; }
+
+    public IssueInvoiceCommand()
+    {
+    }
+
+    public class Payment
+    {
+        public AppEnums.PaymentType PaymentType { get; set; }
+        public decimal PaymentValue { get; set; }
+        public int? AdditionalPaymentMethodId { get; set; }
+        public int? GiftCardReleaseId { get; set; }
+    }
+
+    public class Position
+    {
+        public Guid Guid { get; set; }
+        public int No { get; set; }
+        public int ProductId { get; set; }
+        public int VatRateId { get; set; }
+        public decimal UserQuantity { get; set; }
+        public string UserUnit { get; set; } = null!;
+        public decimal PriceGross { get; set; }
+        public decimal ValueNet { get; set; }
+        public decimal ValueGross { get; set; }
+        public decimal ValueVat { get; set; }
+    }
+
+    public class Contractor
+    {
+        public int Id { get; set; }
+    }
+}

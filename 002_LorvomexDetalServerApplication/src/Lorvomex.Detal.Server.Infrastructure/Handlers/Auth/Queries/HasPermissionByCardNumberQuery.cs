@@ -1,0 +1,7 @@
+using Lorvomex.Detal.Server.Shared.Wrappers;
+using MediatR;
+using Lorvomex.Detal.Server.Shared.WellKnown;
+
+namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Auth.Queries;
+
+public record HasPermissionByCardNumberQuery(string CardNumber, Permission Permission) : IRequest<IResult>;

@@ -1,0 +1,9 @@
+using MediatR;
+using Lorvomex.Detal.Server.Application.Features.Workstations.Responses;
+using Lorvomex.Detal.Server.Shared.Wrappers;
+
+namespace Lorvomex.Detal.Server.Application.Features.Workstations.Queries;
+
+public class RetrieveCurrentWorkStationSettingsQuery : IRequest<IResult<RetrieveCurrentWorkStationSettingsQueryResponse>>
+{
+}

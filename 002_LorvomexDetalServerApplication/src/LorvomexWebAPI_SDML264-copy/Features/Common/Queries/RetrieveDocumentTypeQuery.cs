@@ -1,0 +1,15 @@
+using MediatR;
+using Lorvomex.Detal.Server.Application.Features.Common.Responses;
+using Lorvomex.Detal.Server.Shared.Wrappers;
+
+namespace Lorvomex.Detal.Server.Application.Features.Common.Queries
+{
+    public class RetrieveDocumentTypeQuery : IRequest<IResult<RetrieveDocumentTypeQueryResponse>>
+    {
+        public RetrieveDocumentTypeQuery(int id)
+        {
+            Id = id;
+        }
+        public int Id { get; }
+    }
+}

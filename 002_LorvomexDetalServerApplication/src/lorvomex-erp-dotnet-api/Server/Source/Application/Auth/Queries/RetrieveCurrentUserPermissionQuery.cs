@@ -1,0 +1,10 @@
+using MediatR;
+using Lorvomex.Detal.Server.Application.Features.Auth.Responses;
+using Lorvomex.Detal.Server.Shared.Wrappers;
+
+namespace Lorvomex.Detal.Server.Application.Features.Auth.Queries
+{
+    public class RetrieveCurrentUserPermissionQuery : IRequest<IResult<RetrieveUserPermissionQueryResponse>>
+    {
+    }
+}

@@ -1,0 +1,16 @@
+using MediatR;
+using Lorvomex.Detal.Server.Application.Features.Auth.Responses;
+using Lorvomex.Detal.Server.Shared.Wrappers;
+
+namespace Lorvomex.Detal.Server.Application.Features.Auth.Queries
+{
+    public class RetrieveUserPermissionQuery : IRequest<IResult<RetrieveUserPermissionQueryResponse>>
+    {
+        public int UserId { get; }
+
+        public RetrieveUserPermissionQuery(int userId)
+        {
+            UserId = userId;
+        }
+    }
+}

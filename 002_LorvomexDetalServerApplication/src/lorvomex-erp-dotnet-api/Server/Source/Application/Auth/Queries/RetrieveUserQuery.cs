@@ -1,0 +1,16 @@
+using MediatR;
+using Lorvomex.Detal.Server.Application.Features.Auth.Responses;
+using Lorvomex.Detal.Server.Shared.Wrappers;
+
+namespace Lorvomex.Detal.Server.Application.Features.Auth.Queries
+{
+    public class RetrieveUserQuery : IRequest<IResult<RetrieveUserQueryResponse>>
+    {
+        public int UserId { get; }
+
+        public RetrieveUserQuery(int userId)
+        {
+            UserId = userId;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lorvomex.Detal.Server.Application.Features.Auth.Responses
+{
+    public class IssueTokenCommandResponse
+    {
+        public string Token { get; init; }
+        public string RefreshToken { get; init; }
+        public DateTime ExpireDateUtc { get; init; }
+    }
+}

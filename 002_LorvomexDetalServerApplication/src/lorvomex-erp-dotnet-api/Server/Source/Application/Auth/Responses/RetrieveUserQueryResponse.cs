@@ -1,0 +1,13 @@
+namespace Lorvomex.Detal.Server.Application.Features.Auth.Responses
+{
+    public class RetrieveUserQueryResponse
+    {
+        public int? AppId { get; init; }
+        public int UserId { get; init; }
+        public string UserName { get; init; }
+        public string FirstName { get; init; }
+        public string LastName { get; init; }
+        public bool IsActive { get; init; }
+        public bool IsAvailable { get; init; }
+    }
+}

@@ -1,0 +1,67 @@
+namespace Lorvomex.Detal.Server.Shared
+{
+    using System.ComponentModel;
+
+    public static partial class WellKnown
+    {
+        public class AppEnums
+        {
+            public enum ReturnKind
+            {
+                Partial,
+                Full
+            }
+
+            public enum RefundType
+            {
+                Card = 1,
+                Cash = 2
+            }
+
+            public enum PaymentOperationType
+            {
+                Withdrawal = 1,
+                Deposit = 2,
+            }
+
+            public enum PaymentStatus
+            {
+                Success = 0,
+                Error = 1,
+                ErrorWithdrawalInMinus = 2,
+                ErrorWithdrawalExceededLimit = 3
+            }
+
+            public enum PaymentType
+            {
+                Card = 1,
+                Cash = 2,
+                AdditionalPayment = 3,
+                GiftCard = 4
+            }
+
+            public enum LabelType
+            {
+                [Description("Podstawowa")]
+                Basic = 0,
+
+                [Description("Promocyjna")]
+                Sale = 1
+            }
+
+            public enum LogInType
+            {
+                JwtPassword = 0,
+                JwtCard = 1,
+                Web = 2,
+            }
+
+            public enum EANCodeType
+            {
+                Default = 0,
+                GS1Price = 1,
+                GS1Weight = 2
+            }
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace Lorvomex.Detal.Server.Shared
+{
+    public static partial class WellKnown
+    {
+        public class Auth
+        {
+            public const string PermissionClaimType = "prm";
+            public const string UserGuidClaimType = "uid";
+            public const string AudienceClaimType = "aud";
+            public const string ExpirationTimeClaimType = "exp";
+            public const string IssuerClaimType = "iss";
+            public const string WorkstationIdentifierClaimType = "wri";
+            public const string WorkstationMachineNameClaimType = "wrn";
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lorvomex.Detal.Server.Shared.Interfaces
+{
+    public interface IHasId
+    {
+        int Id { get; }
+    }
+}

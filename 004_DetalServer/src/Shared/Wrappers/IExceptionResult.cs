@@ -1,0 +1,14 @@
+namespace Lorvomex.Detal.Server.Shared.Wrappers
+{
+    using System;
+    using System.Collections.Generic;
+
+    public interface IExceptionResult
+    {
+        Boolean IsSuccess { get; }
+
+        Int32? ErrorCode { get; }
+
+        IReadOnlyList<String> Messages { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Lorvomex.Detal.DataAccess.Services
+{
+    public interface ISqlModulesInstaller
+    {
+        Task Install();
+        void MarkAsInstalled();
+    }
+}

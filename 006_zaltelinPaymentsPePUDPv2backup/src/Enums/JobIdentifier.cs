@@ -1,0 +1,8 @@
+ namespace zaltelin.Payments.PePUDP.Enums
+{
+    public enum JobIdentifier
+    {
+        Request = 48,
+        Response = 49
+    }
+}

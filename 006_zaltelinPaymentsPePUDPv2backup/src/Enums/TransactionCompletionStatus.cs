@@ -1,0 +1,9 @@
+ namespace zaltelin.Payments.PePUDP.Enums
+{
+    public enum TransactionCompletionStatus
+    {
+        Accepted = 48,
+        Rejected = 49,
+        Feedback = 50
+    }
+}

@@ -1,0 +1,8 @@
+namespace zaltelin.Payments.PePUDP.Enums
+{
+    public enum MifareKey : int
+    {
+        KeyA = 0,
+        KeyB = 1
+    }
+}

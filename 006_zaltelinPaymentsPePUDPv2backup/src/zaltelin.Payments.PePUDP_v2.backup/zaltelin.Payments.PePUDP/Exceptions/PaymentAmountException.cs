@@ -1,0 +1,11 @@
+using System;
+
+namespace zaltelin.Payments.PePUDP.Exceptions
+{
+    public class PaymentAmountException : Exception
+    {
+        public PaymentAmountException(string message) : base(message)
+        {
+        }
+    }
+}

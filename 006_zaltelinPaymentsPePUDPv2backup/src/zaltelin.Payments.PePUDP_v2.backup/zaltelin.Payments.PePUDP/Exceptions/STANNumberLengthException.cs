@@ -1,0 +1,11 @@
+using System;
+
+namespace zaltelin.Payments.PePUDP.Exceptions
+{
+    public class STANNumberLengthException : Exception
+    {
+        public STANNumberLengthException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace Lorvomex.Detal.Server.Domain.Sales.Business
+{
+    public record IssuedInvoiceCorrection(InvoiceCorrection InvoiceCorrection, DocumentNumber Number) : InvoiceCorrection(InvoiceCorrection);
+}

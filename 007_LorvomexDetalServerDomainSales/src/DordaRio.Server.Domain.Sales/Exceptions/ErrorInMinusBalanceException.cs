@@ -1,0 +1,9 @@
+namespace Lorvomex.Detal.Server.Domain.Sales.Exceptions
+{
+    public class ErrorInMinusBalanceException : Exception
+    {
+        public ErrorInMinusBalanceException(string message) : base(message)
+        {
+        }
+    }
+}

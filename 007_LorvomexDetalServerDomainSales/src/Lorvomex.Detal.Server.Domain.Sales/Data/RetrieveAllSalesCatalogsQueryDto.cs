@@ -1,0 +1,10 @@
+using Lorvomex.Detal.Server.Shared.WellKnown;
+
+namespace Lorvomex.Detal.Server.Domain.Sales.Data;
+
+public class RetrieveAllSaleCatalogsQueryDto
+{
+    public int Id { get; set; }
+
+    public string Name { get; set; } = string.Empty;
+}

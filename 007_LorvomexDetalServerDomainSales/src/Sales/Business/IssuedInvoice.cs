@@ -1,0 +1,3 @@
+namespace Lorvomex.Detal.Server.Domain.Sales.Business;
+
+public record IssuedInvoice(Invoice Invoice, DocumentNumber Number) : Invoice(Invoice);

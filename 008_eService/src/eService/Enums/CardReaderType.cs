@@ -1,0 +1,11 @@
+namespace zaltelin.Payments.eService.Enums
+{
+    public enum CardReaderType
+    {
+        Contactless = 'B',
+        Manual = 'M',
+        Magstripe = 'C',
+        ICC = 'P',
+        Unknown = '?',
+    }
+}

@@ -1,0 +1,14 @@
+namespace zaltelin.Payments.eService.Enums
+{
+    public enum CompletionStatus
+    {
+        CompletedCorectly = 0,
+        GenericError = 1,
+        UnknownCode = 2,
+        WrongFunctionArguments = 3,
+        WrongOrderOfCalls = 7,
+        RequestedDataNotAvailable = 8,
+        NotEnoughMemory = 9,
+        WrongTerminalStatus = 99999
+    }
+}

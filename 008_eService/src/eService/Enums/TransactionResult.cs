@@ -1,0 +1,11 @@
+namespace zaltelin.Payments.eService.Enums
+{
+    public enum TransactionResult
+    {
+        TransactionAccepted = 0,
+        TransactionRefused = 1,
+        NoConnection = 2,
+        TransactionInterruptedByTheUser = 7,
+        CardIsBlacklisted = 9,
+    }
+}

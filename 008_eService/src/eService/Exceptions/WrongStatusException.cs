@@ -1,0 +1,11 @@
+using System;
+
+namespace zaltelin.Payments.eService.Exceptions
+{
+    public class WrongStatusException : Exception
+    {
+        public WrongStatusException()
+        {
+        }
+    }
+}

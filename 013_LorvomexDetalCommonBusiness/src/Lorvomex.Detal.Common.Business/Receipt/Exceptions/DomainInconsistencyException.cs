@@ -1,0 +1,10 @@
+using System;
+
+namespace Lorvomex.Detal.Common.Business.Exceptions;
+
+public class DomainInconsistencyException : Exception
+{
+    public DomainInconsistencyException() : base()
+    {
+    }
+}

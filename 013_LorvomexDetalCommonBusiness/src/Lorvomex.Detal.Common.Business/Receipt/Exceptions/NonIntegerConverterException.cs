@@ -1,0 +1,10 @@
+using System;
+
+namespace Lorvomex.Detal.Common.Business.Exceptions;
+
+public class NonIntegerConverterException: Exception
+{
+    public NonIntegerConverterException(string exc) : base(exc)
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Lorvomex.Detal.Common.Business.Receipt;
+
+/// <summary>
+/// Делегат для взаимодействия.
+/// </summary>
+public delegate void ReceiptChanged();

@@ -1,0 +1,7 @@
+namespace Lorvomex.Detal.Common.Application.Features.Companies.Commands
+{
+    public class AddNewCompanyCommandResponse
+    {
+        public int Id { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using MediatR;
+using Lorvomex.Detal.Server.Shared.Wrappers;
+using Lorvomex.Detal.Common.Application.Features.Companies.Responses;
+
+namespace Lorvomex.Detal.Common.Application.Features.Companies.Queries
+{
+    public class RetrieveCompanyByIdQuery : IRequest<IResult<RetrieveCompanyQueryReponse>>
+    {
+        public int Id { get; set; }
+    }
+}

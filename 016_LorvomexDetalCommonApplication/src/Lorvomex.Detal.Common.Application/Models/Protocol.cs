@@ -1,0 +1,7 @@
+namespace Lorvomex.Detal.Common.Application.Models;
+public enum Protocol
+{
+    Posnet,
+    Novitus,
+    Elzab
+}

@@ -1,0 +1,9 @@
+using System;
+namespace Lorvomex.Detal.Server.WebApi.Exceptions;
+
+public class DoNotStartServiceException : Exception
+{
+    public DoNotStartServiceException()
+    {
+    }
+}

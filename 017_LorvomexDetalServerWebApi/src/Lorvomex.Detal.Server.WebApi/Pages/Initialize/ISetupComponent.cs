@@ -1,0 +1,6 @@
+namespace Lorvomex.Detal.Server.WebApi.Pages.Initialize;
+
+public interface ISetupComponent
+{
+    Task<bool> OnNextClick();
+}

@@ -1,0 +1,9 @@
+namespace Lorvomex.Detal.Server.Domain.Common.Data
+{
+    public class RetrieveAllWarehousesQueryDto
+    {
+        public int Id { get; set; }
+        public string Code { get; set; }
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace zaltelin.Payments.Abstractions.Enums
+{
+    public enum ConnectionState
+    {
+        Disconnected,
+        Connecting,
+        Connected
+    }
+}

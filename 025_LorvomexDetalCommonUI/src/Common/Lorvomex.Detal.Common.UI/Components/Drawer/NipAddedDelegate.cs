@@ -1,0 +1,4 @@
+namespace Lorvomex.Detal.Common.UI.Components.Drawer
+{
+    public delegate void NipAddedDelegate(string nip);
+}

@@ -1,0 +1,4 @@
+namespace Lorvomex.Detal.Common.UI.Services
+{
+    public delegate Task NewBarcodeScannedDelegate(string code);
+}

@@ -1,0 +1,4 @@
+namespace Lorvomex.Detal.Common.UI.Components
+{
+    public delegate void TopBarMenuStateHasChanged();
+}

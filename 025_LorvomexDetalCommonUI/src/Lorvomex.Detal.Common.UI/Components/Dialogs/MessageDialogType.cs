@@ -1,0 +1,7 @@
+namespace Lorvomex.Detal.Common.UI.Components.Dialogs;
+
+public enum MessageDialogType
+{
+	Information,
+	Warning,
+}

@@ -1,0 +1,8 @@
+namespace Lorvomex.Detal.Common.UI.Models;
+
+public enum PaymentOption
+{
+    Cancel,
+    Card,
+    Blik
+}

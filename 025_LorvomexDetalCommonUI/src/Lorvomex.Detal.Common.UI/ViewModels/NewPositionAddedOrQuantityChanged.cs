@@ -1,0 +1,4 @@
+namespace Lorvomex.Detal.Common.UI.ViewModels
+{
+    public delegate Task NewPositionAddedOrQuantityChanged(SaleDocumentPositionViewModel position);
+}

@@ -1,0 +1,6 @@
+namespace Lorvomex.Detal.Server.Infrastructure.Services;
+
+public interface ISessionLimitGuard
+{
+    Task<bool> IsLimitExceededAsync();
+}

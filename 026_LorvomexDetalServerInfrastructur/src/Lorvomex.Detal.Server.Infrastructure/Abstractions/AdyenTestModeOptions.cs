@@ -1,0 +1,7 @@
+namespace Lorvomex.Detal.Server.Infrastructure.Abstractions;
+
+public class AdyenTestModeOptions
+{
+    public const string TestMode = "AdyenTestMode";
+    public bool Enable { get; set; }
+}

@@ -1,0 +1,7 @@
+namespace Lorvomex.Detal.Server.Infrastructure.Abstractions;
+
+public class LicenceOptions
+{
+    public const string Licence = "Licence";
+    public string Key { get; set; }
+}

@@ -1,0 +1,53 @@
+using Lorvomex.Detal.DataAccess.Extensions;
+using Lorvomex.Detal.DataAccess.Repositories;
+using Lorvomex.Detal.Server.Application.Features.Products.Queries;
+using Lorvomex.Detal.Server.Application.Features.Products.Responses;
+using Lorvomex.Detal.Server.Auth.Services;
+using Lorvomex.Detal.Server.Infrastructure.Cache;
+using Lorvomex.Detal.Server.Shared.Utilty;
+using Lorvomex.Detal.Server.Shared.Wrappers;
+using MediatR;
+using System.Data;
+using System.Data.SqlClient;
+using static Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
+
+namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Products.Queries;
+
+public class RetrieveProductsBySearchingPhraseAndFiltersHandler : IRequestHandler<RetrieveProductsBySearchingPhraseAndFiltersQuery, IResult<RetrieveProductsBySearchingPhraseAndFiltersQueryResponse>>
+{
+    private readonly DapperRepository dapperRepository;
+    private readonly ICommonCache commonCache;
+    private readonly IWorkstationCache workstationCache;
+    private readonly ICurrentWorkstationService currentWorkstationService;
+
+    public RetrieveProductsBySearchingPhraseAndFiltersHandler(DapperRepository dapperRepository, ICommonCache commonCache, IWorkstationCache workstationCache, ICurrentWorkstationService currentWorkstationService)
+    {
+        this.dapperRepository = dapperRepository;
+        this.commonCache = commonCache;
+        this.workstationCache = workstationCache;
+        this.currentWorkstationService = currentWorkstationService;
+    }
+
+    public async Task<IResult<RetrieveProductsBySearchingPhraseAndFiltersQueryResponse>> Handle(RetrieveProductsBySearchingPhraseAndFiltersQuery request, CancellationToken cancellationToken)
+    {
+        var workstation = currentWorkstationService.Workstation();
+        if (workstation == null)
+            return Result<RetrieveProductsBySearchingPhraseAndFiltersQueryResponse>.Fail("Unable to recognize workstation", 401);
+
+        var setting = await workstationCache.GetSettings(workstation.Id);
+
+        var salePriceType = setting.SalePriceTypeId ?? commonCache.GetSettings().Result.GetSalePriceType(SalePriceType.NetPurchasePrice);
+        string searchPhrase = SearchPhrase.Create(request.SearchingPhrase);
+        var parameters = new List<SqlParameter>()
+                .AddParameter("@SerachingPhrase", SqlDbType.NVarChar, searchPhrase)
+                .AddParameter("@SalePriceType", SqlDbType.Int, salePriceType)
+                .AddParameter("@Sorting", SqlDbType.Int, request.Sorting)
+                .AddParameter("@MinPriceFilter", SqlDbType.Decimal, request.MinPrice)
+                .AddParameter("@MaxPriceFilter", SqlDbType.Decimal, request.MaxPrice)
+                .AddParameter("@WarehouseId", SqlDbType.Int, setting.WarehouseId)
+                .AddParameter("@OutOfStockProduct", SqlDbType.Bit, request.OutOfStockProduct);
+
+        var products = await dapperRepository.RetrieveListAsync<RetrieveProductsBySearchingPhraseAndFiltersQueryResponse.ProductSearch>("pos.RetrieveProductsBySearchingPhraseAndFilters", parameters);
+        return Result<RetrieveProductsBySearchingPhraseAndFiltersQueryResponse>.Success(new RetrieveProductsBySearchingPhraseAndFiltersQueryResponse(products));
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Lorvomex.Detal.Server.Infrastructure.Services;
+
+public interface IAppVersion
+{
+    Version Version { get; }
+}

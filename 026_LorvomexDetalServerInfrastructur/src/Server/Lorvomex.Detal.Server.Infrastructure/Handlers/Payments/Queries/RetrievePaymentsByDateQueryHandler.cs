@@ -1,0 +1,41 @@
+using MediatR;
+using Lorvomex.Detal.DataAccess.Extensions;
+using Lorvomex.Detal.DataAccess.Repositories;
+using Lorvomex.Detal.Server.Application.Features.Payments.Queries;
+using Lorvomex.Detal.Server.Application.Features.Payments.Responses;
+using Lorvomex.Detal.Server.Auth.Services;
+using Lorvomex.Detal.Server.Shared.Wrappers;
+using System.Data;
+using System.Data.SqlClient;
+
+namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Payments.Queries;
+
+public class RetrievePaymentsByDateQueryHandler : IRequestHandler<RetrievePaymentsByDateQuery, IResult<RetrievePaymentsByDateQueryResponse>>
+{
+    private readonly DapperRepository dapperRepository;
+    private readonly ICurrentWorkstationService currentWorkstationService;
+
+    public RetrievePaymentsByDateQueryHandler(DapperRepository dapperRepository, ICurrentWorkstationService currentWorkstationService)
+    {
+        this.dapperRepository = dapperRepository;
+        this.currentWorkstationService = currentWorkstationService;
+    }
+
+    public async Task<IResult<RetrievePaymentsByDateQueryResponse>> Handle(RetrievePaymentsByDateQuery request, CancellationToken cancellationToken)
+    {
+        var workstation = this.currentWorkstationService.Workstation();
+        if (workstation == null)
+        {
+            return Result<RetrievePaymentsByDateQueryResponse>.Fail("Unable to recognize workstation", 401);
+        }
+
+        var parameters = new List<SqlParameter>()
+            .AddParameter("@Date", SqlDbType.Date, request.Date)
+            .AddParameter("@Workstation", SqlDbType.Int, workstation.Id)
+            ;
+        return Result<RetrievePaymentsByDateQueryResponse>.Success(new RetrievePaymentsByDateQueryResponse(
+            await this.dapperRepository.RetrieveListAsync<RetrievePaymentsByDateQueryResponse.Payment>("pos.RetrievePaymentsByDateAndWorkstation", parameters)
+            ));
+    }
+
+}

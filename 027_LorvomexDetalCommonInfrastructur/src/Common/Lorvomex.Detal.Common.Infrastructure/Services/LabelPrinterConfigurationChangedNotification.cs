@@ -1,0 +1,7 @@
+using MediatR;
+
+namespace Lorvomex.Detal.Common.Infrastructure.Services;
+
+public class LabelPrinterConfigurationChangedNotification : INotification
+{
+}

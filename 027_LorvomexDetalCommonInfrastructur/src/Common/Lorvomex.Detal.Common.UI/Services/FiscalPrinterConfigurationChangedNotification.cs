@@ -1,0 +1,9 @@
+using MediatR;
+
+namespace Lorvomex.Detal.Common.UI.Services
+{
+    public class FiscalPrinterConfigurationChangedNotification : INotification
+    {
+
+    }
+}

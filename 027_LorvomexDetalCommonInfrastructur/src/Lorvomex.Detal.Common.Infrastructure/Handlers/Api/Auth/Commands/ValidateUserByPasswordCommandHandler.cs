@@ -1,0 +1,44 @@
+using MediatR;
+using Lorvomex.Detal.Server.Application.Features.Auth.Commands;
+using Lorvomex.Detal.Server.Shared.Extensions;
+using Lorvomex.Detal.Server.Shared.Wrappers;
+using System.Net.Http;
+using System.Net.Http.Json;
+
+namespace Lorvomex.Detal.Common.Infrastructure.Handlers.Api.Auth.Commands
+{
+    public class ValidateUserByPasswordCommandHandler
+(IHttpClientFactory httpClientFactory) : IRequestHandler<ValidateUserByPasswordCommand, IResult>
+    {
+        private readonly IHttpClientFactory httpClientFactory = httpClientFactory;
+
+        public async Task<IResult> Handle(ValidateUserByPasswordCommand request, CancellationToken cancellationToken)
+        {
+            using HttpClient httpClient = httpClientFactory.CreateClient("LorvomexDetal");
+
+            ApiResult result = await httpClient.ApiResponseAsync(
+                (x) => x.PostAsJsonAsync($"/api/Auth/ValidatePassword", request, cancellationToken));
+
+            if (result.IsSuccess)
+            {
+                return Result.Success();
+            }
+
+            if (result.FailedResponse is not null)
+            {
+                string errorCodeMessage = $"[{result.FailedResponse?.ErrorCode}] ";
+                string errorMessage = result.FailedResponse?.ErrorCode switch
+                {
+                    401 => "Błąd autoryzacji użytkownika. Nieprawidłowe dane logowania.",
+                    21402 => "Błąd autoryzacji użytkownika. Użytkownik jest niekatywny, skontaktuj się z administratorem systemu w celu aktywacji użytkownika.",
+                    403 => "Błąd logowania. Brak ustawień stacji roboczej.",
+                    _ => "Błąd komunikacji z serwerem.",
+                };
+
+                return Result.Fail($"{errorCodeMessage}{errorMessage}", result.FailedResponse?.ErrorCode);
+            }
+
+            return Result.Fail("[0] Błąd komunikacji z serwerem.");
+        }
+    }
+}

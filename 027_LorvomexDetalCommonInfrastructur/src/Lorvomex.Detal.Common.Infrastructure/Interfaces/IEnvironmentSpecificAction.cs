@@ -1,0 +1,7 @@
+namespace Lorvomex.Detal.Common.Infrastructure.Interfaces
+{
+    public interface IEnvironmentSpecificAction
+    {
+        void OpenDefaultBrowser(string uri);
+    }
+}

@@ -1,0 +1,9 @@
+namespace zaltelin.Payments.PolCard.Enums
+{
+    public enum EncryptionAlgorithm
+    {
+        DES,
+        DES3,
+        AES
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+
+namespace zaltelin.Payments.PolCard.Exceptions
+{
+    public class AlreadyInitializedException : Exception
+    {
+        public AlreadyInitializedException() { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace zaltelin.Payments.Adyen.Models.TerminalDataModels;
+
+public class TerminalAreaSize
+{
+    public string X;
+    public string Y;
+}

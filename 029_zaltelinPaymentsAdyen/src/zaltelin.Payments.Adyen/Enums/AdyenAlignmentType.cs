@@ -1,0 +1,9 @@
+namespace zaltelin.Payments.Adyen.Enums;
+
+public enum AdyenAlignmentType
+{
+    Left,
+    Right,
+    Centred,
+    Justified
+}

@@ -1,0 +1,8 @@
+namespace zaltelin.Payments.Adyen.Enums;
+
+public enum AdyenCharacterHeightType
+{
+    SingleHeight,
+    DoubleHeight,
+    HalfHeight
+}

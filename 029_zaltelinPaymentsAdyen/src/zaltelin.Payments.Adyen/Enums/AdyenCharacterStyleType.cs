@@ -1,0 +1,9 @@
+namespace zaltelin.Payments.Adyen.Enums;
+
+public enum AdyenCharacterStyleType
+{
+    Normal,
+    Bold,
+    Italic,
+    Underlined
+}

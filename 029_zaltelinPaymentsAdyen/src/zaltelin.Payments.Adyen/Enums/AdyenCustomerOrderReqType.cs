@@ -1,0 +1,8 @@
+namespace zaltelin.Payments.Adyen.Enums;
+
+public enum AdyenCustomerOrderReqType
+{
+    Open,
+    Closed,
+    Both
+}

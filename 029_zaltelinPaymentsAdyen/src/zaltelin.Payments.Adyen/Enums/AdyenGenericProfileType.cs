@@ -1,0 +1,8 @@
+namespace zaltelin.Payments.Adyen.Enums;
+
+public enum AdyenGenericProfileType
+{
+    Basic,
+    Standard,
+    Extended
+}

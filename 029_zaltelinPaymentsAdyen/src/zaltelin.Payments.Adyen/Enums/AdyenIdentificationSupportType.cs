@@ -1,0 +1,9 @@
+namespace zaltelin.Payments.Adyen.Enums;
+
+public enum AdyenIdentificationSupportType
+{
+    NoCard,
+    LoyaltyCard,
+    HybridCard,
+    LinkedCard
+}

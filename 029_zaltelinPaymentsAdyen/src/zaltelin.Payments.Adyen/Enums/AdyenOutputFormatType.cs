@@ -1,0 +1,9 @@
+namespace zaltelin.Payments.Adyen.Enums;
+
+public enum AdyenOutputFormatType
+{
+    MessageRef,
+    Text,
+    XHTML,
+    BarCode
+}

@@ -1,0 +1,10 @@
+namespace zaltelin.Payments.Adyen.Enums;
+
+public enum AdyenPaymentInstrumentType
+{
+    Card,
+    Check,
+    Mobile,
+    StoredValue,
+    Cash
+}

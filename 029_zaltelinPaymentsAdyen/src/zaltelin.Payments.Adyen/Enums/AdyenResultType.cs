@@ -1,0 +1,8 @@
+namespace zaltelin.Payments.Adyen.Enums;
+
+public enum AdyenResultType
+{
+    Success,
+    Failure,
+    Partial
+}

@@ -1,0 +1,8 @@
+namespace zaltelin.Payments.Adyen.Enums;
+
+public enum AdyenStoredValueAccountType
+{
+    GiftCard,
+    PhoneCard,
+    Other
+}

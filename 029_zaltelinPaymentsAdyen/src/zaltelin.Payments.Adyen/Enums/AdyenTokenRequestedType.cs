@@ -1,0 +1,7 @@
+namespace zaltelin.Payments.Adyen.Enums;
+
+public enum AdyenTokenRequestedType
+{
+    Transaction,
+    Customer
+}

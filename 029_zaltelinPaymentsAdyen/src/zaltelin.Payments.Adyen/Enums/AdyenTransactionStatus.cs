@@ -1,0 +1,42 @@
+using System.Text.Json.Serialization;
+
+namespace zaltelin.Payments.Adyen.Enums;
+
+[JsonConverter(typeof(JsonStringEnumConverter))]
+public enum AdyenTransactionStatus
+{
+    UNKNOWN,
+    IDLE,
+    TENDER_CREATED,
+    TENDER_QUOTED,
+    TENDER_FINAL,
+    CARD_INSERTED,
+    CARD_SWIPED,
+    ASK_SIGNATURE,
+    WAIT_FOR_PIN,
+    PIN_ENTERED,
+    CARD_PRESENTED,
+    PRINT_RECEIPT,
+    PROCESSING,
+    REMOVE_CARD,
+    WAIT_FOR_APP_SELECTION,
+    APPLICATION_SELECTED,
+    APPROVED,
+    DECLINED,
+    CANCELED,
+    CHECK_SIGNATURE,
+    SIGNATURE_CHECKED,
+    RECEIPT_PRINTED,
+    CARD_REMOVED,
+    ASK_DCC,
+    DCC_ACCEPTED,
+    DCC_REJECTED,
+    ASK_GRATUITY,
+    GRATUITY_ENTERED,
+    BALANCE_QUERY_STARTED,
+    BALANCE_QUERY_COMPLETED,
+    LOAD_STARTED,
+    LOAD_COMPLETED,
+    PROVIDE_CARD_DETAILS,
+    CARD_DETAILS_PROVIDED
+}

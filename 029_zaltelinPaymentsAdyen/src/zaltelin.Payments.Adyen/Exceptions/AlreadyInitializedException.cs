@@ -1,0 +1,6 @@
+namespace zaltelin.Payments.Adyen.Exceptions;
+
+public class AlreadyInitializedException : Exception
+{
+    public AlreadyInitializedException() { }
+}

@@ -1,0 +1,3 @@
+namespace Lorvomex.Detal.Server.Domain.Warehouse.Repository;
+
+public record ProportionalSaleCostRequest(int SaleDocumentTransactionId);

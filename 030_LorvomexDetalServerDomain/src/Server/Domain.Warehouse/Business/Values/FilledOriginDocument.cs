@@ -1,0 +1,3 @@
+namespace Lorvomex.Detal.Server.Domain.Warehouse.Business.Values;
+
+public record FilledOriginDocument(OriginDocument OriginDocument, DocumentNumber Number) : OriginDocument(OriginDocument);
