@@ -1,7 +1,5 @@
-namespace Lorvomex.Detal.Server.Shared
+namespace Lorvomex.Detal.Server.Shared.WellKnown
 {
-    public static partial class WellKnown
-    {
         public static class Cache
         {
             public const string SETTINGS = "settings";
@@ -21,5 +19,4 @@ namespace Lorvomex.Detal.Server.Shared
             public static string WORKSTATION(int workstationId)
                 => $"workstation_{workstationId}";
         }
-    }
 }

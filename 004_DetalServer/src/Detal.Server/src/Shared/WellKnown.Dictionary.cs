@@ -1,9 +1,7 @@
-namespace Lorvomex.Detal.Server.Shared
+namespace Lorvomex.Detal.Server.Shared.WellKnown
 {
     using System;
 
-    public static partial class WellKnown
-    {
         public static class Dictionary
         {
             public static readonly Guid PRODUCT_GROUP = new Guid("72AECE46-A66C-4A37-87BB-8C24B6472450");
@@ -14,5 +12,4 @@ namespace Lorvomex.Detal.Server.Shared
                 public static readonly string PRODUCT_GROUP_ORDER = "Kolejność";
             }
         }
-    }
 }

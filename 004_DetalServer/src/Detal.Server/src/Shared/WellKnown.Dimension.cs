@@ -1,9 +1,7 @@
-namespace Lorvomex.Detal.Server.Shared
+namespace Lorvomex.Detal.Server.Shared.WellKnown
 {
     using System;
 
-    public static partial class WellKnown
-    {
         public static class Dimension
         {
             public static readonly Guid PRODUCT_GROUP = new Guid("5923FB7C-5215-4A5F-933C-B943C9B8F052");
@@ -13,5 +11,4 @@ namespace Lorvomex.Detal.Server.Shared
             public static readonly Guid SALE_DOCUMENT_NUMBER = new Guid("0E1FA87E-BCC8-424B-B63F-F179F61CE49A");
             public static readonly Guid CORRECTION_REASON = new Guid("5077120F-52C0-4809-B9AB-B746D5967262");
         }
-    }
 }

@@ -1,12 +1,9 @@
-namespace Lorvomex.Detal.Server.Shared
+namespace Lorvomex.Detal.Server.Shared.WellKnown
 {
-    public static partial class WellKnown
-    {
         public static class Files
         {
             public const string Root = "SecureStaticFiles";
             public const string WindowsClient = "Instalator Lorvomex Detal.exe";
             public const string AndroidClient = "Instalator Lorvomex Detal.apk";
         }
-    }
 }

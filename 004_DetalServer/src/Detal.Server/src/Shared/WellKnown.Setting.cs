@@ -1,9 +1,7 @@
-namespace Lorvomex.Detal.Server.Shared
+namespace Lorvomex.Detal.Server.Shared.WellKnown
 {
     using System;
 
-    public static partial class WellKnown
-    {
         public static class Setting
         {
             public static readonly Guid CLIENT_NUMBER = new Guid("8C783C9D-1422-486E-B028-21172E2CD610");
@@ -22,5 +20,4 @@ namespace Lorvomex.Detal.Server.Shared
             public static readonly Guid INFORM_ABOUT_MISSING_CLIENT_CARD_BEFORE_PAYMENT = new Guid("7BEC3DA2-2734-4936-A1FE-0448DCBD5E47");
             public static readonly Guid ALLOW_ISSUING_WAREHOUSE_DOCUMENT_WITHOUT_SALE_DOCUMENT = new Guid("27AA36BC-AAD2-4C7B-9E3C-2EACBB7E8739");
         }
-    }
 }

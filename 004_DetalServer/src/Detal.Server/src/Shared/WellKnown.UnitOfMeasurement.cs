@@ -1,12 +1,9 @@
-namespace Lorvomex.Detal.Server.Shared
+namespace Lorvomex.Detal.Server.Shared.WellKnown
 {
     using System;
 
-    public static partial class WellKnown
-    {
         public static class UnitOfMeasurement
         {
             public static readonly Guid EVIDENTIAL = new Guid("00000000-0000-0000-0000-000000000000");
         }
-    }
 }

@@ -1,9 +1,7 @@
-namespace Lorvomex.Detal.Server.Shared
+namespace Lorvomex.Detal.Server.Shared.WellKnown
 {
     using System;
 
-    public static partial class WellKnown
-    {
         public static class ClassificationDimension
         {
             public static readonly Guid PRODUCT_GROUP = new Guid("EE3963FD-C5A1-4E34-8E19-54C584A40134");
@@ -13,5 +11,4 @@ namespace Lorvomex.Detal.Server.Shared
             public static readonly Guid SALE_DOCUMENT_NUMBER = new Guid("65766DF2-E727-466B-8A24-FEB3678A276F");
             public static readonly Guid SALE_DOCUMENT_CONTRACTOR_CARD_NUMBER = new Guid("77870F33-F6C0-4903-9D06-88785AF07596");
         }
-    }
 }

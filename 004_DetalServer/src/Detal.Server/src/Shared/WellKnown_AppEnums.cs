@@ -1,9 +1,7 @@
-namespace Lorvomex.Detal.Server.Shared
+namespace Lorvomex.Detal.Server.Shared.WellKnown
 {
     using System.ComponentModel;
 
-    public static partial class WellKnown
-    {
         public class AppEnums
         {
             public enum ReturnKind
@@ -63,5 +61,4 @@ namespace Lorvomex.Detal.Server.Shared
                 GS1Weight = 2
             }
         }
-    }
 }

@@ -1,7 +1,5 @@
-namespace Lorvomex.Detal.Server.Shared
+namespace Lorvomex.Detal.Server.Shared.WellKnown
 {
-    public static partial class WellKnown
-    {
         public class Auth
         {
             public const string PermissionClaimType = "prm";
@@ -12,5 +10,4 @@ namespace Lorvomex.Detal.Server.Shared
             public const string WorkstationIdentifierClaimType = "wri";
             public const string WorkstationMachineNameClaimType = "wrn";
         }
-    }
 }

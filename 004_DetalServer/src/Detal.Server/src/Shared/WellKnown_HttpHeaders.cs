@@ -1,11 +1,8 @@
-namespace Lorvomex.Detal.Server.Shared
+namespace Lorvomex.Detal.Server.Shared.WellKnown
 {
-    public static partial class WellKnown
-    {
         public class HttpHeaders
         {
             public const string ApiVersion = "x-api-version";
             public const string ReqId = "x-req-id";
         }
-    }
 }

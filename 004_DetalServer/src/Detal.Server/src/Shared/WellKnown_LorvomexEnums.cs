@@ -1,9 +1,7 @@
-namespace Lorvomex.Detal.Server.Shared
+namespace Lorvomex.Detal.Server.Shared.WellKnown
 {
     using System.ComponentModel;
 
-    public static partial class WellKnown
-    {
         public class LorvomexEnums
         {
             public enum DocumentMigrationStatus
@@ -219,6 +217,7 @@ namespace Lorvomex.Detal.Server.Shared
 
             public enum NonVatPositionSettings
             {
+                IndividualConfiguration = 0,
                 SendAsReturnablePackaging = 1,
                 DoNotSend = 2,
                 PromptUser = 4,
@@ -275,5 +274,4 @@ namespace Lorvomex.Detal.Server.Shared
                 Manual = 2
             }
         }
-    }
 }

@@ -1,10 +1,8 @@
-namespace Lorvomex.Detal.Server.Shared
+namespace Lorvomex.Detal.Server.Shared.WellKnown
 {
     using System;
     using System.Text.RegularExpressions;
 
-    public static partial class WellKnown
-    {
         public class Program
         {
             public const string DefaultConnectionStringName = "Default";
@@ -19,5 +17,4 @@ namespace Lorvomex.Detal.Server.Shared
             public static Version ExpectedLorvomexVersion => new Version(26, 40, 1, 0);
             public static Regex PlaceholderRegex = new Regex(@"{pos:.\w+}", RegexOptions.Compiled);
         }
-    }
 }

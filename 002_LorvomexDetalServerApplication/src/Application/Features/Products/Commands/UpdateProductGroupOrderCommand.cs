@@ -1,5 +1,4 @@
 using MediatR;
-using Lorvomex.Detal.Server.Application.Interfaces.Repositories;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 
 namespace Lorvomex.Detal.Server.Application.Features.Products.Commands;

@@ -1,4 +1,4 @@
-using WellKnown;
+using Lorvomex.Detal.Server.Shared.WellKnown;
 
 namespace Lorvomex.Detal.Server.Shared.CacheEntities
 {
