@@ -34,7 +34,7 @@ public abstract class TableDefinition
     }
 
     protected DescriptionDefinition AddDescription(string propertyName, SqlDbType dbType, string? fieldName = null)
-        => AddDescription(new DescriptionDefinition(propertyName, dbType, fieldName: fieldName));
+        => AddDescription(new DescriptionDefinition(propertyName, dbType, columnName: fieldName));
 
     protected void AddDefaultDescriptions()
     {

@@ -4,7 +4,8 @@ namespace Lorvomex.Detal.DataAccess.Services;
 
 public interface IProcedureCreator
 {
-    void AlterProcedureDefinition(string tableName, string schemaName, bool readOnly = false);
+    void AlterProcedureDefinition(string tableName, string schemaName, bool readOnly = false,
+        bool excludeInsertIdReturn = false, bool skipScreenData = false);
 
     void AlterProcedureDefinitionOneKey(string tableName, string schemaName, string firstKey,
         string firstKeyType, bool readOnly = false);

@@ -38,7 +38,7 @@ public abstract class MigrationDefinition
         if (migrationEntity is null)
             throw new ArgumentNullException(nameof(migrationEntity));
 
-        if (IsInitial && migrationEntity is not CreateColumn)
+        if (IsInitial && migrationEntity is not Migrations.CreateColumn)
             throw new Exception();
 
         migrationEntities.Add(migrationEntity);
@@ -55,7 +55,7 @@ public abstract class MigrationDefinition
         CreateColumn("ModifiedAt", SqlDbType.DateTime).AsNullable();
     }
 
-    protected void CreateDefaultColumns(string usersTableName, string usersColumnName, string? usersTableScheme)
+    protected void CreateDefaultColumns(string usersTableName, string usersColumnName, string? usersTableScheme = null)
     {
         CreateColumn("Id", SqlDbType.Int).AsIdentifier();
         CreateColumn("CreatedBy", SqlDbType.Int).AsNullable().SetForeignKey(usersTableName, usersColumnName, usersTableScheme);

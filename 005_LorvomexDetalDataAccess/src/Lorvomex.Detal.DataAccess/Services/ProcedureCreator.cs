@@ -14,9 +14,9 @@ public class ProcedureCreator : IProcedureCreator
 	private const string PROCEDURE_PREFIX = "POS_";
 	private const string PROCEDURE_SCHEMA = "dbo";
 
-	private readonly DapperRepository dapperRepository;
+	private readonly IDapperRepository dapperRepository;
 
-	public ProcedureCreator(DapperRepository dapperRepository)
+	public ProcedureCreator(IDapperRepository dapperRepository)
 	{
 		this.dapperRepository = dapperRepository;
 	}
@@ -24,7 +24,9 @@ public class ProcedureCreator : IProcedureCreator
 	public void AlterProcedureDefinition(
 		string tableName,
 		string schemaName,
-		bool readOnly = default)
+		bool readOnly = default,
+		bool excludeInsertIdReturn = default,
+		bool skipScreenData = default)
 	{
 		if (tableName == null)
 		{
@@ -46,6 +48,8 @@ public class ProcedureCreator : IProcedureCreator
 			dapperRepository.ExecuteProcedure(procedureName, parameters);
 
 			parameters = getDefaultParameters(tableName, schemaName);
+			if (excludeInsertIdReturn)
+				parameters.Add(new SqlParameter("@excludeInsertIdReturn", SqlDbType.Bit) { Value = true });
 			procedureName = $"{PROCEDURE_SCHEMA}.{PROCEDURE_PREFIX}TableCreateProcedureForInsert";
 			dapperRepository.ExecuteProcedure(procedureName, parameters);
 
@@ -55,6 +59,8 @@ public class ProcedureCreator : IProcedureCreator
 		}
 
 		parameters = getDefaultParameters(tableName, schemaName);
+		if (skipScreenData)
+			parameters.Add(new SqlParameter("@skipScreenData", SqlDbType.Bit) { Value = true });
 		procedureName = $"{PROCEDURE_SCHEMA}.{PROCEDURE_PREFIX}TableCreateProcedureForRetrieve";
 		dapperRepository.ExecuteProcedure(procedureName, parameters);
 

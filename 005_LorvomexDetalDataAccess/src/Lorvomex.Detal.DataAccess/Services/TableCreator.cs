@@ -8,9 +8,9 @@ using Lorvomex.Detal.DataAccess.Repositories;
 
 namespace Lorvomex.Detal.DataAccess.Services;
 
-public class TableCreator(DapperRepository dapperRepository) : ITableCreator
+public class TableCreator(IDapperRepository dapperRepository) : ITableCreator
 {
-	private readonly DapperRepository dapperRepository = dapperRepository;
+	private readonly IDapperRepository dapperRepository = dapperRepository;
 
 	public void CreateTable(ITableDefinition tableDefinition)
 	{

@@ -20,6 +20,7 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
             {
                 Withdrawal = 1,
                 Deposit = 2,
+                Withdraw = Withdrawal
             }
 
             public enum PaymentStatus
@@ -35,7 +36,8 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
                 Card = 1,
                 Cash = 2,
                 AdditionalPayment = 3,
-                GiftCard = 4
+                GiftCard = 4,
+                Voucher = AdditionalPayment
             }
 
             public enum LabelType

@@ -8,7 +8,9 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
             {
                 SERP,
                 Lorvomex2,
-                IncorrectLorvomex2
+                IncorrectLorvomex2,
+                NotMigrated = SERP,
+                Unused = SERP
             }
 
             public enum DocumentCharacter
@@ -122,7 +124,9 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
                 WDP = 129,
                 WPK = 130,
                 PZP = 131,
-                PPK = 132
+                PPK = 132,
+                DebitDocumentToVat = PAR,
+                SettlementSale = FVS
             }
 
             public enum ModifyType
@@ -135,7 +139,8 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
             {
                 Created = 0,
                 Updated = 1,
-                Deleted = 2
+                Deleted = 2,
+                New = Created
             }
 
             public enum DocumentSerieNumeration
@@ -143,7 +148,11 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
                 Continous = 0,
                 Yearly = 1,
                 Monthly = 2,
-                Daily = 3
+                Daily = 3,
+                WithoutPeriod = Continous,
+                Year = Yearly,
+                Month = Monthly,
+                Day = Daily
             }
 
             public enum ProductType
@@ -163,7 +172,8 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
             {
                 Undefined = 0,
                 Gross = 1, // Brutto
-                Net = 2 // Netto
+                Net = 2, // Netto
+                sk1 = Gross
             }
 
             public enum ContractorKindType
@@ -181,7 +191,8 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
             public enum CalculateVatMethod
             {
                 Product,
-                Sum
+                Sum,
+                ByPositions = Product
             }
 
             public enum SalePriceType
@@ -206,13 +217,16 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
                 PriceQ = 28,
                 PriceR = 29,
                 PriceS = 30,
-                PriceT = 31
+                PriceT = 31,
+                CenaEwidencyjnaNetto = Undefined
             }
 
             public enum RegisterMethod
             {
                 Cash = 0,
-                Memorial = 1
+                Memorial = 1,
+                ByRows = Cash,
+                Fifo = Cash
             }
 
             public enum NonVatPositionSettings
@@ -230,7 +244,9 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
 
                 Quantitative = 1,
 
-                IndicationDelivery = 2
+                IndicationDelivery = 2,
+                DoNotReserve = None,
+                Reserved = Quantitative
             }
 
             public enum PaymentRegistryType
@@ -248,7 +264,10 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
 
                 ToFiscalization = 1,
 
-                Fiscializated = 2
+                Fiscializated = 2,
+                Awaiting = NonFiscal,
+                InvoiceIssued = ToFiscalization,
+                ReceiptSent = Fiscializated
             }
 
             public enum CashSettledStatus
@@ -256,6 +275,8 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
                 NotSettled = 0,
 
                 FullySettled = 1,
+                Uncollected = NotSettled,
+                NotApplicable = FullySettled
             }
 
             public enum JpkKind
@@ -271,7 +292,9 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
             {
                 Automatic = 0,
                 HalfAutomatic = 1,
-                Manual = 2
+                Manual = 2,
+                DrawWarehouseDocumentAutomatically = Automatic,
+                FreeDocumentWithoutExpense = Manual
             }
         }
 }

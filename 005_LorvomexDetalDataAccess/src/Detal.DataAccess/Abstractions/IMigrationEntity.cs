@@ -1,0 +1,5 @@
+namespace Lorvomex.Detal.DataAccess.Abstractions;
+
+public interface IMigrationEntity
+{
+}
