@@ -1,6 +1,7 @@
 using System;
 using Microsoft.Extensions.Logging;
 using zaltelin.Scale.Exceptions;
+using zaltelin.Scale.Models;
 using zaltelin.Scale.Services;
 
 namespace zaltelin.Scale

@@ -10,6 +10,8 @@ namespace zaltelin.Scale
         _2400 = 2400,
         _4800 = 4800,
         _9600 = 9600,
+        Baud_9600 = _9600,
+        BaudRate_9600 = _9600,
         _19200 = 19200,
         _38400 = 38400,
         _57600 = 57600,
@@ -23,6 +25,9 @@ namespace zaltelin.Scale
         o81 = 2,
         E71 = 3,
         o71 = 4,
+        n71 = 5,
+        NO_PARITY_7BIT_DATA_1STOP = n71,
+        EightNone1 = n81,
     }
 
     public interface IScaleService

@@ -1,15 +1,12 @@
 using zaltelin.Fiscalization.Abstractions;
 using zaltelin.Fiscalization.Abstractions.Enums;
 using zaltelin.Fiscalization.Abstractions.Interfaces;
-using zaltelin.Fiscalization.Abstractions.Interfaces.Reception;
 using zaltelin.Fiscalization.Abstractions.Models;
-using zaltelin.Fiscalization.Abstractions.Models.Reception;
 using zaltelin.Fiscalization.PosnetOnline.Exceptions;
 using zaltelin.Fiscalization.PosnetOnline.Extensions;
 using zaltelin.Fiscalization.PosnetOnline.Helpers;
 using zaltelin.Fiscalization.PosnetOnline.Models;
 using zaltelin.Fiscalization.PosnetOnline.Services;
-using zaltelin.Fiscalization.PosnetOnline.Models.PosnetOnlinebacklog;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -66,17 +63,17 @@ namespace zaltelin.Fiscalization.PosnetOnline
 
                 for (; match.Success; match = match.NextMatch())
                 {
-                    if (Convert.ToDecimal(match.Value.Substring(2)) == 100)
+                    if (Convert.ToDecimal(match.Value.Substring(2), CultureInfo.GetCultureInfo("pl-PL")) == 100)
                     {
                         result.Add((PTU)i++, VatRate.ZW);
                     }
-                    else if (Convert.ToDecimal(match.Value.Substring(2)) == 101)
+                    else if (Convert.ToDecimal(match.Value.Substring(2), CultureInfo.GetCultureInfo("pl-PL")) == 101)
                     {
                         result.Add((PTU)i++, VatRate.NotUsed);
                     }
                     else
                     {
-                        result.Add((PTU)i++, new VatRate(Convert.ToDecimal(match.Value.Substring(2))));
+                        result.Add((PTU)i++, new VatRate(Convert.ToDecimal(match.Value.Substring(2), CultureInfo.GetCultureInfo("pl-PL"))));
                     }
                 }
             }
@@ -631,7 +628,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
 
                 if (model.TransactionResult == Abstractions.Enums.TransactionResult.Success)
                 {
-                    if (model.AuthorizationMethod == AuthorizationMethod.Pin)
+                    if (model.AuthorizationMethod == AuthorizationMethod.PIN)
                     {
                         if (!string.IsNullOrEmpty(model.BlikEnteredCode) && model.BlikEnteredCode.Length == 9)
                         {
@@ -642,13 +639,13 @@ namespace zaltelin.Fiscalization.PosnetOnline
                             FormFormattedLine("&b&cZWERYFIKOWANO KOD PIN&c&b");
                         }
                     }
-                    else if (model.AuthorizationMethod == AuthorizationMethod.NoSignatureRequired)
+                    else if (model.AuthorizationMethod == AuthorizationMethod.NoSignature)
                     {
                         FormFormattedLine("&cPODPIS NIEWYMAGANY&c");
                     }
                     else if (model.AuthorizationMethod == AuthorizationMethod.Signature)
                     {
-                        if (model.TerminalType == TerminalType.Verifone)
+                        if (model.TerminalType == TerminalType.Payten)
                         {
                             FormFormattedLine("&cZweryfikowano&c");
                         }
@@ -663,7 +660,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
                 }
                 else
                 {
-                    if (model.CardReaderType == Abstractions.Enums.CardReaderType.Zbliz &&
+                    if (model.CardReaderType == Abstractions.Enums.CardReaderType.Contact &&
                         model.AuthorizationMethod == AuthorizationMethod.Signature &&
                         !string.IsNullOrEmpty(model.AuthorizationCode))
                     {
@@ -682,7 +679,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
                 if (!string.IsNullOrEmpty(model.AuthorizationCode))
                 {
                     if (model.TransactionResult != Abstractions.Enums.TransactionResult.Failed ||
-                        model.CardReaderType != Abstractions.Enums.CardReaderType.Paywave)
+                        model.CardReaderType != Abstractions.Enums.CardReaderType.Contactless)
                     {
                         FormLine("186", "(" + model.PrintingIndicator + ") " + model.AuthorizationCode);
                     }
@@ -696,7 +693,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
                     {
                         FormFormattedLine("Operator: " + model.OperatorName);
                     }
-                    else if (model.TerminalType == TerminalType.Verifone)
+                    else if (model.TerminalType == TerminalType.Payten)
                     {
                         if (!string.IsNullOrEmpty(model.AuthorizationMessageNumber))
                         {
@@ -712,12 +709,12 @@ namespace zaltelin.Fiscalization.PosnetOnline
 
                 if (model.TransactionResult == Abstractions.Enums.TransactionResult.Success && !model.IsRefund)
                 {
-                    if (model.CardReaderType == Abstractions.Enums.CardReaderType.Paywave &&
+                    if (model.CardReaderType == Abstractions.Enums.CardReaderType.Contactless &&
                         !string.IsNullOrEmpty(model.EmvTransactionCryptogram))
                     {
                         FormFormattedLine("ARQC: " + model.EmvTransactionCryptogram);
                     }
-                    else if (model.CardReaderType != Abstractions.Enums.CardReaderType.Zbliz &&
+                    else if (model.CardReaderType != Abstractions.Enums.CardReaderType.Contact &&
                         !model.CardBrandName.ToLower().Contains("blik") &&
                         model.EmvCardTransactionCounter > 0)
                     {
@@ -726,8 +723,8 @@ namespace zaltelin.Fiscalization.PosnetOnline
                 }
                 else if (model.TransactionResult == Abstractions.Enums.TransactionResult.Failed || model.IsRefund)
                 {
-                    if (model.CardReaderType == Abstractions.Enums.CardReaderType.Paywave ||
-                        model.CardReaderType == Abstractions.Enums.CardReaderType.M)
+                    if (model.CardReaderType == Abstractions.Enums.CardReaderType.Contactless ||
+                        model.CardReaderType == Abstractions.Enums.CardReaderType.Fallback)
                     {
                         if (!string.IsNullOrEmpty(model.EmvTransactionCryptogram))
                         {
@@ -750,7 +747,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
         {
             try
             {
-                if (model.TerminalType != TerminalType.Verifone &&
+                if (model.TerminalType != TerminalType.Payten &&
                     printSecondPayment &&
                     (printSecondPayment == false ||
                     model.TransactionResult != Abstractions.Enums.TransactionResult.Failed ||
@@ -763,7 +760,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
 
                 if (model.TransactionResult == Abstractions.Enums.TransactionResult.Success)
                 {
-                    if (model.AuthorizationMethod == AuthorizationMethod.Pin)
+                    if (model.AuthorizationMethod == AuthorizationMethod.PIN)
                     {
                         if (!string.IsNullOrEmpty(model.BlikEnteredCode) && model.BlikEnteredCode.Length == 9)
                         {
@@ -774,7 +771,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
                             FormFormattedLine("&b&cZWERYFIKOWANO KOD PIN&c&b");
                         }
                     }
-                    else if (model.AuthorizationMethod == AuthorizationMethod.NoSignatureRequired)
+                    else if (model.AuthorizationMethod == AuthorizationMethod.NoSignature)
                     {
                         FormFormattedLine("&cPODPIS NIEWYMAGANY&c");
                         if (!model.IsRefund)
@@ -831,7 +828,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
                 if (!string.IsNullOrEmpty(model.AuthorizationCode))
                 {
                     if (model.TransactionResult != Abstractions.Enums.TransactionResult.Failed ||
-                        model.CardReaderType != Abstractions.Enums.CardReaderType.Paywave)
+                        model.CardReaderType != Abstractions.Enums.CardReaderType.Contactless)
                     {
                         FormFormattedLine($"KOD AUTORYZACYJNY: ({model.PrintingIndicator}) {model.AuthorizationCode}");
                     }
@@ -845,7 +842,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
                     {
                         FormFormattedLine("Operator: " + model.OperatorName);
                     }
-                    else if (model.TerminalType == TerminalType.Verifone)
+                    else if (model.TerminalType == TerminalType.Payten)
                     {
                         if (!string.IsNullOrEmpty(model.AuthorizationMessageNumber))
                         {
@@ -861,12 +858,12 @@ namespace zaltelin.Fiscalization.PosnetOnline
 
                 if (model.TransactionResult == Abstractions.Enums.TransactionResult.Success && !model.IsRefund)
                 {
-                    if (model.CardReaderType == Abstractions.Enums.CardReaderType.Paywave &&
+                    if (model.CardReaderType == Abstractions.Enums.CardReaderType.Contactless &&
                         !string.IsNullOrEmpty(model.EmvTransactionCryptogram))
                     {
                         FormFormattedLine("ARQC: " + model.EmvTransactionCryptogram);
                     }
-                    else if (model.CardReaderType != Abstractions.Enums.CardReaderType.Zbliz
+                    else if (model.CardReaderType != Abstractions.Enums.CardReaderType.Contact
                         && !model.CardBrandName.ToLower().Contains("blik") &&
                         model.EmvCardTransactionCounter > 0)
                     {
@@ -875,8 +872,8 @@ namespace zaltelin.Fiscalization.PosnetOnline
                 }
                 else if (model.TransactionResult == Abstractions.Enums.TransactionResult.Failed || model.IsRefund)
                 {
-                    if (model.CardReaderType == Abstractions.Enums.CardReaderType.Paywave ||
-                        model.CardReaderType == Abstractions.Enums.CardReaderType.M)
+                    if (model.CardReaderType == Abstractions.Enums.CardReaderType.Contactless ||
+                        model.CardReaderType == Abstractions.Enums.CardReaderType.Fallback)
                     {
                         if (!string.IsNullOrEmpty(model.EmvTransactionCryptogram))
                         {
@@ -979,7 +976,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
             FormInitialize("200", "85");
             FormLine("680", model.TerminalId);
 
-            if (model.TerminalType == TerminalType.Verifone && !string.IsNullOrEmpty(model.PTID))
+            if (model.TerminalType == TerminalType.Payten && !string.IsNullOrEmpty(model.PTID))
             {
                 FormFormattedLine($"PTID: {model.PTID}");
             }
@@ -998,25 +995,25 @@ namespace zaltelin.Fiscalization.PosnetOnline
                 FormFormattedLine(model.MaskedCardNumber ?? "");
             }
 
-            if (model.CardReaderType == Abstractions.Enums.CardReaderType.Paywave ||
-                model.CardReaderType == Abstractions.Enums.CardReaderType.M)
+            if (model.CardReaderType == Abstractions.Enums.CardReaderType.Contactless ||
+                model.CardReaderType == Abstractions.Enums.CardReaderType.Fallback)
             {
                 FormLine("684", model.EmvApplicationId);
             }
 
-            if (model.TerminalType == TerminalType.Verifone && !string.IsNullOrEmpty(model.PanSeq))
+            if (model.TerminalType == TerminalType.Payten && !string.IsNullOrEmpty(model.PanSeq))
             {
                 FormFormattedLine($"PAN seq: {model.PanSeq}");
             }
 
-            if (model.TerminalType == TerminalType.Verifone && !string.IsNullOrEmpty(model.PreferredName))
+            if (model.TerminalType == TerminalType.Payten && !string.IsNullOrEmpty(model.PreferredName))
             {
                 FormFormattedLine($"Pref. nazwa: {model.PreferredName}");
             }
 
             FormFormattedLine(model.CardBrandName + " " + ((string.IsNullOrEmpty(model.BlikEnteredCode) ? ("(" + (char)model.CardReaderType + ")") : model.BlikEnteredCode)));
 
-            if (model.TerminalType == TerminalType.Verifone && !string.IsNullOrEmpty(model.CardReaderTypeString))
+            if (model.TerminalType == TerminalType.Payten && !string.IsNullOrEmpty(model.CardReaderTypeString))
             {
                 FormFormattedLine("Tryb wprowadzania: " + model.CardReaderTypeString);
             }
@@ -1024,7 +1021,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
             FormFormattedLine("&b&c &c&b");
             FormFormattedLine("&b&c" + (model.IsRefund ? "ZWROT" : "SPRZEDAŻ") + "&c&b");
 
-            if (model.TerminalType == TerminalType.Verifone && !string.IsNullOrEmpty(model.CurrencyRateString))
+            if (model.TerminalType == TerminalType.Payten && !string.IsNullOrEmpty(model.CurrencyRateString))
             {
                 FormFormattedLine(FormatedLine("&Kurs:", "", model.CurrencyRateString + "&b", 24));
             }
@@ -1125,7 +1122,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
 
             if (model.DiscountMarkup != null)
             {
-                frame = frame.AddBytes(CRC16CCITT.GetBytes(@"rd")).AddByte(model.DiscountMarkup.Type == DiscountType.Diff ? (byte)'1' : (byte)'0').AddTab();
+                frame = frame.AddBytes(CRC16CCITT.GetBytes(@"rd")).AddByte(model.DiscountMarkup.Type == DiscountType.Markup ? (byte)'1' : (byte)'0').AddTab();
 
                 if (!string.IsNullOrEmpty(model.DiscountMarkup.Name))
                 {
@@ -1185,7 +1182,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
 
         private string BillDiscount(ReceiptDiscountMarkup model)
         {
-            var frame = Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(new List<byte>() { }, CRC16CCITT.GetBytes(@"trdiscntbill")).AddTab(), CRC16CCITT.GetBytes(@"rd")).AddByte(model.Type == DiscountType.Diff ? (byte)'1' : (byte)'0').AddTab();
+            var frame = Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(new List<byte>() { }, CRC16CCITT.GetBytes(@"trdiscntbill")).AddTab(), CRC16CCITT.GetBytes(@"rd")).AddByte(model.Type == DiscountType.Markup ? (byte)'1' : (byte)'0').AddTab();
 
             if (model.Name != null)
             {

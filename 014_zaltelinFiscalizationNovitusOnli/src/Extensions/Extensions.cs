@@ -1,3 +1,4 @@
+using zaltelin.Fiscalization.Abstractions.Models;
 using zaltelin.Fiscalization.NovitusOnline.Enums;
 using zaltelin.Fiscalization.NovitusOnline.Models;
 using System;
@@ -19,14 +20,14 @@ public static class Extensions
     {
         return paymentMethod switch
         {
-            PaymentMethod.Gotówka => 0,
-            PaymentMethod.Karta => 1,
-            PaymentMethod.Talon => 2,
-            PaymentMethod.Bon => 3,
-            PaymentMethod.KredytOdbiorcy => 5,
-            PaymentMethod.Kredyt => 4,
+            PaymentMethod.Cash => 0,
+            PaymentMethod.Card => 1,
+            PaymentMethod.Coupon => 2,
+            PaymentMethod.Voucher => 3,
+            PaymentMethod.Demand => 5,
+            PaymentMethod.Credit => 4,
             PaymentMethod.Barter => 10,
-            PaymentMethod.Inne => 8,
+            PaymentMethod.Other => 8,
             _ => throw new NotSupportedException(),
         };
     }

@@ -10,7 +10,7 @@ public class FiscalizationResult : IFiscalizationResult
     public bool Succeded { get; }
     public string Response { get; }
 
-    public FiscalizationResult(string response, FiscalizationError error)
+    public FiscalizationResult(string response = null, FiscalizationError error = null)
     {
         Response = response;
         Error = error;

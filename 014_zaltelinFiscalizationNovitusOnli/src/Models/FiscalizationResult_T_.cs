@@ -8,7 +8,7 @@ public class FiscalizationResult<T> : FiscalizationResult, IFiscalizationResult<
 {
     public T Result { get; set; }
 
-    public FiscalizationResult(string response, T obj, FiscalizationError error) : base(response, error)
+    public FiscalizationResult(string response = null, T obj = default, FiscalizationError error = null) : base(response, error)
     {
         Result = obj;
     }

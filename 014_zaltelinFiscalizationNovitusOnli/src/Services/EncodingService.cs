@@ -1,3 +1,5 @@
+using zaltelin.Fiscalization.Abstractions.Enums;
+using zaltelin.Fiscalization.Abstractions.Utils;
 using zaltelin.Fiscalization.NovitusOnline.Utils;
 using System.Collections.Generic;
 using System.Text;
@@ -12,15 +14,15 @@ public sealed class EncodingService
     {
         Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 
-        if (pageCoding == PageCoding.Mazovia)
+        if (pageCoding == PageCoding.DrukarkaMazovia)
         {
             encoding = new MazoviaEncoding();
         }
-        else if (pageCoding == PageCoding.Win1250)
+        else if (pageCoding == PageCoding.DrukarkaWindows1250)
         {
             encoding = Encoding.GetEncoding("windows-1250");
         }
-        else if (pageCoding == PageCoding.ISO8859_2)
+        else if (pageCoding == PageCoding.DrukarkaLatin2)
         {
             encoding = Encoding.GetEncoding("ISO-8859-2");
         }

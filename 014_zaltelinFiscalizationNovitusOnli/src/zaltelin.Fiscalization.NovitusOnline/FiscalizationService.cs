@@ -1,4 +1,3 @@
-using zaltelin.Fiscalization.Abstractions;
 using zaltelin.Fiscalization.Abstractions.Enums;
 using zaltelin.Fiscalization.Abstractions.Interfaces;
 using zaltelin.Fiscalization.Abstractions.Models;
@@ -727,7 +726,7 @@ namespace zaltelin.Fiscalization.NovitusOnline
                 return new FiscalizationResult(result.RawMessage, new FiscalizationError(result.ErrorCode));
             }
 
-            var header = model.Type == PaymentType.Payment ? "POKWITOWANIE WPŁATY" : "POKWITOWANIE WYPŁATY";
+            var header = model.Type == Payment.PaymentType.Payment ? "POKWITOWANIE WPŁATY" : "POKWITOWANIE WYPŁATY";
             result = this.PrintNonFiscalLine(200, 0, true, true, false, header);
             if (!result.IsSuccess)
             {
@@ -807,7 +806,7 @@ namespace zaltelin.Fiscalization.NovitusOnline
             // RACHUNEK DLA KLIENTA
             this.PrintNonFiscalLine(200, 0, bold: false, centered: true, inverted: false, "RACHUNEK DLA KLIENTA\r");
 
-            if (model.TransactionResult == TransactionResult.Accepted)
+            if (model.TransactionResult == TransactionResult.Success)
             {
                 if (model.AuthorizationMethod == AuthorizationMethod.PIN)
                 {
@@ -859,7 +858,7 @@ namespace zaltelin.Fiscalization.NovitusOnline
             // AUTHORIZATION CODE
             if (!string.IsNullOrEmpty(model.AuthorizationCode))
             {
-                if (model.TransactionResult != TransactionResult.Rejected || model.CardReaderType != CardReaderType.Contactless)
+                if (model.TransactionResult != TransactionResult.Failed || model.CardReaderType != CardReaderType.Contactless)
                 {
                     this.PrintNonFiscalLine(200, 0, bold: false, centered: false, inverted: false,
                         "KOD AUTORYZACYJNY: (" + model.PrintingIndicator + ") " + model.AuthorizationCode + "\r");
@@ -893,7 +892,7 @@ namespace zaltelin.Fiscalization.NovitusOnline
             }
 
             // TRACER
-            if (model.TransactionResult == TransactionResult.Accepted && !model.IsRefund)
+            if (model.TransactionResult == TransactionResult.Success && !model.IsRefund)
             {
                 if (model.CardReaderType == CardReaderType.Contactless && !string.IsNullOrEmpty(model.EmvTransactionCryptogram))
                 {
@@ -908,7 +907,7 @@ namespace zaltelin.Fiscalization.NovitusOnline
                         $"TC: {model.EmvCardTransactionCounter}\r");
                 }
             }
-            else if (model.TransactionResult == TransactionResult.Rejected || model.IsRefund)
+            else if (model.TransactionResult == TransactionResult.Failed || model.IsRefund)
             {
                 if ((model.CardReaderType == CardReaderType.Contactless ||
                     model.CardReaderType == CardReaderType.Fallback) &&
@@ -930,7 +929,7 @@ namespace zaltelin.Fiscalization.NovitusOnline
         {
             if (model.TerminalType != TerminalType.Payten && printSecondPayment)
             {
-                if (!printSecondPayment || model.TransactionResult != TransactionResult.Rejected || model.AuthorizationMethod != AuthorizationMethod.Signature)
+                if (!printSecondPayment || model.TransactionResult != TransactionResult.Failed || model.AuthorizationMethod != AuthorizationMethod.Signature)
                 {
                     return new FiscalizationResult();
                 }
@@ -940,7 +939,7 @@ namespace zaltelin.Fiscalization.NovitusOnline
 
             this.PrintTerminalPaymentHeader(model);
 
-            if (model.TransactionResult == TransactionResult.Accepted)
+            if (model.TransactionResult == TransactionResult.Success)
             {
                 if (model.AuthorizationMethod == AuthorizationMethod.PIN)
                 {
@@ -1009,7 +1008,7 @@ namespace zaltelin.Fiscalization.NovitusOnline
             // AUTHORIZATION CODE
             if (!string.IsNullOrEmpty(model.AuthorizationCode))
             {
-                if (model.TransactionResult != TransactionResult.Rejected || model.CardReaderType != CardReaderType.Contactless)
+                if (model.TransactionResult != TransactionResult.Failed || model.CardReaderType != CardReaderType.Contactless)
                 {
                     this.PrintNonFiscalLine(200, 0, bold: false, centered: false, inverted: false,
                         "KOD AUTORYZACYJNY: (" + model.PrintingIndicator + ") " + model.AuthorizationCode + "\r");
@@ -1043,7 +1042,7 @@ namespace zaltelin.Fiscalization.NovitusOnline
             }
 
             // TRACER
-            if (model.TransactionResult == TransactionResult.Accepted && !model.IsRefund)
+            if (model.TransactionResult == TransactionResult.Success && !model.IsRefund)
             {
                 if (model.CardReaderType == CardReaderType.Contactless && !string.IsNullOrEmpty(model.EmvTransactionCryptogram))
                 {
@@ -1058,7 +1057,7 @@ namespace zaltelin.Fiscalization.NovitusOnline
                         $"TC: {model.EmvCardTransactionCounter}\r");
                 }
             }
-            else if (model.TransactionResult == TransactionResult.Rejected || model.IsRefund)
+            else if (model.TransactionResult == TransactionResult.Failed || model.IsRefund)
             {
                 if ((model.CardReaderType == CardReaderType.Contactless ||
                     model.CardReaderType == CardReaderType.Fallback) &&

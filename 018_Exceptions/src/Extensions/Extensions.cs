@@ -1,4 +1,5 @@
 using zaltelin.Fiscalization.Abstractions.Enums;
+using zaltelin.Fiscalization.Abstractions.Models;
 using zaltelin.Fiscalization.ElzabSTX.Enums;
 using System;
 using System.Linq;

@@ -1,3 +1,5 @@
+using zaltelin.Fiscalization.Abstractions.Enums;
+using zaltelin.Fiscalization.Abstractions.Utils;
 using zaltelin.Fiscalization.ElzabSTX.Utils;
 using System;
 using System.Collections.Generic;
@@ -18,15 +20,15 @@ namespace zaltelin.Fiscalization.ElzabSTX.Services
         public EncodingService(PageCoding pageCoding)
         {
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
-            if (pageCoding == PageCoding.Mazovia)
+            if (pageCoding == PageCoding.DrukarkaMazovia)
             {
                 encoding = new MazoviaEncoding();
             }
-            else if (pageCoding == PageCoding.Windows1250)
+            else if (pageCoding == PageCoding.DrukarkaWindows1250)
             {
                 encoding = Encoding.GetEncoding("windows-1250");
             }
-            else if (pageCoding == PageCoding.ISO_8859_2)
+            else if (pageCoding == PageCoding.DrukarkaLatin2)
             {
                 encoding = Encoding.GetEncoding("ISO-8859-2");
             }

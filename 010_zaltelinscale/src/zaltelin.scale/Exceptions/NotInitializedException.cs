@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace zaltelin.Scale.Exceptions
+namespace zaltelin.Scale.Models
 {
     [Serializable]
     public class NotInitializedException : Exception

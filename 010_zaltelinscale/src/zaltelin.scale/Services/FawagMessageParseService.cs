@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Linq;
 
 namespace zaltelin.Scale.Services
@@ -67,7 +68,7 @@ namespace zaltelin.Scale.Services
                     Stable = bits[5]
                 };
 
-                if (decimal.TryParse(strWeight, out decimal dec))
+                if (decimal.TryParse(strWeight, NumberStyles.Number, CultureInfo.GetCultureInfo("pl-PL"), out decimal dec))
                 {
                     result.Weight = result.Minus ? dec * -1 : dec;
                 }

@@ -36,6 +36,9 @@ namespace zaltelin.Scale.Services
                     parity = Parity.Even;
                     dataBits = 7;
                     break;
+                case ConnectionParameters.n71:
+                    dataBits = 7;
+                    break;
                 case ConnectionParameters.o71:
                     parity = Parity.Odd;
                     dataBits = 7;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
-using zaltelin.Fiscalization.PosnetOnline.Utils;
+using zaltelin.Fiscalization.Abstractions.Enums;
+using zaltelin.Fiscalization.Abstractions.Utils;
 
 namespace zaltelin.Fiscalization.PosnetOnline.Services
 {
@@ -20,17 +21,17 @@ namespace zaltelin.Fiscalization.PosnetOnline.Services
 				}
 				this.crcTable[index] = crc;
 			}
-			if (pageCoding == PageCoding.MazoviaPageCoding)
+			if (pageCoding == PageCoding.DrukarkaMazovia)
 			{
 				this.encoding = new MazoviaEncoding();
 				return;
 			}
-			if (pageCoding == PageCoding.Windows1250PageCoding)
+			if (pageCoding == PageCoding.DrukarkaWindows1250)
 			{
 				this.encoding = Encoding.GetEncoding("windows-1250");
 				return;
 			}
-			if (pageCoding == PageCoding.Latin2PageCoding)
+			if (pageCoding == PageCoding.DrukarkaLatin2)
 			{
 				this.encoding = Encoding.GetEncoding("ISO-8859-2");
 				return;

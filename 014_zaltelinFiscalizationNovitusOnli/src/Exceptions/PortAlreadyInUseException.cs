@@ -1,0 +1,5 @@
+namespace zaltelin.Fiscalization.NovitusOnline.Exceptions;
+
+public class PortAlreadyInUseException(string message, Exception innerException) : Exception(message, innerException)
+{
+}
