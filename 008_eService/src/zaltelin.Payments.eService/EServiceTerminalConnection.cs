@@ -148,14 +148,14 @@ namespace zaltelin.Payments.eService
         }
         public async Task<bool> SendTransactionAsync(Abstractions.Enums.enumTransactionType type,
             decimal value,
-            string transactionGuid = default,
+            string transactionId = default,
             int? operatorCode = default,
             string paymentTitle = default,
             int? STANNumber = default,
-            string POSData = default,
-            string transactionServiceId = default,
+            string posData = default,
+            string requestServiceId = default,
             bool isBlikPayment = false,
-            bool printCardConfirmation = true)
+            bool isFiscalServerUsed = false)
         {
             try
             {
@@ -179,7 +179,7 @@ namespace zaltelin.Payments.eService
                 return false;
             }
         }
-        public async Task<ITerminalData> CheckLastPaymentStatus(string serviceId = default, bool printCardConfirmation = true, IProgress<string> progress = default)
+        public async Task<ITerminalData> CheckLastPaymentStatus(string requestServiceId = default, bool isFiscalServerUsed = false, IProgress<string> progress = default)
         {
             await PrepareTerminal();
             var status = await this.ReadStatus();
@@ -215,7 +215,7 @@ namespace zaltelin.Payments.eService
                         transactionData = await TransactionEnd();
                         EvalProgress(transactionData, progress, isWaitSign, isWaitTrEnd);
 
-                        if (isWaitSign && (transactionData.TransactionData.Details.PrintingIndicator == PrintingIndicator.NotPrintableTransaction))
+                        if (isWaitSign && (transactionData.TransactionData.Details.PrintingIndicator == (int)PrintingIndicator.NotPrintableTransaction))
                         {
                             //czekamy na odpowiedź
                             bool weryfikacjaPodpisuCyfrowego = await verifySignatureAsk.IsSignCorrectAsk();
@@ -454,10 +454,10 @@ namespace zaltelin.Payments.eService
         }
         public async Task<bool> Refund(decimal value,
             string currency = "PLN",
-            string serviceId = default,
-            string transactionGuid = default,
-            bool printCardConfirmation = true,
-            string POSData = default)
+            string requestServiceId = default,
+            string transactionId = default,
+            bool isFiscalServerUsed = false,
+            string posData = default)
         {
             try
             {

@@ -4,6 +4,10 @@ namespace zaltelin.Payments.Abstractions.Enums
     {
         Disconnected,
         Connecting,
-        Connected
+        Connected,
+        // nazwy stanów z różnych wersji sterowników: te same stany, te same wartości
+        Closed = Disconnected, Idle = Disconnected,
+        Initialising = Connecting, Initializing = Connecting,
+        Open = Connected, Completed = Connected
     }
 }

@@ -21,6 +21,17 @@ namespace zaltelin.Payments.Abstractions.Enums
         PreauthorizationCancel = 'R',
         ExecuteFunction = 'U',
         IncrementalAuthorization = 'V',
-        ReversalTransaction = '\x80'
+        ReversalTransaction = '\x80',
+        WithdrawCash = 8,
+        Deposit = 9,
+        // nazwy typów z różnych wersji sterowników i klienta: te same operacje, te same wartości
+        Sale = Sell, Payment = Sell,
+        Authorization = Preauthorization, PreAuth = Preauthorization,
+        Cashback = CashBack,
+        Test = ConnectionTest,
+        TrueTokenRequest = ConnectionToTMS,
+        GiftCard_Activation = GiftcardActivation, GiftCard_Balance = GiftcardBalanceCheck, GiftCard_Topup = GiftcardTopup,
+        AuthorizationCancel = PreauthorizationCancel,
+        LastTransactionData = LastTransactionReport, CheckLastPayment = LastTransactionReport
     }
 }

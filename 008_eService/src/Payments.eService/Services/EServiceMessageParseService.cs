@@ -1,7 +1,5 @@
 using zaltelin.Payments.eService.Enums;
-using zaltelin.Payments.eService.Interfaces;
 using zaltelin.Payments.eService.Models;
-using zaltelin.Payments.eService.Utils.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -3,6 +3,7 @@ namespace zaltelin.Payments.eService.Enums
     public enum CompletionStatus
     {
         CompletedCorectly = 0,
+        Successful = CompletedCorectly,
         GenericError = 1,
         UnknownCode = 2,
         WrongFunctionArguments = 3,

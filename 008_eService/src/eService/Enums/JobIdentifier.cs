@@ -4,6 +4,10 @@ namespace zaltelin.Payments.eService.Enums
     {
         StatusRead = 20,
         TransactionBeginning = 21,
+        /// <summary>
+        /// Zamknięcie dnia: rozpoczęcie transakcji (21) typu 31 (uzgodnienie)
+        /// </summary>
+        Reconciliation = TransactionBeginning,
         TransactionEnd = 22,
         DataInput = 23,
         DataReadFromBatch = 24,

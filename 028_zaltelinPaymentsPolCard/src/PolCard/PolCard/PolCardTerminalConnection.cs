@@ -339,7 +339,7 @@ namespace zaltelin.Payments.PolCard
             }
         }
 
-        public async Task<ITerminalData> CheckLastPaymentStatus(string serviceId = null, bool printCardConfirmation = true, IProgress<string> progress = null)
+        public async Task<ITerminalData> CheckLastPaymentStatus(string requestServiceId = null, bool isFiscalServerUsed = false, IProgress<string> progress = null)
         {
             try
             {
@@ -435,9 +435,9 @@ namespace zaltelin.Payments.PolCard
             throw new NotSupportedException();
         }
 
-        public Task<bool> Refund(decimal value, string currency = "PLN", string serviceId = null, string transactionGuid = null, bool printCardConfirmation = true, string POSData = null)
+        public Task<bool> Refund(decimal value, string currency = "PLN", string requestServiceId = null, string transactionId = null, bool isFiscalServerUsed = false, string posData = null)
         {
-            var rawMessage = BuildExtendedTransactionRequest(polCardType: "20", value: value, transactionGuid: transactionGuid, operatorCode: null);
+            var rawMessage = BuildExtendedTransactionRequest(polCardType: "20", value: value, transactionGuid: transactionId, operatorCode: null);
             return SendExtendedTransactionAsync(
                 rawMessage,
                 successLogMessage: "Zwrot zainicjowany pomyślnie.",
@@ -471,7 +471,7 @@ namespace zaltelin.Payments.PolCard
             }
         }
 
-        public async Task<bool> SendTransactionAsync(enumTransactionType type, decimal value, string transactionGuid = null, int? operatorCode = null, string paymentTitle = null, int? STANNumber = null, string POSData = null, string transactionServiceId = null, bool isBlikPayment = false, bool printCardConfirmation = true)
+        public async Task<bool> SendTransactionAsync(enumTransactionType type, decimal value, string transactionId = null, int? operatorCode = null, string paymentTitle = null, int? STANNumber = null, string posData = null, string requestServiceId = null, bool isBlikPayment = false, bool isFiscalServerUsed = false)
         {
             // Ponowna inicjalizacja sesji, gdy połączenie zostało zerwane lub wymagany jest pełny Hello
             if (State != ConnectionState.Connected || !tcpCommunicationService.IsConnected || NeedsFullHello)
@@ -487,7 +487,7 @@ namespace zaltelin.Payments.PolCard
             var rawMessage = BuildExtendedTransactionRequest(
                 polCardType: cardTerminalCode,
                 value: value,
-                transactionGuid: transactionGuid,
+                transactionGuid: transactionId,
                 operatorCode: operatorCode?.ToString());
 
             // Używamy uogólnionej metody wysyłającej do obsługi bankowej wymiany danych

@@ -174,24 +174,24 @@ namespace zaltelin.Payments.Adyen
         /// <param name="operatorCode">Numer operatora</param>
         /// <param name="paymentTitle">Opis płatności wieloformowej</param>
         /// <param name="STANNumber">numer transakcji</param>
-        public async Task<bool> SendTransactionAsync(enumTransactionType type, decimal value, string transactionGuid = null, int? operatorCode = null, string paymentTitle = null, int? STANNumber = null, string POSData = null, string transactionServiceId = null, bool isBlikPayment = false, bool printCardConfirmation = true)
+        public async Task<bool> SendTransactionAsync(enumTransactionType type, decimal value, string transactionId = null, int? operatorCode = null, string paymentTitle = null, int? STANNumber = null, string posData = null, string requestServiceId = null, bool isBlikPayment = false, bool isFiscalServerUsed = false)
         {
-            if (string.IsNullOrEmpty(transactionServiceId))
+            if (string.IsNullOrEmpty(requestServiceId))
             {
-                logger.LogInfo("Błąd wysłania transakcji do terminala: parametr transactionServiceId nie został podany");
+                logger.LogInfo("Błąd wysłania transakcji do terminala: parametr requestServiceId nie został podany");
                 return false;
             }
             var paymentRequest = adyenLocalWrapper.GetPaymentRequest(
                 value,
                 currency: "PLN",
                 AdyenAppInfo,
-                serviceId: transactionServiceId,
-                transactionGuid,
+                serviceId: requestServiceId,
+                transactionId,
                 isBlikPayment,
-                printCardConfirmation
+                !isFiscalServerUsed
             );
 
-            activeTransactionServiceId = transactionServiceId;
+            activeTransactionServiceId = requestServiceId;
 
             _activePaymentTask = Task.Run(async () =>
             {
@@ -233,14 +233,14 @@ namespace zaltelin.Payments.Adyen
         /// <summary>
         /// Wysyła zapytanie o status ostatniej transakcji
         /// </summary>
-        public async Task<ITerminalData> CheckLastPaymentStatus(string serviceId = null, bool printCardConfirmation = true, IProgress<string> progress = null)
+        public async Task<ITerminalData> CheckLastPaymentStatus(string requestServiceId = null, bool isFiscalServerUsed = false, IProgress<string> progress = null)
         {
-            if (string.IsNullOrEmpty(serviceId))
+            if (string.IsNullOrEmpty(requestServiceId))
             {
                 logger.LogInfo("Nie podano ID ostatniej transakcji.");
                 return null;
             }
-            var statusRequest = adyenLocalWrapper.GetTransactionStatusRequest(serviceId, activeTransactionServiceId, printCardConfirmation);
+            var statusRequest = adyenLocalWrapper.GetTransactionStatusRequest(requestServiceId, activeTransactionServiceId, !isFiscalServerUsed);
             var response = await terminalApiLocalService.RequestEncryptedAsync(statusRequest, encryptionCredentialDetails);
 
             var statusResp = response?.MessagePayload as TransactionStatusResponse;
@@ -305,6 +305,14 @@ namespace zaltelin.Payments.Adyen
         }
 
         /// <summary>
+        /// Uzgodnienie w Adyen wykonuje RetrieveDaylyReport (ReconciliationRequest)
+        /// </summary>
+        public Task<bool> ReconciliationAsync()
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
         /// Sprawdza czy terminal jest online poprzez wysłanie zapytania diagnostycznego
         /// przy każdym błędzie lub zwróceniu przez terminal nieudanej odpowiedzi ustawiany jest status  ConnectionState.Disconnected
         /// Sprawdzenie jest realizowane poprzez oczekiwanie na odpowiedz terminala, czas oczekiwania jest zgodny z ustawionym limitem czasu połączenia.
@@ -351,14 +359,14 @@ namespace zaltelin.Payments.Adyen
         /// </summary>
         /// <param name="value">Liczba większa od zera</param>
         /// <param name="currency">Waluta transakcji, domyślnie PLN</param>
-        /// <param name="serviceId">Identyfikator transkacji refundacji</param>
-        /// <param name="transactionGuid">Identyfikator transakcji oryginalnej</param>
-        /// <param name="printCardConfirmation">false uniemożliwia drukowanie karty użytkownika</param>
-        /// <param name="POSData">Nie używane</param>
+        /// <param name="requestServiceId">Identyfikator transkacji refundacji</param>
+        /// <param name="transactionId">Identyfikator transakcji oryginalnej</param>
+        /// <param name="isFiscalServerUsed">true: potwierdzenie drukuje kasa (ReceiptHandler), terminal go nie drukuje</param>
+        /// <param name="posData">Nie używane</param>
         /// <returns></returns>
-        public async Task<bool> Refund(decimal value, string currency = "PLN", string serviceId = null, string transactionGuid = null, bool printCardConfirmation = true, string POSData = null)
+        public async Task<bool> Refund(decimal value, string currency = "PLN", string requestServiceId = null, string transactionId = null, bool isFiscalServerUsed = false, string posData = null)
         {
-            if (string.IsNullOrEmpty(serviceId))
+            if (string.IsNullOrEmpty(requestServiceId))
             {
                 logger.LogInfo("Błąd wysłania transakcji do terminala: parametr transactionServiceId nie został podany");
                 return false;
@@ -367,12 +375,12 @@ namespace zaltelin.Payments.Adyen
                 value,
                 currency: string.IsNullOrEmpty(currency) ? "PLN" : currency,
                 AdyenAppInfo,
-                serviceId: serviceId,
-                transactionGuid,
-                printCardConfirmation
+                serviceId: requestServiceId,
+                transactionId,
+                !isFiscalServerUsed
             );
 
-            activeTransactionServiceId = serviceId;
+            activeTransactionServiceId = requestServiceId;
             //Oczekiwanie na odpowiedź od terminala wyzwalana jest w nowym wątku, tak by można było obserwować postęp, bądź wywołać anulowanie
             _activePaymentTask = Task.Run(async () =>
             {

@@ -38,5 +38,6 @@ public enum AdyenTransactionStatus
     LOAD_STARTED,
     LOAD_COMPLETED,
     PROVIDE_CARD_DETAILS,
-    CARD_DETAILS_PROVIDED
+    CARD_DETAILS_PROVIDED,
+    NONE
 }

@@ -25,7 +25,7 @@ namespace zaltelin.Payments.Adyen.Mappers
             {
                 MapTransactionTotals(adyenRecResponse, recResponse.TransactionTotals);
             }
-            adyenRecResponse.ReconciliationType = recResponse.ReconciliationType;
+            adyenRecResponse.ReconciliationType = (AdyenReconciliationType)recResponse.ReconciliationType;
             adyenRecResponse.POIReconciliationID = recResponse.POIReconciliationID;
             return adyenRecResponse;
         }
@@ -110,15 +110,15 @@ namespace zaltelin.Payments.Adyen.Mappers
                         Font = ot.Font,
                         StartRow = ot.StartRow,
                         StartColumn = ot.StartColumn,
-                        Color = ot.Color,
+                        Color = (AdyenColorType)ot.Color,
                         ColorSpecified = ot.ColorSpecified,
-                        CharacterWidth = ot.CharacterWidth,
+                        CharacterWidth = (AdyenCharacterWidthType)ot.CharacterWidth,
                         CharacterWidthSpecified = ot.CharacterWidthSpecified,
-                        CharacterHeight = ot.CharacterHeight,
+                        CharacterHeight = (AdyenCharacterHeightType)ot.CharacterHeight,
                         CharacterHeightSpecified = ot.CharacterHeightSpecified,
-                        CharacterStyle = ot.CharacterStyle,
+                        CharacterStyle = (AdyenCharacterStyleType)ot.CharacterStyle,
                         CharacterStyleSpecified = ot.CharacterStyleSpecified,
-                        Alignment = ot.Alignment,
+                        Alignment = (AdyenAlignmentType)ot.Alignment,
                         AlignmentSpecified = ot.AlignmentSpecified,
                         EndOfLineFlag = ot.EndOfLineFlag,
                         Text = ot.Text,
@@ -133,7 +133,7 @@ namespace zaltelin.Payments.Adyen.Mappers
                 myPr.OutputContent.OutputBarcode.BarcodeType = pr.OutputContent.OutputBarcode?.BarcodeType != null ? (AdyenBarcodeType?)pr.OutputContent.OutputBarcode?.BarcodeType : null;
                 myPr.OutputContent.OutputBarcode.BarcodeValue = pr.OutputContent.OutputBarcode?.BarcodeValue;
 
-                myPr.OutputContent.OutputFormat = pr.OutputContent.OutputFormat;
+                myPr.OutputContent.OutputFormat = (AdyenOutputFormatType)pr.OutputContent.OutputFormat;
                 myData.PaymentReceipts.Add(myPr);
             }
         }
@@ -161,14 +161,14 @@ namespace zaltelin.Payments.Adyen.Mappers
                     LoyaltyAmount = new PaymentLoyaltyResult.PaymentLoyaltyAmount()
                     {
                         Currency = item.LoyaltyAmount.Currency,
-                        LoyaltyUnit = item.LoyaltyAmount.LoyaltyUnit,
+                        LoyaltyUnit = (AdyenLoyaltyUnitType)item.LoyaltyAmount.LoyaltyUnit,
                         Value = item.LoyaltyAmount.Value
                     }
                 };
                 myitem.LoyaltyAccount = new PaymentLoyaltyResult.PaymentLoyaltyAccount();
                 myitem.LoyaltyAccount.LoyaltyAccountID = new PaymentLoyaltyResult.LoyaltyAccountID();
-                myitem.LoyaltyAccount.LoyaltyAccountID.IdentificationType = item.LoyaltyAccount.LoyaltyAccountID.IdentificationType;
-                myitem.LoyaltyAccount.LoyaltyAccountID.IdentificationSupport = item.LoyaltyAccount.LoyaltyAccountID.IdentificationType;
+                myitem.LoyaltyAccount.LoyaltyAccountID.IdentificationType = (AdyenIdentificationType)item.LoyaltyAccount.LoyaltyAccountID.IdentificationType;
+                myitem.LoyaltyAccount.LoyaltyAccountID.IdentificationSupport = (AdyenIdentificationSupportType)item.LoyaltyAccount.LoyaltyAccountID.IdentificationSupport;
                 myitem.LoyaltyAccount.LoyaltyAccountID.IdentificationSupportSpecified = item.LoyaltyAccount.LoyaltyAccountID.IdentificationSupportSpecified;
                 myitem.LoyaltyAccount.LoyaltyAccountID.Value = item.LoyaltyAccount.LoyaltyAccountID.Value;
                 myitem.LoyaltyAccount.LoyaltyAccountID.LoyaltyID = item.LoyaltyAccount.LoyaltyAccountID.LoyaltyID;
@@ -185,7 +185,7 @@ namespace zaltelin.Payments.Adyen.Mappers
                 {
                     myitem.Rebates.SaleItemRebates.Add(new PaymentLoyaltyResult.PaymentRebates.PaymentSaleItemRebate()
                     {
-                        UnitOfMeasure = sitem.UnitOfMeasure,
+                        UnitOfMeasure = (AdyenUnitOfMeasureType)sitem.UnitOfMeasure,
                         UnitOfMeasureSpecified = sitem.UnitOfMeasureSpecified,
                         Quantity = sitem.Quantity,
                         QuantitySpecified = sitem.QuantitySpecified,
@@ -222,7 +222,7 @@ namespace zaltelin.Payments.Adyen.Mappers
                         {
                             myData.PaymentResult.PaymentInstrumentData.CardData.SensitiveCardData.TrackData.Add(new CardTrackData()
                             {
-                                TrackFormat = sitem.TrackFormat,
+                                TrackFormat = (AdyenTrackFormatType)sitem.TrackFormat,
                                 TrackNumb = sitem.TrackNumb,
                                 TrackValue = sitem.TrackValue
                             });
@@ -236,12 +236,12 @@ namespace zaltelin.Payments.Adyen.Mappers
                     myData.PaymentResult.PaymentInstrumentData.CheckData.AccountNumber = paymentResult.PaymentInstrumentData.CheckData.AccountNumber;
                     myData.PaymentResult.PaymentInstrumentData.CheckData.CheckNumber = paymentResult.PaymentInstrumentData.CheckData.CheckNumber;
                     myData.PaymentResult.PaymentInstrumentData.CheckData.CheckCardNumber = paymentResult.PaymentInstrumentData.CheckData.CheckCardNumber;
-                    myData.PaymentResult.PaymentInstrumentData.CheckData.TypeCode = paymentResult.PaymentInstrumentData.CheckData.TypeCode;
+                    myData.PaymentResult.PaymentInstrumentData.CheckData.TypeCode = (AdyenCheckTypeCodeType)paymentResult.PaymentInstrumentData.CheckData.TypeCode;
                     myData.PaymentResult.PaymentInstrumentData.CheckData.Country = paymentResult.PaymentInstrumentData.CheckData.Country;
                     if (paymentResult.PaymentInstrumentData.CheckData.TrackData != null)
                     {
                         myData.PaymentResult.PaymentInstrumentData.CheckData.TrackData = new Models.TerminalDataModels.TerminalCheckData.CheckTrackData();
-                        myData.PaymentResult.PaymentInstrumentData.CheckData.TrackData.TrackFormat = paymentResult.PaymentInstrumentData.CheckData.TrackData.TrackFormat;
+                        myData.PaymentResult.PaymentInstrumentData.CheckData.TrackData.TrackFormat = (AdyenTrackFormatType)paymentResult.PaymentInstrumentData.CheckData.TrackData.TrackFormat;
                         myData.PaymentResult.PaymentInstrumentData.CheckData.TrackData.TrackNumb = paymentResult.PaymentInstrumentData.CheckData.TrackData.TrackNumb;
                         myData.PaymentResult.PaymentInstrumentData.CheckData.TrackData.TrackValue = paymentResult.PaymentInstrumentData.CheckData.TrackData.TrackValue;
                     }
@@ -264,12 +264,12 @@ namespace zaltelin.Payments.Adyen.Mappers
                 if (paymentResult.PaymentInstrumentData.StoredValueAccountID != null)
                 {
                     myData.PaymentResult.PaymentInstrumentData.StoredValueAccountID = new PayemntStoredValueAccountID();
-                    myData.PaymentResult.PaymentInstrumentData.StoredValueAccountID.StoredValueAccountType = paymentResult.PaymentInstrumentData.StoredValueAccountID.StoredValueAccountType;
+                    myData.PaymentResult.PaymentInstrumentData.StoredValueAccountID.StoredValueAccountType = (AdyenStoredValueAccountType)paymentResult.PaymentInstrumentData.StoredValueAccountID.StoredValueAccountType;
                     myData.PaymentResult.PaymentInstrumentData.StoredValueAccountID.StoredValueProvider = paymentResult.PaymentInstrumentData.StoredValueAccountID.StoredValueProvider;
                     myData.PaymentResult.PaymentInstrumentData.StoredValueAccountID.OwnerName = paymentResult.PaymentInstrumentData.StoredValueAccountID.OwnerName;
                     myData.PaymentResult.PaymentInstrumentData.StoredValueAccountID.ExpiryDate = paymentResult.PaymentInstrumentData.StoredValueAccountID.ExpiryDate;
                     myData.PaymentResult.PaymentInstrumentData.StoredValueAccountID.StoredValueID = paymentResult.PaymentInstrumentData.StoredValueAccountID.StoredValueID;
-                    myData.PaymentResult.PaymentInstrumentData.StoredValueAccountID.IdentificationType = paymentResult.PaymentInstrumentData.StoredValueAccountID.IdentificationType;
+                    myData.PaymentResult.PaymentInstrumentData.StoredValueAccountID.IdentificationType = (AdyenIdentificationType)paymentResult.PaymentInstrumentData.StoredValueAccountID.IdentificationType;
                     myData.PaymentResult.PaymentInstrumentData.StoredValueAccountID.EntryMode = new List<AdyenEntryModeType>();
                     foreach (var sitem in paymentResult.PaymentInstrumentData.StoredValueAccountID.EntryMode)
                     {
@@ -277,7 +277,7 @@ namespace zaltelin.Payments.Adyen.Mappers
                     }
                 }
                 myData.PaymentResult.PaymentInstrumentData.ProtectedCardData = paymentResult.PaymentInstrumentData.ProtectedCardData;
-                myData.PaymentResult.PaymentInstrumentData.PaymentInstrumentType = paymentResult.PaymentInstrumentData.PaymentInstrumentType;
+                myData.PaymentResult.PaymentInstrumentData.PaymentInstrumentType = (AdyenPaymentInstrumentType)paymentResult.PaymentInstrumentData.PaymentInstrumentType;
             }
             if (paymentResult.AmountsResp != null)
             {
@@ -300,7 +300,7 @@ namespace zaltelin.Payments.Adyen.Mappers
                 myData.PaymentResult.Instalment.SequenceNumber = paymentResult.Instalment.SequenceNumber;
                 myData.PaymentResult.Instalment.PlanID = paymentResult.Instalment.PlanID;
                 myData.PaymentResult.Instalment.Period = paymentResult.Instalment.Period;
-                myData.PaymentResult.Instalment.PeriodUnit = paymentResult.Instalment.PeriodUnit;
+                myData.PaymentResult.Instalment.PeriodUnit = (AdyenPeriodUnitType)paymentResult.Instalment.PeriodUnit;
                 myData.PaymentResult.Instalment.PeriodUnitSpecified = paymentResult.Instalment.PeriodUnitSpecified;
                 myData.PaymentResult.Instalment.FirstPaymentDate = paymentResult.Instalment.FirstPaymentDate;
                 myData.PaymentResult.Instalment.TotalNbOfPayments = paymentResult.Instalment.TotalNbOfPayments;
@@ -335,12 +335,12 @@ namespace zaltelin.Payments.Adyen.Mappers
             {
                 myData.SaleData.SaleTerminalData = new TerminalSaleData.AdyenSaleTerminalData();
                 myData.SaleData.SaleTerminalData.SaleCapabilities = saleDataResp.SaleTerminalData.SaleCapabilities;
-                myData.SaleData.SaleTerminalData.TerminalEnvironment = saleDataResp.SaleTerminalData.TerminalEnvironment;
+                myData.SaleData.SaleTerminalData.TerminalEnvironment = (AdyenTerminalEnvironmentType)saleDataResp.SaleTerminalData.TerminalEnvironment;
                 myData.SaleData.SaleTerminalData.TerminalEnvironmentSpecified = saleDataResp.SaleTerminalData.TerminalEnvironmentSpecified;
                 myData.SaleData.SaleTerminalData.TotalsGroupID = saleDataResp.SaleTerminalData.TotalsGroupID;
                 myData.SaleData.SaleTerminalData.SaleProfile = new TerminalSaleData.TerminalSaleProfile();
                 myData.SaleData.SaleTerminalData.SaleProfile.ServiceProfiles = saleDataResp.SaleTerminalData.SaleProfile.ServiceProfiles;
-                myData.SaleData.SaleTerminalData.SaleProfile.GenericProfile = saleDataResp.SaleTerminalData.SaleProfile.GenericProfile;
+                myData.SaleData.SaleTerminalData.SaleProfile.GenericProfile = (AdyenGenericProfileType)saleDataResp.SaleTerminalData.SaleProfile.GenericProfile;
             }
             if (saleDataResp.SponsoredMerchant != null && saleDataResp.SponsoredMerchant.Count() > 0)
             {
@@ -408,7 +408,7 @@ namespace zaltelin.Payments.Adyen.Mappers
             myData.SaleData.OperatorLanguage = saleDataResp.OperatorLanguage;
             myData.SaleData.ShiftNumber = saleDataResp.ShiftNumber;
             myData.SaleData.SaleReferenceID = saleDataResp.SaleReferenceID;
-            myData.SaleData.TokenRequestedType = saleDataResp.TokenRequestedType;
+            myData.SaleData.TokenRequestedType = (AdyenTokenRequestedType)saleDataResp.TokenRequestedType;
             myData.SaleData.TokenRequestedTypeSpecified = saleDataResp.TokenRequestedTypeSpecified;
             myData.SaleData.CustomerOrderID = saleDataResp.CustomerOrderID;
             if (saleDataResp.CustomerOrderReq != null && saleDataResp.CustomerOrderReq.Count() > 0)
@@ -428,7 +428,7 @@ namespace zaltelin.Payments.Adyen.Mappers
                 return;
             }
             myData.Response = new TerminalDataResponse();
-            myData.Response.Result = resp.Result;
+            myData.Response.Result = (AdyenResultType)resp.Result;
             myData.Response.ErrorCondition = (AdyenErrorConditionType?)resp.ErrorCondition;
             myData.Response.ErrorConditionSpecified = resp.ErrorConditionSpecified;
             if (!string.IsNullOrEmpty(resp.AdditionalResponse) && resp.Result != ResultType.Failure)
@@ -493,7 +493,7 @@ namespace zaltelin.Payments.Adyen.Mappers
         private void MapDailyReportResult(AdyenDailyReport dailyReport, Response result)
         {
             dailyReport.Response = new TerminalDataResponse();
-            dailyReport.Response.Result = result.Result;
+            dailyReport.Response.Result = (AdyenResultType)result.Result;
             dailyReport.Response.ErrorCondition = (AdyenErrorConditionType?)result.ErrorCondition;
             dailyReport.Response.ErrorConditionSpecified = result.ErrorConditionSpecified;
         }
@@ -503,7 +503,7 @@ namespace zaltelin.Payments.Adyen.Mappers
             foreach (var totals in transactionTotals)
             {
                 PaymentTransactionTotal myTotals = new PaymentTransactionTotal();
-                myTotals.PaymentInstrumentType = totals.PaymentInstrumentType;
+                myTotals.PaymentInstrumentType = (AdyenPaymentInstrumentType)totals.PaymentInstrumentType;
                 myTotals.AcquirerID = totals.AcquirerID;
                 myTotals.ErrorCondition = (AdyenErrorConditionType?)totals.ErrorCondition;
                 myTotals.ErrorConditionSpecified = totals.ErrorConditionSpecified;
@@ -515,7 +515,7 @@ namespace zaltelin.Payments.Adyen.Mappers
                 myTotals.ShiftNumber = totals.ShiftNumber;
                 myTotals.TotalsGroupID = totals.TotalsGroupID;
                 myTotals.PaymentCurrency = totals.PaymentCurrency;
-                myTotals.LoyaltyUnit = totals.LoyaltyUnit;
+                myTotals.LoyaltyUnit = (AdyenLoyaltyUnitType?)totals.LoyaltyUnit;
                 myTotals.LoyaltyCurrency = totals.LoyaltyCurrency;
                 if (totals.PaymentTotals != null && totals.PaymentTotals.Count() > 0)
                 {
@@ -524,7 +524,7 @@ namespace zaltelin.Payments.Adyen.Mappers
                     {
                         myTotals.PaymentTotals.Add(new TerminalPaymentTotal()
                         {
-                            TransactionType = item.TransactionType,
+                            TransactionType = (AdyenTransactionType)item.TransactionType,
                             TransactionAmount = item.TransactionAmount,
                             TransactionCount = item.TransactionCount,
                         });
@@ -537,7 +537,7 @@ namespace zaltelin.Payments.Adyen.Mappers
                     {
                         myTotals.LoyaltyTotals.Add(new TerminalLoyalityTotal()
                         {
-                            TransactionType = item.TransactionType,
+                            TransactionType = (AdyenTransactionType)item.TransactionType,
                             TransactionAmount = item.TransactionAmount,
                             TransactionCount = item.TransactionCount,
                         });

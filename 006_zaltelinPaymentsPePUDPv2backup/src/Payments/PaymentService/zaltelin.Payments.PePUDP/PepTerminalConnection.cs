@@ -1,5 +1,4 @@
 using zaltelin.Payments.Abstractions.Enums;
-using zaltelin.Payments.Abstractions.Extensions;
 using zaltelin.Payments.Abstractions.Interfaces;
 using zaltelin.Payments.Abstractions.Models;
 using zaltelin.Payments.PePUDP.Enums;
@@ -254,13 +253,13 @@ namespace zaltelin.Payments.PePUDP
         /// </summary>
         /// <param name="type">Typ transakcji</param>
         /// <param name="value">Wartość transakcji</param>
-        /// <param name="transactionGuid">Unikatowy identyfikator transakcji</param>
+        /// <param name="transactionId">Unikatowy identyfikator transakcji</param>
         /// <param name="operatorCode">Kod operatora - w przypadku gdy wynosi 0 - nie podaje się tego numeru w wiadomości.</param>
         /// <param name="paymentTitle">Dodatkowy opis transakcji</param>
         /// <param name="STANNumber">Numer seryjny transakcji (STAN), jeżeli nie jest podany STAN jest pobierany przez terminal z jego numeratora</param>
-        /// <param name="POSData">POS-owe dane do transakcji</param>
-        public async Task<bool> SendTransactionAsync(enumTransactionType type, decimal value, string? transactionGuid = null,
-                                        int? operatorCode = null, string? paymentTitle = null, int? STANNumber = null, string? POSData = null, string? transactionServiceId = null, bool isBlikPayment = false, bool printCardConfirmation = true)
+        /// <param name="posData">POS-owe dane do transakcji</param>
+        public async Task<bool> SendTransactionAsync(enumTransactionType type, decimal value, string? transactionId = null,
+                                        int? operatorCode = null, string? paymentTitle = null, int? STANNumber = null, string? posData = null, string? requestServiceId = null, bool isBlikPayment = false, bool isFiscalServerUsed = false)
         {
             try
             {
@@ -268,7 +267,7 @@ namespace zaltelin.Payments.PePUDP
                 using (UdpClient outUdpClient = clientFactory.CreateOutClient(TerminalAddress))
                 {
                     transactionType = GetTransactionType(type);
-                    var content = _transactionContentService.PrepareContent(transactionType, value, transactionGuid, operatorCode, paymentTitle, STANNumber, POSData);
+                    var content = _transactionContentService.PrepareContent(transactionType, value, transactionId, operatorCode, paymentTitle, STANNumber, posData);
 
 
                     string typeName = string.Empty;
@@ -304,7 +303,7 @@ namespace zaltelin.Payments.PePUDP
             }
         }
 
-        public Task<ITerminalData> CheckLastPaymentStatus(string? serviceId = null, bool printCardConfirmation = true, IProgress<string>? progress = null)
+        public Task<ITerminalData> CheckLastPaymentStatus(string? requestServiceId = null, bool isFiscalServerUsed = false, IProgress<string>? progress = null)
         {
             throw new NotSupportedException();
         }
@@ -379,19 +378,19 @@ namespace zaltelin.Payments.PePUDP
         /// </summary>
         /// <param name="value">Wartość w groszach</param>
         /// <param name="currency">Waluta, ewentualnie kod waluty, standardowo PLN.</param>
-        /// <param name="serviceId">ID usługi, nie ma znaczenia</param>
-        /// <param name="transactionGuid">ID transakcji, jeżeli nie jest podany jest tworzony nowy</param>
-        /// <param name="printCardConfirmation">Czy drukować na urządzeniu wydruk pinu?</param>
-        /// <param name="POSData">dane osoby dokonującej zwrotu</param>
+        /// <param name="requestServiceId">ID usługi, nie ma znaczenia</param>
+        /// <param name="transactionId">ID transakcji, jeżeli nie jest podany jest tworzony nowy</param>
+        /// <param name="isFiscalServerUsed">Czy potwierdzenie drukuje drukarka fiskalna (PeP-U tego nie rozróżnia)</param>
+        /// <param name="posData">dane osoby dokonującej zwrotu</param>
         /// <returns></returns>
-        public async Task<bool> Refund(decimal value, string currency = "PLN", string? serviceId = null, string? transactionGuid = null, bool printCardConfirmation = true, string? POSData = null)
+        public async Task<bool> Refund(decimal value, string currency = "PLN", string? requestServiceId = null, string? transactionId = null, bool isFiscalServerUsed = false, string? posData = null)
         {
             
             try
             {
                 using (UdpClient outUdpClient = clientFactory.CreateOutClient(TerminalAddress))
                 {
-                    var content = _transactionContentService.PrepareContent(TransactionType.Return, value, transactionGuid, POSData: POSData);
+                    var content = _transactionContentService.PrepareContent(TransactionType.Return, value, transactionId, POSData: posData);
                     _logger.LogDebug($"Zwrot, MSG: [{content}], Klient: [{outUdpClient.Client}] ");
 
                     var transactionMessage = _transactionContentService.PrepareMessage(content);

@@ -1,5 +1,4 @@
 using zaltelin.PoC.PePPOS.Models;
-using zaltelin.PoC.PePPOS.Utils;
 using System;
 using System.Globalization;
 using System.Text;

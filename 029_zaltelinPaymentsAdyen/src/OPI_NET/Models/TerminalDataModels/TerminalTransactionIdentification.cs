@@ -1,0 +1,7 @@
+namespace zaltelin.Payments.Adyen.Models.TerminalDataModels;
+
+public class TerminalTransactionIdentification
+{
+    public string TransactionID;
+    public DateTime TimeStamp;
+}
