@@ -7,7 +7,7 @@ namespace Lorvomex.Detal.Server.Shared.Utilty;
 public static class PolicyDecoder
 {
     public static IReadOnlyList<PolicyDescription> Decode<T>() where T : Enum
-        => Enum.GetValues(typeof(T)).Cast<Enum>()
+        => Enum.GetValues(typeof(T)).Cast<Enum>().Distinct()
             .Select(x => new PolicyDescription(x.GetAttribute<PermissionDescriptionAttribute>().Guid, x.ToString()))
             .ToList();
 }

@@ -40,6 +40,8 @@ namespace Lorvomex.Detal.Server.Shared.Wrappers
         public static new IResult<T> Fail(List<String>? messages, Int32? code = null) => new Result<T> { Messages = messages ?? new(), ErrorCode = code };
 
         public static Task<IResult<T>> SuccessAsync(T data) => Task.FromResult(Success(data));
+        public static new Task<IResult<T>> SuccessAsync() => Task.FromResult(Success());
+        public static Task<IResult<T>> FailAsync(List<String>? messages, Int32? code = null) => Task.FromResult(Fail(messages, code));
         public static new Task<IResult<T>> FailAsync() => Task.FromResult(Fail());
         public static new Task<IResult<T>> FailAsync(String? message, Int32? code = null) => Task.FromResult(Fail(message, code));
         public static new Task<IResult<T>> FailAsync(Int32 code) => Task.FromResult(Fail(code));

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace Lorvomex.Detal.Common.Application
 {
-    public static class WellKnown
+    namespace WellKnown
     {
         public enum SearchMode
         {
@@ -20,6 +20,9 @@ namespace Lorvomex.Detal.Common.Application
             Low,
             [Description("Średnia")]
             Medium,
+
+            LowResolution = Low,
+            MediumResolution = Medium,
         }
 
         public static class ClientSetting

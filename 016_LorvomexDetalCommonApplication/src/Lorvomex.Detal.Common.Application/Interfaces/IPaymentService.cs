@@ -1,7 +1,12 @@
 using Lorvomex.Detal.Common.Application.Models;
 
 namespace Lorvomex.Detal.Common.Application.Interfaces;
-public enum PaymentFailedType { Failed, Canceled, Timeout, Busy }
+public enum PaymentFailedType { Failed, Canceled, Timeout, Busy, Declined,
+    Unsucceded = Failed, NotCompleted = Failed, TerminalError = Failed,
+    Cancel = Canceled, Cancelled = Canceled, CanceledByUser = Canceled, CancelledByTerminal = Canceled,
+    Timeouted = Timeout, TimedOutOnTerminal = Timeout,
+    TerminalBusy = Busy, TerminalIsBusy = Busy, DeviceBusy = Busy,
+    DeclinedByTerminal = Declined, PaymentDeclined = Declined }
 /// <summary>
 /// Ogólny interfejs serwisu terminala płatniczego — wywoływany niezależnie
 /// od wykorzystywanego producenta terminala

@@ -3,5 +3,9 @@ public enum Protocol
 {
     Posnet,
     Novitus,
-    Elzab
+    Elzab,
+    ZS,
+
+    PosnetOnline = Posnet,
+    ElzabSTX = Elzab,
 }

@@ -37,7 +37,9 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
                 Cash = 2,
                 AdditionalPayment = 3,
                 GiftCard = 4,
-                Voucher = AdditionalPayment
+                Voucher = AdditionalPayment,
+                Additional = AdditionalPayment,
+                PaymentCard = Card
             }
 
             public enum LabelType
@@ -60,7 +62,12 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
             {
                 Default = 0,
                 GS1Price = 1,
-                GS1Weight = 2
+                GS1Weight = 2,
+
+                PRICE = GS1Price,
+                WEIGHT = GS1Weight,
+                EAN = Default,
+                Unknown = Default
             }
         }
 }

@@ -235,7 +235,14 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
                 SendAsReturnablePackaging = 1,
                 DoNotSend = 2,
                 PromptUser = 4,
-                SendAsFiscalWithDefaultRate = 8
+                SendAsFiscalWithDefaultRate = 8,
+                packingWithContainers = 16,
+                packingWithoutContainers = 32,
+
+                zero = SendAsFiscalWithDefaultRate,
+                Tn = SendAsFiscalWithDefaultRate,
+                packing = SendAsReturnablePackaging,
+                skip = DoNotSend
             }
 
             public enum DocumentReservationType

@@ -5,5 +5,9 @@ namespace Lorvomex.Detal.Common.Application.Features.Receipts
         Queued = 0,
         Sent = 1,
         Error = 2,
+
+        StatusQueued = Queued,
+        StatusSend = Sent,
+        StatusError = Error,
     }
 }
