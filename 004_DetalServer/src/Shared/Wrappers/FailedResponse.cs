@@ -9,5 +9,7 @@ namespace Lorvomex.Detal.Server.Shared.Wrappers
         public const Int32 Unauthorized = 401;
         public const Int32 NotFound = 404;
         public const Int32 ContractorIsArchived = 60404;
+        public const Int32 ContractorAlreadyExistsException = 60409;
+        public const Int32 ClientCardIsAlreadyInUse = 110409;
     }
 }

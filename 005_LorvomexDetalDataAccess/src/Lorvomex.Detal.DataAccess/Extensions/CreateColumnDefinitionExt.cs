@@ -26,6 +26,16 @@ public static class CreateColumnDefinitionExt
         return definition;
     }
 
+    public static CreateColumn SetNotNullable(this CreateColumn definition)
+    {
+        if (definition is null)
+            throw new ArgumentNullException(nameof(definition));
+
+        definition.IsNullable = false;
+
+        return definition;
+    }
+
     public static CreateColumn AsUnique(this CreateColumn definition)
     {
         if (definition is null)

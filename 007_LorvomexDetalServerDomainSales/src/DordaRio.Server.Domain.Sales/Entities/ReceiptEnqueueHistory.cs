@@ -1,4 +1,3 @@
-using Lorvomex.Detal.DataAccess.Primitives;
 
 namespace Lorvomex.Detal.Server.Domain.Sales.Entities;
 

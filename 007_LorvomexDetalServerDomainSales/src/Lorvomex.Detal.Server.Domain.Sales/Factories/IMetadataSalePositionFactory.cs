@@ -1,6 +1,6 @@
 using Lorvomex.Detal.Server.Domain.Sales.Business;
 using Lorvomex.Detal.Server.Domain.Sales.Metadata;
-using Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
+using static Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
 
 namespace Lorvomex.Detal.Server.Domain.Sales.Factories
 {

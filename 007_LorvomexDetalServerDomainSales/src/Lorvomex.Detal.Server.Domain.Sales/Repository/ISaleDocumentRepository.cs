@@ -1,7 +1,7 @@
 using Lorvomex.Detal.Server.Domain.Sales.Business;
 using Lorvomex.Detal.Server.Domain.Sales.Business.Values;
 using Lorvomex.Detal.Server.Domain.Sales.Metadata;
-using Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
+using static Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
 using System.Threading;
 
 namespace Lorvomex.Detal.Server.Domain.Sales.Repository

@@ -1,5 +1,5 @@
 using Lorvomex.Detal.Server.Domain.Payments.Business.Values;
-using Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
+using static Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
 using System;
 
 namespace Lorvomex.Detal.Server.Domain.Payments.Business

@@ -1,5 +1,4 @@
 using System;
-using Lorvomex.Detal.DataAccess.Entities;
 
 namespace Lorvomex.Detal.Server.Domain.Payments.Entities;
 

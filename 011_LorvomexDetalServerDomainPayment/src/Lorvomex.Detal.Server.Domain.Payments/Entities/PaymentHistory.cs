@@ -1,6 +1,5 @@
 using System;
-using Lorvomex.Detal.DataAccess.Entities;
-using Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
+using static Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
 
 namespace Lorvomex.Detal.Server.Domain.Payments.Entities;
 

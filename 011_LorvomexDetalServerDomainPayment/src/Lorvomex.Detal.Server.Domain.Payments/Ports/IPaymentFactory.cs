@@ -1,5 +1,5 @@
 using Lorvomex.Detal.Server.Domain.Payments.Business;
-using Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
+using static Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
 using System;
 using System.Threading.Tasks;
 

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Collections.Generic;
 
 using static Lorvomex.Detal.DataAccess.Extensions.SqlParameterExt;
-using static Lorvomex.Detal.DataAccess.Extensions.ArgumentsExceptionExt;
 
 namespace Lorvomex.Detal.Server.Domain.Payments.Repository;
 

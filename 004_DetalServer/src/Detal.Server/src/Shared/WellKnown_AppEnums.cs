@@ -7,13 +7,18 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
             public enum ReturnKind
             {
                 Partial,
-                Full
+                Full,
+                PartialReturn = Partial,
+                FullReturn = Full
             }
 
             public enum RefundType
             {
                 Card = 1,
-                Cash = 2
+                Cash = 2,
+                CardRefund = Card,
+                CreditCard = Card,
+                Withdrawal = Cash
             }
 
             public enum PaymentOperationType
@@ -28,7 +33,15 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
                 Success = 0,
                 Error = 1,
                 ErrorWithdrawalInMinus = 2,
-                ErrorWithdrawalExceededLimit = 3
+                ErrorWithdrawalExceededLimit = 3,
+                Ok = Success,
+                Issued = Success,
+                InsufficientFunds = ErrorWithdrawalInMinus,
+                CritInMinus = ErrorWithdrawalInMinus,
+                IssuedInMinus = ErrorWithdrawalInMinus,
+                CreditLimitExceeded = ErrorWithdrawalExceededLimit,
+                CritLimitExc = ErrorWithdrawalExceededLimit,
+                IssuedExceededLimit = ErrorWithdrawalExceededLimit
             }
 
             public enum PaymentType
@@ -39,7 +52,12 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
                 GiftCard = 4,
                 Voucher = AdditionalPayment,
                 Additional = AdditionalPayment,
-                PaymentCard = Card
+                PaymentCard = Card,
+                Deposit = GiftCard,
+                Gift = GiftCard,
+                AdditionalMethod = AdditionalPayment,
+                AdditionalPaymentMethod = AdditionalPayment,
+                Other = AdditionalPayment
             }
 
             public enum LabelType
@@ -48,7 +66,8 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
                 Basic = 0,
 
                 [Description("Promocyjna")]
-                Sale = 1
+                Sale = 1,
+                Promotional = Sale
             }
 
             public enum LogInType
@@ -56,6 +75,11 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
                 JwtPassword = 0,
                 JwtCard = 1,
                 Web = 2,
+                Remote = JwtPassword,
+                RemoteCard = JwtCard,
+                Login = JwtPassword,
+                Bearer = JwtCard,
+                Cookie = Web,
             }
 
             public enum EANCodeType

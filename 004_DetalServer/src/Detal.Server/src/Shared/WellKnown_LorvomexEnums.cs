@@ -126,7 +126,43 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
                 PZP = 131,
                 PPK = 132,
                 DebitDocumentToVat = PAR,
-                SettlementSale = FVS
+                Paragon = PAR,
+                Faktura = FVS,
+                WarehouseExpense = WZ,
+                CPW = KP,
+                CWW = KW,
+                PO = BP,
+                WB = BW,
+                PPU = IP,
+                WPU = IW,
+                CashRegisterCardReceipt = KP,
+                CardReceipt = BP,
+                CashBack = IP,
+                SettlementSale = FVS,
+                Receipt = PAR,
+                PAParagon = PAR,
+                PAKorygujacyParagon = PRK,
+                Invoice = FVS,
+                FVSprzedaz = FVS,
+                FVKorygujacaSprzedaz = FKS,
+                WarehouseDocument = WZ,
+                Payment = KP,
+                Withdrawal = KW,
+                DownPayment = BP,
+                SettlementReversal = BW,
+                PaymentAdvance = IP,
+                Reversal = IW,
+                CashInflow = KP,
+                CashOutflow = BP,
+                MixedDocument = IP,
+                PaymentReceipt = KP,
+                WithdrawalReceipt = KW,
+                PaymentDeclaration = BP,
+                WithdrawalDeclaration = BW,
+                PaymentDeclarationCorrection = IP,
+                WithdrawalDeclarationCorrection = IW,
+                WarehouseReleaseDocument = WZ,
+                WzRozchodWewnetrzny = WZ
             }
 
             public enum ModifyType
@@ -165,7 +201,18 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
 
                 Set = 3,
 
-                ServiceProfit = 4
+                ServiceProfit = 4,
+                ITEM = Article,
+                Product = Article,
+                Demand = ServiceProfit,
+                Other = ServiceProfit,
+                Charge = ServiceProfit,
+                Card = ServiceProfit,
+                Fuel = ServiceProfit,
+                PETRO_DOSATOR = ServiceProfit,
+                FoodbackServiceFee = ServiceProfit,
+                SaleItem = Article,
+                Bundle = Kit
             }
 
             public enum PriceKind
@@ -173,7 +220,9 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
                 Undefined = 0,
                 Gross = 1, // Brutto
                 Net = 2, // Netto
-                sk1 = Gross
+                sk1 = Gross,
+                Brutto = Gross,
+                Sale = Gross
             }
 
             public enum ContractorKindType
@@ -185,7 +234,10 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
                 NaturalPersonBusiness = 1,
 
                 [Description("Osoba fizyczna")]
-                NaturalPerson = 2
+                NaturalPerson = 2,
+                COMPANY = Business,
+                PERSON = NaturalPerson,
+                PERSON_COMPANY = NaturalPersonBusiness
             }
 
             public enum CalculateVatMethod
@@ -218,7 +270,36 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
                 PriceR = 29,
                 PriceS = 30,
                 PriceT = 31,
-                CenaEwidencyjnaNetto = Undefined
+                CenaEwidencyjnaNetto = Undefined,
+                Base = PriceA,
+                CenaHurtowa = PriceD,
+                NetPurchasePrice = CenaEwidencyjnaNetto,
+                Gross = Base,
+                NettSell = Base,
+                PLN = Base,
+                FR = Base,
+                DefaultForReceipt = Base,
+                G4 = PriceD,
+                Retail = Base
+            }
+
+            public enum ErrorCodes
+            {
+                SETTINGS_AREN_NOT_INITIALIZED = 30400
+            }
+
+            /// <summary>Rodzaj pozycji dokumentu magazynowego w Lorvomex ERP Handel</summary>
+            public enum WarehousePositionType : short
+            {
+                Movement = 0,
+                Limited = 1
+            }
+
+            /// <summary>Rodzaj powiązania dokumentów w Lorvomex ERP Handel</summary>
+            public enum DocumentRelationType : short
+            {
+                ChargeStep = 1,
+                ConnectionAssignedCopy = 2
             }
 
             public enum RegisterMethod
@@ -242,7 +323,12 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
                 zero = SendAsFiscalWithDefaultRate,
                 Tn = SendAsFiscalWithDefaultRate,
                 packing = SendAsReturnablePackaging,
-                skip = DoNotSend
+                skip = DoNotSend,
+                WarningOption = PromptUser,
+                Ignore = DoNotSend,
+                CalculateAsVat23 = SendAsFiscalWithDefaultRate,
+                VAT_7 = SendAsFiscalWithDefaultRate,
+                Neglected = IndividualConfiguration
             }
 
             public enum DocumentReservationType
@@ -262,7 +348,16 @@ namespace Lorvomex.Detal.Server.Shared.WellKnown
 
                 Bank = 1,
 
-                Other = 2
+                Other = 2,
+                Loan = Other,
+                CashRegister = Cash,
+                BankPOS = Bank,
+                CashbackPOS = Other,
+                PaymentCard = Other,
+                BankAccount = Bank,
+                Deposit = Bank,
+                CustomerAccount = Bank,
+                Money = Other
             }
 
             public enum FiscalizationState

@@ -1,5 +1,5 @@
 using Lorvomex.Detal.Server.Domain.Sales.Ports;
-using Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
+using static Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
 
 namespace Lorvomex.Detal.Server.Domain.Sales.Business.Values
 {

@@ -6,7 +6,7 @@ using Lorvomex.Detal.Server.Domain.Sales.Business.Values;
 using Lorvomex.Detal.Server.Domain.Sales.Metadata;
 using Lorvomex.Detal.Server.Domain.Sales.Ports;
 using Lorvomex.Detal.Server.Shared.WellKnown;
-using Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
+using static Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
 
 namespace Lorvomex.Detal.Server.Domain.Sales.Factories;
 

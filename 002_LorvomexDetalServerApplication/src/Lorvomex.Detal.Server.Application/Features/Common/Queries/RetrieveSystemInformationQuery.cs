@@ -25,7 +25,7 @@ namespace Lorvomex.Detal.Server.Application.Features.Common.Queries
             bool AllowIssuingWarehouseDocumentWithoutSaleDocument,
             IReadOnlyList<Response.AdditionalPaymentMethod> AdditionalPaymentMethods)
         {
-            public LorvomexEnums.NonVatPositionSettings VatNpSettings { get; init; } =
+            public LorvomexEnums.NonVatPositionSettings VatNpSettings { get; set; } =
                 LorvomexEnums.NonVatPositionSettings.IndividualConfiguration;
 
             public IReadOnlyList<AdditionalPaymentMethod> AdditionalPaymentMethods { get; init; } =

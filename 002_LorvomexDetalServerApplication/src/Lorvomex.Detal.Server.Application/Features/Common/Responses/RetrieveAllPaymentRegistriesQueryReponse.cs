@@ -13,6 +13,7 @@ public class RetrieveAllPaymentRegistriesQueryReponse
 
     public record PaymentRegistry(int Id, string Code, string Name, int? DefaultPaymentFormId, bool IsActive, LorvomexEnums.PaymentRegistryType Type) : IHasId
     {
+        public string Number => Code;
         public override string ToString() => '[' + Code + "] " + Name;
     }
 }

@@ -38,6 +38,11 @@ public class ContractorFactory : IContractorFactory
         };
     }
 
+    public XDocument Create(Business.Contractor contractor)
+    {
+        return XDocument.Parse(contractor.New(Build).Serialize());
+    }
+
     public XDocument Update(XDocument xContractor, Business.Contractor contractor)
     {
         var xc = xContractor.Element("Contractor");

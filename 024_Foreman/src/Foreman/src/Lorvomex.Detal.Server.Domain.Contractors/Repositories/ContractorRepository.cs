@@ -48,6 +48,18 @@ public class ContractorRepository
                                                                         .AddParameter("@userId", SqlDbType.Int, userId));
     }
     
+    public async Task<int> CreateContractorAsync(XDocument contractor, int userId, Guid userGuid)
+    {
+        var created = await dapperRepository.ExecuteProcedureXDocumentAsync("[Common].[NewContractorAsXML]", new List<System.Data.SqlClient.SqlParameter>()
+                                                                            .AddParameter("@catalogId", SqlDbType.Int, DBNull.Value)
+                                                                            .AddParameter("@kindId", SqlDbType.Int, DBNull.Value)
+                                                                            .AddParameter("@contractorData", SqlDbType.Xml, ConvertToSqlXml.Convert(contractor.ToString()))
+                                                                            .AddParameter("@moduleCode", SqlDbType.NVarChar, "HMF")
+                                                                            .AddParameter("@userId", SqlDbType.Int, userId));
+        var saved = await UpdateContractorAsync(created, userId, userGuid);
+        return Convert.ToInt32((saved ?? created).Element("Contractor")?.Element("Id")?.Value);
+    }
+
     public Task<bool> IsExist(string code)
     {
         return dapperRepository.ExecuteProcedureAsync<bool>("pos.AddContractorCommand_IsExist", new List<System.Data.SqlClient.SqlParameter>()

@@ -17,6 +17,9 @@ public record SaveSettingCommand(
 
     public List<GiftCard> GiftCards { get; init; } = GiftCards ?? [];
 
+    /// <summary>Zapis samych ustawień podczas instalacji (formy płatności i karty podarunkowe bez zmian).</summary>
+    public SaveSettingCommand(List<Setting> Settings) : this(Settings, null, null, IsInit: true) { }
+
     public record Setting(
         string Code,
         Guid Guid,

@@ -4,6 +4,6 @@ namespace Lorvomex.Detal.Server.Application.Features.Auth.Responses
 {
     public class IssueCookieCommandResponse
     {
-        public ClaimsPrincipal Principal { get; init; }
+        public ClaimsPrincipal Principal { get; set; }
     }
 }

@@ -1,0 +1,3 @@
+namespace Lorvomex.Detal.Server.Domain.Sales.Business;
+
+public class InvoiceNotFoundException(int Id) : Exception($"Invoice {Id} not found.");

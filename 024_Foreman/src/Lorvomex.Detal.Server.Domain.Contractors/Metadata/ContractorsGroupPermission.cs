@@ -1,0 +1,5 @@
+namespace Lorvomex.Detal.Server.Domain.Contractors.Metadata;
+
+public class ContractorsGroupPermission
+{
+}
