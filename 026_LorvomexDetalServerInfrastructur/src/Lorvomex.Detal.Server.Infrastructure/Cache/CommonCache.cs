@@ -6,6 +6,7 @@ using Lorvomex.Detal.Server.Application.Features.Common.Responses;
 using Lorvomex.Detal.Server.Infrastructure.Exceptions;
 using Lorvomex.Detal.Server.Shared.CacheEntities;
 using Lorvomex.Detal.Server.Shared.WellKnown;
+using Setting = Lorvomex.Detal.Server.Shared.CacheEntities.Setting;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Cache
 {

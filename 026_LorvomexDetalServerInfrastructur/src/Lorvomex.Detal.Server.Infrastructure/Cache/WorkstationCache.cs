@@ -3,6 +3,7 @@ using Microsoft.Extensions.Caching.Memory;
 using Lorvomex.Detal.Server.Application.Features.Workstations.Queries;
 using Lorvomex.Detal.Server.Infrastructure.Exceptions;
 using Lorvomex.Detal.Server.Shared;
+using WellKnown = Lorvomex.Detal.Server.Shared.WellKnown;
 using Lorvomex.Detal.Server.Shared.CacheEntities;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Cache;

@@ -1,7 +1,7 @@
 using Lorvomex.Detal.Server.Domain.Sales.Business.Values;
 using Lorvomex.Detal.Server.Shared.CacheEntities;
 using Lorvomex.Detal.Server.Shared.WellKnown;
-using Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
+using static Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Adapters;
 

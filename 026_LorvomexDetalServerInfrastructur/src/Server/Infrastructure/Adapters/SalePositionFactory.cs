@@ -6,7 +6,7 @@ using Lorvomex.Detal.Server.Infrastructure.Cache;
 using Lorvomex.Detal.Server.Shared.Abstractions;
 using Lorvomex.Detal.Server.Shared.Utilty;
 using Lorvomex.Detal.Server.Shared.WellKnown;
-using Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
+using static Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
 using System.Text.RegularExpressions;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Adapters;
@@ -56,7 +56,7 @@ public class SalePositionFactory : ISalePositionFactory
         return new Position(position.Guid, position.No,
             position.ProductId, cleanName, position.UserQuantity, recordQuantity,
             position.UserUnit, product.RecordUnit, vatRate.Id, 0m,
-            position.PriceGross, product.BasePrice, DiscountPriceGross: 0m,
+            position.PriceGross, product.BasePrice, SalePriceNet: 0m,
             userPrice, position.ValueNet, position.ValueVat, position.ValueGross,
             product.JPK_V7, product.CN, product.PKWiU);
     }

@@ -1,5 +1,5 @@
 using AutoMapper;
-using Lorvomex.Detal.Server.Application.Features.Common.Queries.RetrieveAllSettingsQuery;
+using static Lorvomex.Detal.Server.Application.Features.Common.Queries.RetrieveAllSettingsQuery;
 using Lorvomex.Detal.Server.Application.Features.Common.Responses;
 using Lorvomex.Detal.Server.Shared.CacheEntities;
 

@@ -43,16 +43,16 @@ namespace Lorvomex.Detal.Server.Infrastructure.Adapters
                         ?? throw new DocumentSerieNotFoundException();
 
             return new SaleCharacteristics(
-                documentType: documentType,
-                documentSerie: documentSerie,
-                paymentRegistryId: workStationSettings?.InvoicePaymentRegistryId,
-                paymentFormId: workStationSettings?.InvoicePaymentFormId,
-                departmentId: workStationSettings?.InvoiceDepartmentId,
-                kindId: workStationSettings?.InvoiceKindId,
-                catalogId: workStationSettings?.InvoiceCatalogId,
-                markerId: workStationSettings?.InvoiceMarkerId,
-                settlementWarehouseId: globalSettings.GetSalePriceType(SalePriceType.NettSell),
-                documentCharacter: DocumentCharacter.FVSprzedaz);
+                DocumentType: documentType,
+                DocumentSerie: documentSerie,
+                PaymentRegistry: workStationSettings?.InvoicePaymentRegistryId,
+                PaymentForm: workStationSettings?.InvoicePaymentFormId,
+                Department: workStationSettings?.InvoiceDepartmentId,
+                Kind: workStationSettings?.InvoiceKindId,
+                Catalog: workStationSettings?.InvoiceCatalogId,
+                Marker: workStationSettings?.InvoiceMarkerId,
+                PriceType: globalSettings.GetSalePriceType(SalePriceType.NettSell),
+                Character: DocumentCharacter.FVSprzedaz);
         }
 
         /// <summary>
@@ -84,16 +84,16 @@ namespace Lorvomex.Detal.Server.Infrastructure.Adapters
                         ?? throw new DocumentSerieNotFoundException();
 
             return new SaleCharacteristics(
-                documentType: correctionType,
-                documentSerie: correctionSerie,
-                paymentRegistryId: workStationSettings?.InvoicePaymentRegistryId,
-                paymentFormId: workStationSettings?.InvoicePaymentFormId,
-                departmentId: workStationSettings?.InvoiceDepartmentId,
-                kindId: workStationSettings?.InvoiceKindId,
-                catalogId: workStationSettings?.InvoiceCatalogId,
-                markerId: workStationSettings?.InvoiceMarkerId,
-                settlementWarehouseId: globalSettings.GetSalePriceType(SalePriceType.NettSell),
-                documentCharacter: DocumentCharacter.FVKorygujacaSprzedaz);
+                DocumentType: correctionType,
+                DocumentSerie: correctionSerie,
+                PaymentRegistry: workStationSettings?.InvoicePaymentRegistryId,
+                PaymentForm: workStationSettings?.InvoicePaymentFormId,
+                Department: workStationSettings?.InvoiceDepartmentId,
+                Kind: workStationSettings?.InvoiceKindId,
+                Catalog: workStationSettings?.InvoiceCatalogId,
+                Marker: workStationSettings?.InvoiceMarkerId,
+                PriceType: globalSettings.GetSalePriceType(SalePriceType.NettSell),
+                Character: DocumentCharacter.FVKorygujacaSprzedaz);
         }
 
         /// <summary>
@@ -120,16 +120,16 @@ namespace Lorvomex.Detal.Server.Infrastructure.Adapters
                         ?? throw new DocumentSerieNotFoundException();
 
             return new SaleCharacteristics(
-                documentType: documentType,
-                documentSerie: documentSerie,
-                paymentRegistryId: workStationSettings?.ReceiptPaymentRegistryId,
-                paymentFormId: workStationSettings?.ReceiptPaymentFormId,
-                departmentId: workStationSettings?.ReceiptDepartmentId,
-                kindId: workStationSettings?.ReceiptKindId,
-                catalogId: workStationSettings?.ReceiptCatalogId,
-                markerId: workStationSettings?.ReceiptMarkerId,
-                settlementWarehouseId: globalSettings.GetSalePriceType(SalePriceType.NettSell),
-                documentCharacter: DocumentCharacter.PAParagon);
+                DocumentType: documentType,
+                DocumentSerie: documentSerie,
+                PaymentRegistry: workStationSettings?.ReceiptPaymentRegistryId,
+                PaymentForm: workStationSettings?.ReceiptPaymentFormId,
+                Department: workStationSettings?.ReceiptDepartmentId,
+                Kind: workStationSettings?.ReceiptKindId,
+                Catalog: workStationSettings?.ReceiptCatalogId,
+                Marker: workStationSettings?.ReceiptMarkerId,
+                PriceType: globalSettings.GetSalePriceType(SalePriceType.NettSell),
+                Character: DocumentCharacter.PAParagon);
         }
 
         /// <summary>
@@ -161,16 +161,16 @@ namespace Lorvomex.Detal.Server.Infrastructure.Adapters
                         ?? throw new DocumentSerieNotFoundException();
 
             return new SaleCharacteristics(
-                documentType: correctionType,
-                documentSerie: correctionSerie,
-                paymentRegistryId: workStationSettings?.ReceiptPaymentRegistryId,
-                paymentFormId: workStationSettings?.ReceiptPaymentFormId,
-                departmentId: workStationSettings?.ReceiptDepartmentId,
-                kindId: workStationSettings?.ReceiptKindId,
-                catalogId: workStationSettings?.ReceiptCatalogId,
-                markerId: workStationSettings?.ReceiptMarkerId,
-                settlementWarehouseId: globalSettings.GetSalePriceType(SalePriceType.NettSell),
-                documentCharacter: DocumentCharacter.PAKorygujacyParagon);
+                DocumentType: correctionType,
+                DocumentSerie: correctionSerie,
+                PaymentRegistry: workStationSettings?.ReceiptPaymentRegistryId,
+                PaymentForm: workStationSettings?.ReceiptPaymentFormId,
+                Department: workStationSettings?.ReceiptDepartmentId,
+                Kind: workStationSettings?.ReceiptKindId,
+                Catalog: workStationSettings?.ReceiptCatalogId,
+                Marker: workStationSettings?.ReceiptMarkerId,
+                PriceType: globalSettings.GetSalePriceType(SalePriceType.NettSell),
+                Character: DocumentCharacter.PAKorygujacyParagon);
         }
     }
 }

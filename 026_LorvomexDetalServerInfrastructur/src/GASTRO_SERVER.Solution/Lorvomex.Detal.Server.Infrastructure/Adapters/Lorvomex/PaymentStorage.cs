@@ -6,7 +6,7 @@ using Lorvomex.Detal.Server.Domain.Payments.Entities;
 using Lorvomex.Detal.Server.Domain.Payments.Ports;
 using Lorvomex.Detal.Server.Domain.Payments.Repository;
 using Lorvomex.Detal.Server.Infrastructure.Cache;
-using Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
+using static Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
 using Microsoft.Extensions.Logging;
 using System.Data;
 using System.Data.SqlClient;

@@ -5,7 +5,6 @@ using Lorvomex.Detal.Server.Domain.Sales.Exceptions;
 using Lorvomex.Detal.Server.Domain.Sales.Factories;
 using Lorvomex.Detal.Server.Domain.Sales.Ports;
 using Lorvomex.Detal.Server.Domain.Sales.Repository;
-using Lorvomex.Detal.Server.Domain.Sales.Responses;
 using Microsoft.Extensions.Logging;
 using System.Data;
 using System.Data.SqlClient;

@@ -69,7 +69,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Workstations.Queries
 						CatalogId: result.InvoiceCatalogId,
 						MarkerId: result.InvoiceMarkerId
 					),
-					CashPaymentMethodSettings: new RetrieveWorkstationSettingsByIdQuery.Response.PaymentMethodSettings(
+					CashPaymentSettings: new RetrieveWorkstationSettingsByIdQuery.Response.PaymentMethodSettings(
 						Id: null,
 						AdditionalPaymentMethodId: null,
 						PaymentDocumentTypeId: result.PaymentCashDocumentTypeId,
@@ -79,7 +79,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Workstations.Queries
 						RegistryId: result.CashRegistryId,
 						PaymentFormId: result.CashPaymentFormId
 					),
-					CardPaymentMethodSettings: new RetrieveWorkstationSettingsByIdQuery.Response.PaymentMethodSettings(
+					CardPaymentSettings: new RetrieveWorkstationSettingsByIdQuery.Response.PaymentMethodSettings(
 						Id: null,
 						AdditionalPaymentMethodId: null,
 						PaymentDocumentTypeId: result.PaymentCardDocumentTypeId,
@@ -90,7 +90,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Workstations.Queries
 						PaymentFormId: result.CardPaymentFormId
 					),
 
-					GiftCardPaymentMethodSettings: new RetrieveWorkstationSettingsByIdQuery.Response.GiftCardSettings(
+					GiftCardsSettings: new RetrieveWorkstationSettingsByIdQuery.Response.GiftCardSettings(
 						Id: null,
 						DepartmentId: result.GiftCardWarehouseDocumentDepartmentId,
 						PaymentDocumentTypeId: result.GiftCardPaymentDocumentTypeId,
@@ -100,7 +100,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Workstations.Queries
 						RegistryId: result.GiftCardRegistryId,
 						PaymentFormId: result.GiftCardPaymentFormId),
 
-					AdditionalPaymentMethodSettings: additionalPaymentMethodSettingsResult.Select(x =>
+					AdditionalPaymentSettings: additionalPaymentMethodSettingsResult.Select(x =>
 						new RetrieveWorkstationSettingsByIdQuery.Response.PaymentMethodSettings(
 							Id: x.Id,
 							AdditionalPaymentMethodId: x.AdditionalPaymentMethodId,
@@ -114,7 +114,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Workstations.Queries
 						.ToList(),
 
 					IssueWarehouseDocumentEnable: result.IssueWarehouseDocumentEnable,
-					WarehouseDocumentSettings: new RetrieveWorkstationSettingsByIdQuery.Response.WarehouseDocumentSettings(
+					StandaloneWarehouseDocumentSettings: new RetrieveWorkstationSettingsByIdQuery.Response.WarehouseDocumentSettings(
 						DocumentTypeId: result.StandaloneWarehouseDocumentTypeId,
 						DocumentSerieId: result.StandaloneWarehouseDocumentSerieId,
 						DepartmentId: result.StandaloneWarehouseDocumentDepartmentId,

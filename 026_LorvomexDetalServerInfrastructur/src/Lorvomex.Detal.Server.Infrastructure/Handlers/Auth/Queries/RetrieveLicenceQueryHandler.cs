@@ -22,7 +22,7 @@ public class RetrieveLicenceQueryHandler : IRequestHandler<RetrieveLicenceQuery,
 
         if (licence == null)
         {
-            return Result<RetrieveLicenceQueryResponse>.FailAsync(null);
+            return Result<RetrieveLicenceQueryResponse>.FailAsync();
         }
         return Result<RetrieveLicenceQueryResponse>.SuccessAsync(
             new RetrieveLicenceQueryResponse(licence.UserLimit, licence.ExpireDate, licence.IsDemo, licence.Nip, licence.Key));

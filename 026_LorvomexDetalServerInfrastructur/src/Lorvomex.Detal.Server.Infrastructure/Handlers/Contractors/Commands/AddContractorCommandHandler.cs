@@ -1,12 +1,10 @@
 using AutoMapper;
 using MediatR;
 using Lorvomex.Detal.Server.Application.Features.Contractors.Commands;
-using Lorvomex.Detal.Server.Application.Features.Contractors.Security;
 using Lorvomex.Detal.Server.Domain.Contractors.Business;
 using Lorvomex.Detal.Server.Domain.Contractors.Factories;
 using Lorvomex.Detal.Server.Domain.Contractors.Repositories;
 using Lorvomex.Detal.Server.Infrastructure.Cache;
-using Lorvomex.Detal.Server.Shared.Constants.Application;
 using Lorvomex.Detal.Server.Shared.WellKnown;
 using System;
 using System.Threading;

@@ -3,7 +3,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Sales.Queries;
 using System.Data;
 using System.Data.SqlClient;
 using Application.Features.Sales.Queries;
-using Auth.Services;
+using Server.Auth.Services;
 using DataAccess.Extensions;
 using DataAccess.Repositories;
 using Domain.Payments.Ports;

@@ -36,7 +36,7 @@ public class WarehouseDocumentCorrectionStorage : IWarehouseDocumentCorrectionSt
         this.workstationCache = workstationCache;
     }
 
-    public async Task<(int WarehouseDocumentId, int CorrectionDocumentId)> GenerateWzCorrectionForSaleDocument(
+    public async Task<(int WzIdDk, int WzIdDm)> GenerateWzCorrectionForSaleDocument(
         int saleDocumentId,
         int userId,
         string userName,
@@ -355,7 +355,7 @@ public class WarehouseDocumentCorrectionStorage : IWarehouseDocumentCorrectionSt
                 Math.Abs(plan.SourceQuantity),
                 Math.Abs(compensationValue),
                 settlementDate,
-                relationType: (short)LorvomexEnums.DocumentRelationType.ChargeStep);
+                flag: (short)LorvomexEnums.DocumentRelationType.ChargeStep);
 
             await this.warehouseDocumentCorrectionRepository.InsertRelationAsync(compensationRelationRequest);
 
@@ -430,7 +430,7 @@ public class WarehouseDocumentCorrectionStorage : IWarehouseDocumentCorrectionSt
                 -plan.CorrectedQuantity,
                 -correctedValue,
                 settlementDate,
-                relationType: (short)LorvomexEnums.DocumentRelationType.ConnectionAssignedCopy);
+                flag: (short)LorvomexEnums.DocumentRelationType.ConnectionAssignedCopy);
 
             await this.warehouseDocumentCorrectionRepository.InsertRelationAsync(correctedRelationRequest);
 

@@ -21,8 +21,6 @@ using MediatR;
 using Microsoft.Extensions.Logging;
 using System.Data;
 using System.Data.SqlClient;
-using Lorvomex.Detal.Server.Application.Common.Requests;
-using Lorvomex.Detal.Server.Domain.Payments.Business.Aggregates;
 using Lorvomex.Detal.Server.Shared.WellKnown;
 
 #endregion

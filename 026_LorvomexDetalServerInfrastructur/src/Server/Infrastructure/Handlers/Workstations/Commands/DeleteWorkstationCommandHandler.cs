@@ -37,7 +37,7 @@ public class DeleteWorkstationCommandHandler : IRequestHandler<DeleteWorkstation
             }
 
             Guid permissionGuid =
-                Permission.ToGuid(Shared.WellKnown.Permission.WorkstationsModule_WorkstationsSettingsDelete);
+                Shared.WellKnown.Permission.WorkstationsModule_WorkstationsSettingsDelete.GetAttribute<Shared.Attributes.PermissionDescriptionAttribute>().Guid;
             if (!currentAppUser.Permissions.Any(x => x == permissionGuid))
             {
                 return Result.Fail("Użytkownik nie ma uprawnień do wykonania operacji.", 504);

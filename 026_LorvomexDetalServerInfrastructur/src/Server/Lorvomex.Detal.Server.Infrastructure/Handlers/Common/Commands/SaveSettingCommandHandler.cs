@@ -160,10 +160,10 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Common.Commands
 
         private Task<Setting?> GetSetting(Guid guid)
             => DapperRepository.RetrieveAsync<Setting>("pos.Settings_RetrieveByGuid",
-                new SqlParameter("@Guid", SqlDbType.UniqueIdentifier)
+                [new SqlParameter("@Guid", SqlDbType.UniqueIdentifier)
                 {
                     Value = guid
-                });
+                }]);
 
 
         private Task<List<AdditionalPaymentMethod>> GetAdditionalPaymentMethods()

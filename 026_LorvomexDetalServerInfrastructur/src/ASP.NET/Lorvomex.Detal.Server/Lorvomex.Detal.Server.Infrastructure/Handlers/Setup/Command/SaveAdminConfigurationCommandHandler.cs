@@ -10,7 +10,6 @@ using Lorvomex.Detal.Server.Auth.Utilty;
 using System.Collections.Generic;
 using Lorvomex.Detal.Server.Auth.Data;
 using Lorvomex.Detal.Server.Auth.Entities;
-using Lorvomex.Detal.Server.Application.Features.Permissions.Queries;
 using Lorvomex.Detal.Server.Auth.Permissions;
 using Lorvomex.Detal.Server.Auth.SecurityStamp;
 
