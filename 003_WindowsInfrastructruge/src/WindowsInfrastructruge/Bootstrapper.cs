@@ -13,6 +13,7 @@ public static class Bootstrapper
         }
 
         services.AddWindowsDomain();
+        services.AddAutoMapper(System.Reflection.Assembly.GetExecutingAssembly());
 
         return services;
     }

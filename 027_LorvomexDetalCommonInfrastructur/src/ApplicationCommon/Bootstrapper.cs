@@ -16,7 +16,7 @@ using Lorvomex.Detal.Common.Infrastructure.Services;
 using Lorvomex.Detal.Client.Auth;
 using System.Reflection;
 using Lorvomex.Detal.Common.UI.Interfaces;
-using Lorvomex.Detal.Common.Infrastructure.Services.LabelPrinterService;
+using static Lorvomex.Detal.Common.Infrastructure.Services.LabelPrinterService;
 using Lorvomex.Detal.Common.UI.Services;
 
 namespace Lorvomex.Detal.Common.Infrastructure;

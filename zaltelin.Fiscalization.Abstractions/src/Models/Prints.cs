@@ -85,7 +85,7 @@ namespace zaltelin.Fiscalization.Abstractions.Models
         public string AuthorizationCode { get; set; }
         public string AuthorizationMessageNumber { get; set; }
         public string TransactionReferenceNumber { get; set; }
-        public string PrintingIndicator { get; set; }
+        public int PrintingIndicator { get; set; }
         public string BlikEnteredCode { get; set; }
         public string BlikReferenceCode { get; set; }
         public string OperatorName { get; set; }

@@ -1,7 +1,5 @@
 using Microsoft.AspNetCore.Components;
 using Lorvomex.Detal.Common.Application.Interfaces;
-using Lorvomex.Detal.Common.Application.Interfaces.Contexts;
-using Lorvomex.Detal.Common.Application.Interfaces.Services.Databases;
 using Lorvomex.Detal.Common.Application.Models.CacheEntities;
 using Lorvomex.Detal.Common.Application.WellKnown;
 using Lorvomex.Detal.Common.UI.Models;
@@ -150,7 +148,7 @@ namespace Lorvomex.Detal.Common.UI.Pages
                 CategoriesDataSource = new List<CategoryModel>(Categories.ToArray());
 
                 if (UserSettings.OutOfStockProduct)
-                    Filters.Add(new FiltersViewModel(FilterType.OutOfStockProduct, "Pokaż towary z zerowym stanem", OutOfStockProduct : UserSettings.OutOfStockProduct));
+                    Filters.Add(new FiltersViewModel(FilterType.OutOfStockProduct, "Pokaż towary z zerowym stanem", outOfStockProduct : UserSettings.OutOfStockProduct));
 
                 BarcodeScanner.NewBarcodeScanned += BarcodeScanned;
 
@@ -350,16 +348,16 @@ namespace Lorvomex.Detal.Common.UI.Pages
 
             Filters.Clear();
             if (args.MaxPrice is not null)
-                Filters.Add(new FiltersViewModel(FilterType.MaxPrice, $"Cena do: {args.MaxPrice}", MaxPrice : args.MaxPrice));
+                Filters.Add(new FiltersViewModel(FilterType.MaxPrice, $"Cena do: {args.MaxPrice}", maxPrice : args.MaxPrice));
 
             if (args.MinPrice is not null)
-                Filters.Add(new FiltersViewModel(FilterType.MinPrice, $"Cena od: {args.MinPrice}", MinPrice : args.MinPrice));
+                Filters.Add(new FiltersViewModel(FilterType.MinPrice, $"Cena od: {args.MinPrice}", minPrice : args.MinPrice));
 
             if (args.Sorting is not SortingOptions.None)
-                Filters.Add(new FiltersViewModel(FilterType.Sorting, Sorting : args.Sorting, TextFilter : args.Sorting.GetDescription()));
+                Filters.Add(new FiltersViewModel(FilterType.Sorting, sorting : args.Sorting, filterName : args.Sorting.GetDescription()));
 
             if (args.OutOfStockProduct)
-                Filters.Add(new FiltersViewModel(FilterType.OutOfStockProduct, "Pokaż towary z zerowym stanem", OutOfStockProduct : args.OutOfStockProduct));
+                Filters.Add(new FiltersViewModel(FilterType.OutOfStockProduct, "Pokaż towary z zerowym stanem", outOfStockProduct : args.OutOfStockProduct));
 
             await FilterStateChanged();
             await SearchProduct();

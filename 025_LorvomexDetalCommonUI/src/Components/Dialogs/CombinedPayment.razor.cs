@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using MudBlazor;
-using Lorvomex.Detal.Common.Application.Features.Vats.Queries;
 using Lorvomex.Detal.Common.Application.Helpers;
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.Application.Models;
@@ -413,7 +412,7 @@ public partial class CombinedPayment
                     },
                     options: new DialogOptions
                     {
-                        DisableBackdropClick = true,
+                        BackdropClick = false,
                         NoHeader = true,
                     }
                 );
@@ -443,7 +442,7 @@ public partial class CombinedPayment
                 { nameof(CardPaymentStatus.CancellationTokenSource), cts },
             }, options: new DialogOptions
                 {
-                    DisableBackdropClick = true,
+                    BackdropClick = false,
                     NoHeader = true,
                 });
 
@@ -500,7 +499,7 @@ public partial class CombinedPayment
                     { nameof(UpgradeUserDialog.Permission), Permission.POS_AcceptPayments },
                 }, options: new DialogOptions
                 {
-                    DisableBackdropClick = true,
+                    BackdropClick = false,
                     NoHeader = true,
                 }).Result;
 

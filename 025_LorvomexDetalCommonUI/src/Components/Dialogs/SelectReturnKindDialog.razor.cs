@@ -4,6 +4,7 @@ namespace Lorvomex.Detal.Common.UI.Components.Dialogs;
 
 public partial class SelectReturnKindDialog : ComponentBase, IDisposable
 {
+	[Inject] private IWaiterService WaiterService { get; set; } = null!;
 	private bool isDisposed;
 	[CascadingParameter] public MudDialogInstance MudDialog { get; set; }
 

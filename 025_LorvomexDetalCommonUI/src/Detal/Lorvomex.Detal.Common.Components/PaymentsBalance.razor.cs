@@ -1,7 +1,6 @@
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.UI.Interfaces;
 using Microsoft.AspNetCore.Components;
-using Lorvomex.Detal.Common.UI.Helpers;
 using MudBlazor;
 using MediatR;
 using Lorvomex.Detal.Common.UI.Components;

@@ -14,6 +14,9 @@ namespace Lorvomex.Detal.Common.UI.Components
 {
     public partial class ContractorList
     {
+        [Inject] private IDialogMessageService DialogMessageService { get; set; } = null!;
+        [Inject] private IMediator Mediator { get; set; } = null!;
+        [Inject] private INavigationService NavigationService { get; set; } = null!;
         [Parameter]
         public List<ContractorViewModel> Contractors { get; set; }
         [Parameter]
@@ -91,10 +94,10 @@ namespace Lorvomex.Detal.Common.UI.Components
 
             try
             {
-                var dialog = await DialogMessageService.ShowNotification<UpgradeUserDialog>(null, new DialogParameters
+                var dialog = DialogMessageService.ShowNotification<UpgradeUserDialog>(null, new DialogParameters
             {
                 { "Permission", permission }
-            }, new DialogOptions { DisableBackdropClick = true, NoHeader = true });
+            }, new DialogOptions { BackdropClick = false, NoHeader = true });
 
                 var result = await dialog.Result;
                 if (result.Canceled)

@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using MudBlazor;
 using Lorvomex.Detal.Common.Application.Interfaces;
-using Lorvomex.Detal.Common.UI.Enums;
 using Lorvomex.Detal.Common.UI.Interfaces;
 
 namespace Lorvomex.Detal.Common.UI.Components

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 using Lorvomex.Detal.Common.Application.Interfaces;
-using Lorvomex.Detal.Common.UI.Enums;
 using Lorvomex.Detal.Common.UI.Interfaces;
 using System;
 using System.Collections.Generic;

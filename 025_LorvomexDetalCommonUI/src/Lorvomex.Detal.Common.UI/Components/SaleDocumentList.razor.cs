@@ -133,7 +133,7 @@ public partial class SaleDocumentList : ComponentBase
     {
         var result = await DialogMessageService.ShowNotification<SelectReturnKindDialog>(null, new DialogParameters(), new DialogOptions 
         { 
-            DisableBackdropClick = true, 
+            BackdropClick = false, 
             NoHeader = true, 
             FullScreen = false 
         }).Result;
@@ -146,7 +146,7 @@ public partial class SaleDocumentList : ComponentBase
     private async Task FullReturn(RetrieveSaleByIdQueryResponse saleDocument)
     {
         var result = await DialogMessageService.ShowNotification<FullReturnDialog>(null, new DialogParameters { ["RefundValue"] = saleDocument.GrossValue },
-        new DialogOptions { DisableBackdropClick = true, NoHeader = true, FullScreen = false }).Result;
+        new DialogOptions { BackdropClick = false, NoHeader = true, FullScreen = false }).Result;
         if (result.Canceled || result.Data is not FullReturnDialogResult dialogResult)
             return;
         if (dialogResult.RefundType == RefundType.CardRefund && !PaymentService.IsConnected)
@@ -393,7 +393,7 @@ public partial class SaleDocumentList : ComponentBase
                 ["OnCheckPaymentStatus"] = onCheckPaymentStatus,
             }, new DialogOptions
             {
-                DisableBackdropClick = true,
+                BackdropClick = false,
                 NoHeader = true,
             });
 
@@ -429,7 +429,7 @@ public partial class SaleDocumentList : ComponentBase
             }
 
             DialogResult dialgRes = null!;
-            if(model != null && model.TransactionResult == TransactionResult.TransactionSuccess)
+            if(model != null && model.TransactionResult == TransactionResult.Success)
                 dialgRes = await DialogMessageService.ShowQuestionDialog(CustomizableDialogType.Information, "Czy chcesz wydrukować kopię dla klienta?", "Potwierdzenie zwrotu", "Tak", "Nie");
 
             await PrintRefundConfirmation(model, dialgRes?.Canceled != true);
@@ -448,7 +448,7 @@ public partial class SaleDocumentList : ComponentBase
 
     private async Task PrintRefundConfirmation(TerminalPaymentDetails model, bool clientCopy)
     {
-        if (model == null || model.TransactionResult == TransactionResult.AwaitingStatusCheck || (model.CardReaderType == CardReaderType.EMV_Manual && string.IsNullOrEmpty(model.MaskedCardNumber)))
+        if (model == null || model.TransactionResult == TransactionResult.Unknown || (model.CardReaderType == CardReaderType.Unknown && string.IsNullOrEmpty(model.MaskedCardNumber)))
             return;
 
         if (clientCopy)
@@ -456,7 +456,7 @@ public partial class SaleDocumentList : ComponentBase
             await FiscalPrinterService.PrintTerminalPaymentClient(model);
         }
 
-        bool poNip = model.AuthorizationMethod == AuthorizationMethod.Manual;
+        bool poNip = model.AuthorizationMethod == AuthorizationMethod.PIN;
 
         await FiscalPrinterService.PrintTerminalPaymentSeller(model, poNip);
     }
@@ -473,12 +473,12 @@ public partial class SaleDocumentList : ComponentBase
                 if (!string.IsNullOrEmpty(result.TerminalData.CardBrandName) &&
                     PaymentService.IsTerminalWithPrinter == false)
                 {
-                    result2 = await DialogMessageService.ShowQuestionDialog(cdt: CustomizableDialogType.Information,
-                        mainLabel: "Nie udało się zrealizować zwrotu!",
-                        header: "Status ostatniej transakcji",
-                        yesLabel: "Tak",
-                        noLabel: "Nie",
-                        additionalInfo: "Czy chcesz wydrukować potwierdzenie?");
+                    result2 = await DialogMessageService.ShowQuestionDialog(type: CustomizableDialogType.Information,
+                        question: "Nie udało się zrealizować zwrotu!",
+                        title: "Status ostatniej transakcji",
+                        submitText: "Tak",
+                        cancelText: "Nie",
+                        additionalText: "Czy chcesz wydrukować potwierdzenie?");
                 }
                 else
                 {
@@ -498,7 +498,7 @@ public partial class SaleDocumentList : ComponentBase
             DialogMessageService.HideNotification((MudBlazor.DialogReference)DialogReference);
             await PrintTerminalRefundConfirmation(result.TerminalData!);
 
-            return result.TerminalData!.TransactionResult == TransactionResult.TransactionSuccess;
+            return result.TerminalData!.TransactionResult == TransactionResult.Success;
         }
         catch (TerminalIsInInvalidStateException tiiex)
         {
@@ -542,7 +542,7 @@ public partial class SaleDocumentList : ComponentBase
                 ["CancellationTokenSource"] = cts,
             }, new DialogOptions
             {
-                DisableBackdropClick = true,
+                BackdropClick = false,
                 NoHeader = true,
             });
 

@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.Components;
 using Lorvomex.Detal.Common.UI.Components.Inputs;
 using Lorvomex.Detal.Common.UI.Icons;
 using Lorvomex.Detal.Common.UI.Models;
-using static Lorvomex.Detal.Common.Infrastructure.Constants.CacheKeyGenerator;
 using MediatR;
 using Microsoft.JSInterop;
 

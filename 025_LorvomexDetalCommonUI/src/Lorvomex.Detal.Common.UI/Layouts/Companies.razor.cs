@@ -12,6 +12,8 @@ namespace Lorvomex.Detal.Common.UI.Layouts;
 [Route("/Companies")]
 public partial class Companies
 {
+	[Inject] private IMediator Mediator { get; set; } = null!;
+	[Inject] private IDialogMessageService DialogMessageService { get; set; } = null!;
 	public ObservableCollection<CompanyDataModel> CompaniesList { get; set; }
 
 	private bool isLoading = true;

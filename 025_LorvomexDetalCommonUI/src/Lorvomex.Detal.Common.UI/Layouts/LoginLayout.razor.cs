@@ -13,6 +13,7 @@ using Lorvomex.Detal.Common.Application.Features.Settings.Queries;
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.Application.Models;
 using Lorvomex.Detal.Common.Application.WellKnown;
+using AdditionalPaymentMethod = Lorvomex.Detal.Common.Application.Models.AdditionalPaymentMethod;
 using Lorvomex.Detal.Common.UI.Components;
 using Lorvomex.Detal.Common.UI.Components.Dialogs;
 using Lorvomex.Detal.Common.UI.Icons;
@@ -461,7 +462,7 @@ namespace Lorvomex.Detal.Common.UI.Layouts
 			form.AddComponentParameter(86, "AdornmentIcon", CustomIcons.ChevronDown);
 			form.AddComponentParameter(87, "IconSize", Size.Large);
 			form.AddComponentParameter(88, "AdornmentColor", Color.Secondary);
-			form.AddComponentParameter(89, "DisableUnderLine", true);
+			form.AddComponentParameter(89, "Underline", false);
 			form.AddComponentParameter(90, "Variant", Variant.Text);
 			form.AddComponentParameter(91, "Value", SelectedCompany);
 			form.AddComponentParameter(92, "ValueChanged", EventCallback.Factory.Create<CompanyDataModel>(this, SelectedCompanyChanged));
@@ -484,7 +485,7 @@ namespace Lorvomex.Detal.Common.UI.Layouts
 			form.AddComponentParameter(101, "id", "input-login");
 			form.AddComponentParameter(102, "Class", "inputTextField");
 			form.AddComponentParameter(103, "Label", "Login");
-			form.AddComponentParameter(104, "DisableUnderLine", true);
+			form.AddComponentParameter(104, "Underline", false);
 			form.AddComponentParameter(105, "Placeholder", " ");
 			form.AddComponentParameter(106, "Value", Login);
 			form.AddComponentParameter(107, "ValueChanged", EventCallback.Factory.Create<string>(this, value => Login = value));
@@ -495,7 +496,7 @@ namespace Lorvomex.Detal.Common.UI.Layouts
 			form.AddComponentParameter(112, "Class", "inputTextField");
 			form.AddComponentParameter(113, "Label", "Hasło");
 			form.AddComponentParameter(114, "InputType", InputType.Password);
-			form.AddComponentParameter(115, "DisableUnderLine", true);
+			form.AddComponentParameter(115, "Underline", false);
 			form.AddComponentParameter(116, "Placeholder", " ");
 			form.AddComponentParameter(117, "Value", Password);
 			form.AddComponentParameter(118, "ValueChanged", EventCallback.Factory.Create<string>(this, value => Password = value));

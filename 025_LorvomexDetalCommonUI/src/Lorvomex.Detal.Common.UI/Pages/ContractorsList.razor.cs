@@ -166,8 +166,8 @@ public class ContractorsList : ComponentBase, IDisposable
 		parameters.Add("IsFormCardIndex", true);
 
 
-		var dialog = await DialogMessageService.ShowNotification<AddEditContractor>(parameters: parameters,
-			options: new DialogOptions { DisableBackdropClick = true, NoHeader = true, FullScreen = true });
+		var dialog = DialogMessageService.ShowNotification<AddEditContractor>(parameters: parameters,
+			options: new DialogOptions { BackdropClick = false, NoHeader = true, FullScreen = true });
 
 		var result = await dialog.Result;
 		if (result.Canceled)

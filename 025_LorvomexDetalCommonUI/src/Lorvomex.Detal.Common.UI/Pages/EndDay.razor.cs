@@ -1,8 +1,6 @@
 using Lorvomex.Detal.Common.Application.Features.Auth.Commands;
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.UI.Components;
-using Lorvomex.Detal.Common.UI.Constants.Application;
-using Lorvomex.Detal.Common.UI.Constants.Dialogs;
 using Lorvomex.Detal.Common.UI.Icons;
 using Lorvomex.Detal.Common.UI.Interfaces;
 using Lorvomex.Detal.Common.UI.Models;
@@ -10,7 +8,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
 using MudBlazor;
-using Lorvomex.Detal.Common.UI.Constants;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using Microsoft.AspNetCore.Components.Web;
 

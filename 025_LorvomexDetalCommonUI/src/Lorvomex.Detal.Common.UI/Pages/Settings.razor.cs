@@ -1,3 +1,9 @@
+using Lorvomex.Detal.Common.UI.Components.Dialogs;
+using Lorvomex.Detal.Common.Application.Features.Diagnostics.Commands;
+using Lorvomex.Detal.Common.Application.Features.Settings.Commands;
+using Lorvomex.Detal.Common.Application.Features.Settings.Queries;
+using Lorvomex.Detal.Common.Application.Features.Settings.Responses;
+
 namespace Lorvomex.Detal.Common.UI.Pages;
 
 public partial class Settings
@@ -52,7 +58,7 @@ public partial class Settings
 		DialogMessageService.ShowNotification<EditFiscalPrinterSettings>(null,
 		new DialogParameters(), new DialogOptions()
 		{
-			DisableBackdropClick = true,
+			BackdropClick = false,
 			NoHeader = true,
 			FullScreen = true
 		});
@@ -63,7 +69,7 @@ public partial class Settings
 		DialogMessageService.ShowNotification<EditLabelPrinterSettings>(null,
 		new DialogParameters(), new DialogOptions()
 		{
-			DisableBackdropClick = true,
+			BackdropClick = false,
 			NoHeader = true,
 			FullScreen = true
 		});
@@ -74,7 +80,7 @@ public partial class Settings
 		DialogMessageService.ShowNotification<EditPOSSettings>(null,
 		new DialogParameters(), new DialogOptions()
 		{
-			DisableBackdropClick = true,
+			BackdropClick = false,
 			NoHeader = true,
 			FullScreen = true
 		});
@@ -85,7 +91,7 @@ public partial class Settings
 		DialogMessageService.ShowNotification<EditScaleSettings>(null,
 		new DialogParameters(), new DialogOptions()
 		{
-			DisableBackdropClick = true,
+			BackdropClick = false,
 			NoHeader = true,
 			FullScreen = true
 		});

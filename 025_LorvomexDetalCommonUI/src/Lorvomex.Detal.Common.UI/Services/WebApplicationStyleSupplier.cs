@@ -38,7 +38,7 @@ public class WebApplicationStyleSupplier : IWebApplicationStyleSupplier
                 Body1 = new Body1 { FontWeight = 500 },
                 Body2 = new Body2 { FontWeight = 500 },
             },
-            Palette = new PaletteLight()
+            PaletteLight = new PaletteLight()
             { 
                 Primary = "#423980",
                 Secondary = "#3F88C5",

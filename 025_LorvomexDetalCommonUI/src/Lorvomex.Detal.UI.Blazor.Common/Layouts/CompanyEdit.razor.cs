@@ -11,6 +11,8 @@ namespace Lorvomex.Detal.Common.UI.Layouts
 {
     public partial class CompanyEdit
     {
+        [Inject] private IMediator Mediator { get; set; } = null!;
+        [Inject] private IDialogMessageService DialogMessageService { get; set; } = null!;
         private bool isLoading = true;
 
         [Parameter]

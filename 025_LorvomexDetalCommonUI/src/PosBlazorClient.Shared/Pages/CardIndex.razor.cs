@@ -10,7 +10,6 @@ using Lorvomex.Detal.Common.UI.Interfaces;
 using Lorvomex.Detal.Common.UI.Icons;
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Server.Shared.WellKnown;
-using Lorvomex.Detal.Common.UI.Helpers;
 
 namespace Lorvomex.Detal.Common.UI.Components
 {

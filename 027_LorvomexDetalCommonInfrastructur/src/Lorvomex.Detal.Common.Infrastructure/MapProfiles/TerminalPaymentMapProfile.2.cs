@@ -3,7 +3,6 @@ using zaltelin.Fiscalization.Abstractions.Enums;
 using zaltelin.Fiscalization.Abstractions.Models;
 using zaltelin.Payments.Adyen.Models;
 using zaltelin.Payments.Adyen.Models.TerminalDataModels;
-using zaltelin.Payments.PePUDP.Data;
 using zaltelin.Payments.PolCard;
 using zaltelin.Payments.PolCard.Enums;
 
@@ -101,9 +100,8 @@ public partial class TerminalPaymentMapProfile : Profile
     {
         return source switch
         {
-            zaltelin.Payments.Adyen.Enums.AdyenResultType.Approved     => TransactionResult.Approved,
-            zaltelin.Payments.Adyen.Enums.AdyenResultType.Cancelled   => TransactionResult.Declined,
-            zaltelin.Payments.Adyen.Enums.AdyenResultType.Declined    => TransactionResult.Declined,
+            zaltelin.Payments.Adyen.Enums.AdyenResultType.Success     => TransactionResult.Approved,
+            zaltelin.Payments.Adyen.Enums.AdyenResultType.Failure     => TransactionResult.Declined,
             _                                            => TransactionResult.Unknown
         };
     }

@@ -116,7 +116,7 @@ namespace Lorvomex.Detal.Common.Infrastructure.MapProfiles
                 .ForMember(dest => dest.AuthorizationCode, opt => opt.MapFrom(src => MapAuthCode(src)))
                 .ForMember(dest => dest.ErrorMessage, opt => opt.MapFrom(src =>
                     src.Response != null &&
-                    src.Response.Result == zaltelin.Payments.Adyen.Enums.RequestResult.Failure &&
+                    src.Response.Result == zaltelin.Payments.Adyen.Enums.AdyenResultType.Failure &&
                     src.Response.ErrorCondition.HasValue
                     ? src.Response.ErrorCondition.ToString()
                     : (string)null))

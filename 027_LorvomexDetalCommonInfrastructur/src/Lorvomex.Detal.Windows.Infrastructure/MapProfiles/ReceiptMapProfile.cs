@@ -1,6 +1,6 @@
 using AutoMapper;
 using Lorvomex.Detal.Common.Application.Features.Receipts.Commands;
-using Lorvomex.Detal.Common.Application.Features.Receipts.Queries.GetAllSaleDocumentsByStateForCurrentCompanyQuery.Response;
+using Lorvomex.Detal.Common.Application.Features.Receipts.Queries;
 using Lorvomex.Detal.Common.DAL.DTO;
 
 namespace Lorvomex.Detal.Windows.Infrastructure.MapProfiles

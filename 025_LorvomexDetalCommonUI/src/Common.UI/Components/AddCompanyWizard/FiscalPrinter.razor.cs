@@ -138,7 +138,7 @@ namespace Lorvomex.Detal.Common.UI.Components.AddCompanyWizard
             builder.AddComponentParameter(5, "AnchorOrigin", Origin.BottomCenter);
             builder.AddComponentParameter(6, "Class", "formField");
             builder.AddComponentParameter(7, "AdornmentIcon", CustomIcons.ChevronDown);
-            builder.AddComponentParameter(8, "DisableUnderLine", true);
+            builder.AddComponentParameter(8, "Underline", false);
             builder.AddComponentParameter(9, "Variant", Variant.Text);
             builder.AddComponentParameter(10, "Error", !string.IsNullOrEmpty(ProtocolError));
             builder.AddComponentParameter(11, "ErrorText", ProtocolError);
@@ -167,7 +167,7 @@ namespace Lorvomex.Detal.Common.UI.Components.AddCompanyWizard
             builder.AddComponentParameter(24, "AnchorOrigin", Origin.BottomCenter);
             builder.AddComponentParameter(25, "Class", "formField");
             builder.AddComponentParameter(26, "AdornmentIcon", CustomIcons.ChevronDown);
-            builder.AddComponentParameter(27, "DisableUnderLine", true);
+            builder.AddComponentParameter(27, "Underline", false);
             builder.AddComponentParameter(28, "Variant", Variant.Text);
             builder.AddComponentParameter(29, "Error", !string.IsNullOrEmpty(PrinterPageCodingError));
             builder.AddComponentParameter(30, "ErrorText", PrinterPageCodingError);
@@ -192,7 +192,7 @@ namespace Lorvomex.Detal.Common.UI.Components.AddCompanyWizard
             builder.OpenComponent<MudTextField<string>>(39);
             builder.AddComponentParameter(40, "Label", "Adres IP drukarki");
             builder.AddComponentParameter(41, "Class", "formField");
-            builder.AddComponentParameter(42, "DisableUnderLine", true);
+            builder.AddComponentParameter(42, "Underline", false);
             builder.AddComponentParameter(43, "Placeholder", " ");
             builder.AddComponentParameter(44, "Error", !string.IsNullOrEmpty(PrinterIpError));
             builder.AddComponentParameter(45, "ErrorText", PrinterIpError);
@@ -208,7 +208,7 @@ namespace Lorvomex.Detal.Common.UI.Components.AddCompanyWizard
             builder.AddComponentParameter(53, "AnchorOrigin", Origin.BottomCenter);
             builder.AddComponentParameter(54, "Class", "formField");
             builder.AddComponentParameter(55, "AdornmentIcon", CustomIcons.ChevronDown);
-            builder.AddComponentParameter(56, "DisableUnderLine", true);
+            builder.AddComponentParameter(56, "Underline", false);
             builder.AddComponentParameter(57, "Variant", Variant.Text);
             builder.AddComponentParameter(58, "Error", !string.IsNullOrEmpty(LocalIpError));
             builder.AddComponentParameter(59, "ErrorText", LocalIpError);
@@ -240,7 +240,7 @@ namespace Lorvomex.Detal.Common.UI.Components.AddCompanyWizard
             builder.AddComponentParameter(75, "ErrorText", PrinterPortError);
             builder.AddComponentParameter(76, "Pattern", "[0-9]");
             builder.AddComponentParameter(77, "HideSpinButtons", true);
-            builder.AddComponentParameter(78, "DisableUnderLine", true);
+            builder.AddComponentParameter(78, "Underline", false);
             builder.AddComponentParameter(79, "Immediate", true);
             builder.AddComponentParameter(80, "Value", WizardModel.FiscalPrinterPort);
             builder.AddComponentParameter(81, "ValueChanged", EventCallback.Factory.Create<int>(this, value => WizardModel.FiscalPrinterPort = value));

@@ -523,7 +523,7 @@ namespace Lorvomex.Detal.Common.UI.Components.AddCompanyWizard
             builder.AddComponentParameter(6, "AdornmentIcon", CustomIcons.ChevronDown);
             builder.AddComponentParameter(7, "Value", value);
             builder.AddComponentParameter(8, "ValueChanged", valueChanged);
-            builder.AddComponentParameter(9, "DisableUnderLine", true);
+            builder.AddComponentParameter(9, "Underline", false);
             builder.AddComponentParameter(10, "Variant", Variant.Text);
             builder.AddComponentParameter(11, "Error", !string.IsNullOrEmpty(error));
             builder.AddComponentParameter(12, "ErrorText", error);

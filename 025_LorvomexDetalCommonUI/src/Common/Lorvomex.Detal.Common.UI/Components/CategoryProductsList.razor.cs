@@ -1,24 +1,16 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
-using Lorvomex.Detal.Common.Application.Features.Products.Queries.GetProductsByCategoryWithCache;
-using Lorvomex.Detal.Common.Application.Interfaces.Services;
 using Lorvomex.Detal.Common.Application.Models;
 using Lorvomex.Detal.Common.UI.ViewModels;
 using Lorvomex.Detal.Common.UI.Models;
 
-using static Lorvomex.Detal.Client.Auth.PolicyConstants;
 using System.Net.NetworkInformation;
 using MediatR;
 using Lorvomex.Detal.Common.UI.Services;
-using Lorvomex.Detal.Common.UI.Pages.Admin;
 using Lorvomex.Detal.Common.UI.Interfaces;
-using Lorvomex.Detal.Common.UI.Provider;
 using Lorvomex.Detal.Common.UI.Components.Collections;
 using Lorvomex.Detal.Common.UI.Components.Dialogs;
-using static Lorvomex.Detal.Common.UI.Models.SortModel;
-using Lorvomex.Detal.Common.Application.Features.Settings.Services;
-using Lorvomex.Detal.Common.Application.Features.Tables.Models;
 
 namespace Lorvomex.Detal.Common.UI.Components;
 

@@ -1,15 +1,10 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
-using Lorvomex.Detal.Common.Application.Features.Categories.Queries.GetCategoriesWithCache;
-using Lorvomex.Detal.Common.Application.Features.OrderItems.DTOs;
-using Lorvomex.Detal.Common.Application.Features.Orders.DTOs;
-using Lorvomex.Detal.Common.Application.Interfaces.Services;
 using Lorvomex.Detal.Common.UI.Interfaces;
 using Lorvomex.Detal.Common.UI.Models;
 using Lorvomex.Detal.Common.UI.ViewModels;
 using System.Net.Http.Headers;
-using static Lorvomex.Detal.Client.Auth.PolicyConstants;
 
 
 namespace Lorvomex.Detal.Common.UI.Components;

@@ -1,9 +1,7 @@
 using Microsoft.AspNetCore.Components;
-using Lorvomex.Detal.Common.Application.Interfaces.Services;
 using Lorvomex.Detal.Common.UI.Icons;
 using Lorvomex.Detal.Common.UI.Interfaces;
 using Lorvomex.Detal.Common.UI.Models;
-using Lorvomex.Detal.Common.UI.Provider;
 using Lorvomex.Detal.Common.UI.Services;
 using Lorvomex.Detal.Common.UI.ViewModels;
 

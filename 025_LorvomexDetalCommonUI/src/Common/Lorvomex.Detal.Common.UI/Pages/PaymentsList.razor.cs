@@ -1,5 +1,4 @@
 using static Lorvomex.Detal.Common.UI.Components.Dialogs.PaymentsDialog;
-using zaltelin.Payments.Core.Exceptions;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
 using Lorvomex.Detal.Common.Application.Interfaces;
@@ -137,7 +136,7 @@ public partial class PaymentsList
 	{
 		var result = await DialogMessageService.ShowNotification<PaymentsDialog>(null, options: new DialogOptions
 		{
-			DisableBackdropClick = true,
+			BackdropClick = false,
 			NoHeader = true,
 			FullScreen = true
 		}, parameters: new DialogParameters<PaymentsDialog> { { @x => @x.Type, type } }).Result;

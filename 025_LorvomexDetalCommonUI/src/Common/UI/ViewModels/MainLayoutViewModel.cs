@@ -20,12 +20,13 @@ using Lorvomex.Detal.Server.Shared.WellKnown;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using static Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
 using static Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
+using VatRate = Lorvomex.Detal.Server.Shared.CacheEntities.VatRate;
 
 namespace Lorvomex.Detal.Common.UI.ViewModels;
 
 public delegate void ViewModelStateChanged();
 
-public delegate void NewPositionAddedOrQuantityChanged(SaleDocumentPositionViewModel element);
+public delegate Task NewPositionAddedOrQuantityChanged(SaleDocumentPositionViewModel element);
 
 public class MainLayoutViewModel
 {
@@ -310,7 +311,7 @@ public class MainLayoutViewModel
 
             DialogOptions options = new()
             {
-                DisableBackdropClick = true,
+                BackdropClick = false,
                 NoHeader = true,
                 FullScreen = true
             };
@@ -552,7 +553,7 @@ public class MainLayoutViewModel
 
             DialogOptions options = new()
             {
-                DisableBackdropClick = true,
+                BackdropClick = false,
                 NoHeader = true,
                 FullScreen = true
             };

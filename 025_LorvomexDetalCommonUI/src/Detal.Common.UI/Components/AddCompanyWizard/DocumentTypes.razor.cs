@@ -391,8 +391,8 @@ public class DocumentTypes : ComponentBase, ICompanyWizardStep
                 column.OpenComponent<MudCheckBox<bool>>(0);
                 column.AddComponentParameter(1, "Style", "padding:0px;");
                 column.AddComponentParameter(2, "Label", "Wystawiaj dokumenty magazynowe do dokumentów sprzedaży");
-                column.AddComponentParameter(3, "Checked", WizardModel.IssueWarehouseDocumentEnable);
-                column.AddComponentParameter(4, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => WizardModel.IssueWarehouseDocumentEnable = value));
+                column.AddComponentParameter(3, "Value", WizardModel.IssueWarehouseDocumentEnable);
+                column.AddComponentParameter(4, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => WizardModel.IssueWarehouseDocumentEnable = value));
                 column.CloseComponent();
             }));
             grid.CloseComponent();
@@ -522,7 +522,7 @@ public class DocumentTypes : ComponentBase, ICompanyWizardStep
         builder.AddComponentParameter(4, "AnchorOrigin", Origin.BottomCenter);
         builder.AddComponentParameter(5, "Class", "formField");
         builder.AddComponentParameter(6, "AdornmentIcon", CustomIcons.ChevronDown);
-        builder.AddComponentParameter(7, "DisableUnderLine", true);
+        builder.AddComponentParameter(7, "Underline", false);
         builder.AddComponentParameter(8, "Variant", Variant.Text);
         builder.AddComponentParameter(9, "Error", !string.IsNullOrEmpty(error));
         builder.AddComponentParameter(10, "ErrorText", error);

@@ -253,7 +253,7 @@ public class MainLayout : LayoutComponentBase
             drawerBuilder.OpenComponent<MudDrawer>(27);
             drawerBuilder.AddComponentParameter(28, "Width", "100vw");
             drawerBuilder.AddComponentParameter(29, "Height", "33vh");
-            drawerBuilder.AddComponentParameter(30, "DisableOverlay", true);
+            drawerBuilder.AddComponentParameter(30, "Overlay", false);
             drawerBuilder.AddComponentParameter(31, "Anchor", Anchor.Bottom);
             drawerBuilder.AddComponentParameter(32, "Elevation", 5);
             drawerBuilder.AddComponentParameter(33, "Variant", DrawerVariant.Temporary);
@@ -270,7 +270,7 @@ public class MainLayout : LayoutComponentBase
 
             drawerBuilder.OpenComponent<MudDrawer>(41);
             drawerBuilder.AddComponentParameter(42, "Width", "20%");
-            drawerBuilder.AddComponentParameter(43, "DisableOverlay", true);
+            drawerBuilder.AddComponentParameter(43, "Overlay", false);
             drawerBuilder.AddComponentParameter(44, "Anchor", Anchor.Right);
             drawerBuilder.AddComponentParameter(45, "Elevation", 0);
             drawerBuilder.AddComponentParameter(46, "Variant", DrawerVariant.Temporary);

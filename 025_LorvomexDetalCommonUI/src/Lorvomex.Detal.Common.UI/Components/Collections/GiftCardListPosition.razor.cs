@@ -1,16 +1,11 @@
-using Lorvomex.Detal.Common.Admin.Features.Common.Queries;
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.UI.Icons;
 using Lorvomex.Detal.Common.UI.Interfaces;
-using Lorvomex.Detal.Common.UI.TranslateManager;
 using Lorvomex.Detal.Common.UI.ViewModels;
-using Lorvomex.Detal.Common.UI.Views;
 using Lorvomex.Detal.Common.UI.Pages;
-using Lorvomex.Detal.Common.UI.Common;
 using MediatR;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
-using Lorvomex.Detal.Common.Business.Common;
 
 namespace Lorvomex.Detal.Common.UI.Components.Collections
 {

@@ -7,7 +7,7 @@ using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.UI.Icons;
 using Lorvomex.Detal.Common.UI.Interfaces;
 using Lorvomex.Detal.Common.UI.ViewModels;
-using Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
+using static Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
 
 namespace Lorvomex.Detal.Common.UI.Components.Collections;
 

@@ -7,19 +7,16 @@ using Lorvomex.Detal.Common.Application.WellKnown;
 using Lorvomex.Detal.Common.UI.Interfaces;
 using Lorvomex.Detal.Server.Shared.WellKnown;
 using Lorvomex.Detal.Server.Shared.Abstractions;
-using Lorvomex.Detal.Server.Shared.Utilty.Extensions;
-using Lorvomex.Detal.Server.Shared.Models;
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.Application.Models;
 using Lorvomex.Detal.Server.Shared.Utilty;
 using zaltelin.Payments.Abstractions;
 using zaltelin.Payments.eService.Models;
-using zaltelin.Payments.eService.Models.DTOs;
 using MediatR;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
+using static Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
 
 namespace Lorvomex.Detal.Common.UI.Components.Dialogs
 {

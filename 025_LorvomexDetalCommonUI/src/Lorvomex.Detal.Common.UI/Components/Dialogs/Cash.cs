@@ -16,5 +16,6 @@ public enum Cash
     [Description("Inna kwota")]
     AnotherAmount = 0,
     [Description("Pełna kwota")]
-    FullAmount = -1
+    FullAmount = -1,
+    Custom = AnotherAmount
 }

@@ -9,20 +9,17 @@ using Lorvomex.Detal.Common.UI.Components.Inputs;
 using Lorvomex.Detal.Common.UI.Components.Layouts;
 using Lorvomex.Detal.Server.Shared.WellKnown;
 using Lorvomex.Detal.Server.Shared.Abstractions;
-using Lorvomex.Detal.Server.Shared.Utilty.Extensions;
-using Lorvomex.Detal.Server.Shared.Models;
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.Application.Models;
 using Lorvomex.Detal.Server.Shared.Utilty;
 using zaltelin.Payments.Abstractions;
 using zaltelin.Payments.eService.Models;
-using zaltelin.Payments.eService.Models.DTOs;
 using MediatR;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
+using static Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
 
 namespace Lorvomex.Detal.Common.UI.Components.Dialogs;
 

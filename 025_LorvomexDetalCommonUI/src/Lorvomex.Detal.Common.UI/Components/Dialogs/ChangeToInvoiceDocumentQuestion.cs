@@ -15,8 +15,8 @@ public class ChangeToInvoiceDocumentQuestion : ComponentBase
 {
     [CascadingParameter]
     public MudDialogInstance MudDialog { get; set; }
-    public void Change() => MudDialog.Close(DialogResult.Ok(ChangeToInvoiceQuestion.Change));
-    public void Submit() => MudDialog.Close(DialogResult.Ok(ChangeToInvoiceQuestion.Submit));
+    public void Change() => MudDialog.Close(DialogResult.Ok(ChangeToInvoiceQuestion.ChangeToInvoice));
+    public void Submit() => MudDialog.Close(DialogResult.Ok(ChangeToInvoiceQuestion.Continue));
     public void Cancel() => MudDialog.Close(DialogResult.Ok(ChangeToInvoiceQuestion.Cancel));
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)

@@ -4,14 +4,11 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Logging;
 using MudBlazor;
 using Lorvomex.Detal.Client.Auth;
-using Lorvomex.Detal.Common.Application.Enums;
 using Lorvomex.Detal.Common.Application.Features.Settings.Queries;
 using Lorvomex.Detal.Common.Application.Features.Settings.Responses;
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.Application.Models;
-using Lorvomex.Detal.Common.Business.Models;
 using Lorvomex.Detal.Common.Infrastructure.Services;
-using Lorvomex.Detal.Common.UI.Extensions;
 using Lorvomex.Detal.Common.UI.Icons;
 using Lorvomex.Detal.Common.UI.Interfaces;
 using Lorvomex.Detal.Common.UI.Models;
@@ -23,6 +20,7 @@ using System.Threading.Tasks;
 namespace Lorvomex.Detal.Common.UI.Components.Dialogs;
 public partial class EditFiscalPrinterSettings
 {
+    [Inject] private IMediator Mediator { get; set; } = null!;
     [CascadingParameter]
     public required MudDialogInstance MudDialog { get; set; }
     [Inject]

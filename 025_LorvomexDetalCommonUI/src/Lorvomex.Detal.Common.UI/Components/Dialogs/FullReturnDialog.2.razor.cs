@@ -1,6 +1,6 @@
 using MudBlazor;
 using Lorvomex.Detal.Common.UI.ViewModels;
-using Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
+using static Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
 
 namespace Lorvomex.Detal.Common.UI.Components.Dialogs;
 

@@ -12,7 +12,7 @@ using Lorvomex.Detal.Common.UI.ViewModels;
 using AutoMapper;
 using Lorvomex.Detal.Server.Application.Features.Sales.Queries;
 using Lorvomex.Detal.Common.UI.Icons;
-using Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
+using static Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
 
 namespace Lorvomex.Detal.Common.UI.Components.Dialogs
 {
@@ -189,7 +189,7 @@ namespace Lorvomex.Detal.Common.UI.Components.Dialogs
                     reasonItem.AddAttribute(40, "AnchorOrigin", Origin.BottomCenter);
                     reasonItem.AddAttribute(41, "Class", "inputColors inputTextField");
                     reasonItem.AddAttribute(42, "AdornmentIcon", CustomIcons.ChevronDown);
-                    reasonItem.AddAttribute(43, "DisableUnderLine", true);
+                    reasonItem.AddAttribute(43, "Underline", false);
                     reasonItem.AddAttribute(44, "Variant", Variant.Text);
                     reasonItem.AddAttribute(45, "Error", !string.IsNullOrEmpty(ReasonTextError));
                     reasonItem.AddAttribute(46, "ErrorText", ReasonTextError);
@@ -229,7 +229,7 @@ namespace Lorvomex.Detal.Common.UI.Components.Dialogs
                     typeItem.AddAttribute(66, "AnchorOrigin", Origin.BottomCenter);
                     typeItem.AddAttribute(67, "Class", "inputColors inputTextField");
                     typeItem.AddAttribute(68, "AdornmentIcon", CustomIcons.ChevronDown);
-                    typeItem.AddAttribute(69, "DisableUnderLine", true);
+                    typeItem.AddAttribute(69, "Underline", false);
                     typeItem.AddAttribute(70, "Variant", Variant.Text);
                     typeItem.AddAttribute(71, "Error", !string.IsNullOrEmpty(RefundTypeErrorText));
                     typeItem.AddAttribute(72, "ErrorText", RefundTypeErrorText);

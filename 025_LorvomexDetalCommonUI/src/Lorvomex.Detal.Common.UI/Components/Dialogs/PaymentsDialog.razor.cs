@@ -4,7 +4,7 @@ using MudBlazor;
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.UI.Interfaces;
 using Lorvomex.Detal.Server.Application.Features.Payments.Commands;
-using Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
+using static Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
 
 namespace Lorvomex.Detal.Common.UI.Components.Dialogs
 {

@@ -6,7 +6,7 @@ using MudBlazor;
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.UI.Icons;
 using Lorvomex.Detal.Common.UI.Interfaces;
-using Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
+using static Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
 
 namespace Lorvomex.Detal.Common.UI.Components.Dialogs;
 public class SelectRefundTypeDialog : ComponentBase {
@@ -122,7 +122,7 @@ public class SelectRefundTypeDialog : ComponentBase {
 			content.AddComponentParameter(8, "AnchorOrigin", Origin.BottomCenter);
 			content.AddComponentParameter(9, "Class", "inputColors inputTextField");
 			content.AddComponentParameter(10, "AdornmentIcon", CustomIcons.ChevronDown);
-			content.AddComponentParameter(11, "DisableUnderLine", true);
+			content.AddComponentParameter(11, "Underline", false);
 			content.AddComponentParameter(12, "Variant", Variant.Text);
 			content.AddComponentParameter(13, "Error", !string.IsNullOrEmpty(RefundTypeErrorText));
 			content.AddComponentParameter(14, "ErrorText", RefundTypeErrorText);

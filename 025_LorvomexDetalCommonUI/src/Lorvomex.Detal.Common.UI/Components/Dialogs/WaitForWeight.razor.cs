@@ -38,7 +38,7 @@ public class WaitForWeight : ComponentBase
 		await Task.Delay(10);
 		try
 		{
-			var v = await ScaleService.WaitUntilStable(CancellationTokenSource.Token, pooling: 400);
+			var v = await ScaleService.WaitUntilStable(CancellationTokenSource.Token, delay: 400);
 			MudDialog.Close(v);
 		}
 		catch (TaskCanceledException)

@@ -2,19 +2,8 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
-using Lorvomex.Detal.Common.Application.DataContracts.Entities.SalesReceiptOrder;
 using Lorvomex.Detal.Common.Application.Interfaces;
-using Lorvomex.Detal.Common.Application.Interfaces.Entities.SalesReceiptOrder;
-using Lorvomex.Detal.Common.Application.SelectFilterParams;
-using Lorvomex.Detal.Common.UI.Extensions;
 using Lorvomex.Detal.Common.UI.Interfaces;
-using Lorvomex.Detal.Server.Application.Requests.Fiscalization;
-using Lorvomex.Detal.Server.Shared.DataContracts.Fiscalization;
-using Lorvomex.Detal.Server.Shared.Helpers;
-using Lorvomex.Detal.Server.Shared.Interfaces.Fiscalization;
-using Lorvomex.Detal.Common.Application.Shared.Messages;
-using Lorvomex.Detal.Server.Shared.Requests.Fiscalization;
-using Lorvomex.Detal.Common.UI.Interfaces.Dialogs;
 
 namespace Lorvomex.Detal.Common.UI.Components.Dialogs;
 

@@ -90,7 +90,7 @@ public class MudNullableNumericFieldExt : MudNumericField<string>
     protected override void OnParametersSet()
     {
         base.HideSpinButtons = true; 
-        base.DisableUnderLine = true;
+        base.Underline = false;
 
         var converter = new Converter<string>();
         converter.GetFunc = text => {

@@ -101,7 +101,7 @@ public class MudNumericFieldExt:MudBlazor.MudNumericField<string>
 	protected override void OnParametersSet()
 	{
 		HideSpinButtons = true;
-		DisableUnderLine = true;
+		Underline = false;
 
 		var converter = new Converter<string>();
 

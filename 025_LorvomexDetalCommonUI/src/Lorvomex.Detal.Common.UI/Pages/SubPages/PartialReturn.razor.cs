@@ -157,7 +157,7 @@ namespace Lorvomex.Detal.Common.UI.Pages.SubPages
 					{ nameof(SelectRefundTypeDialog.RefundValue), ReturnedValue }
 				}, options: new DialogOptions
 				{
-					DisableBackdropClick = true,
+					BackdropClick = false,
 					NoHeader = true,
 					FullScreen = false,
 				}).Result;
@@ -385,7 +385,7 @@ namespace Lorvomex.Detal.Common.UI.Pages.SubPages
 					{ nameof(CardPaymentDeclinedDialog.OnCheckPaymentStatus), checkPaymentStatus },
 				}, options: new DialogOptions
 				{
-					DisableBackdropClick = true,
+					BackdropClick = false,
 					NoHeader = true
 				});
 
@@ -426,15 +426,15 @@ namespace Lorvomex.Detal.Common.UI.Pages.SubPages
 
 				DialogResult result = null;
 
-				if (model?.TransactionResult == TransactionResult.Succeed)
+				if (model?.TransactionResult == TransactionResult.Success)
 				{
 					result = await DialogMessageService.ShowQuestionDialog(
 						CustomizableDialogType.Information,
 						"Czy chcesz wydrukować kopię dla klienta?",
 						"Potwierdzenie zwrotu",
-						yesText: "Tak",
-						noText: "Nie",
-						subTitle: null);
+						"Tak",
+						"Nie",
+						additionalText: null);
 				}
 
 				await PrintRefundConfirmation(model, clientCopy: result?.Canceled is not true);
@@ -455,8 +455,8 @@ namespace Lorvomex.Detal.Common.UI.Pages.SubPages
 		private async Task PrintRefundConfirmation(TerminalPaymentDetails model, bool clientCopy)
 		{
 			if (model is null ||
-				model.TransactionResult is TransactionResult.NotExecuted ||
-				(model.CardReaderType is CardReaderType.NoCard && string.IsNullOrEmpty(model.MaskedCardNumber)))
+				model.TransactionResult is TransactionResult.Unknown ||
+				(model.CardReaderType is CardReaderType.Unknown && string.IsNullOrEmpty(model.MaskedCardNumber)))
 			{
 				return;
 			}
@@ -466,7 +466,7 @@ namespace Lorvomex.Detal.Common.UI.Pages.SubPages
 				await FiscalPrinterService.PrintTerminalPaymentClient(model);
 			}
 
-			var withDuplicate = model.AuthorizationMethod is AuthorizationMethod.PinByTerminal;
+			var withDuplicate = model.AuthorizationMethod is AuthorizationMethod.PIN;
 
 			await FiscalPrinterService.PrintTerminalPaymentSeller(model, withDuplicate);
 		}
@@ -488,9 +488,9 @@ namespace Lorvomex.Detal.Common.UI.Pages.SubPages
 						dialogResult = await DialogMessageService.ShowQuestionDialog(CustomizableDialogType.Information,
 						"Nie udało się zrealizować zwrotu!",
 						"Status ostatniej transakcji",
-						yesText: "Tak",
-						noText: "Nie",
-						subTitle: "Czy chcesz wydrukować potwierdzenie?");
+						"Tak",
+						"Nie",
+						additionalText: "Czy chcesz wydrukować potwierdzenie?");
 					}
 					else
 					{
@@ -530,7 +530,7 @@ namespace Lorvomex.Detal.Common.UI.Pages.SubPages
 
 		private async Task<PaymentResult> RealiseRefund(decimal value)
 		{
-			DialogReference dialogReference = null;
+			IDialogReference dialogReference = null;
 			try
 			{
 				SynchronousProgress<PaymentStatusMessage> progress = new SynchronousProgress<PaymentStatusMessage>();
@@ -552,7 +552,7 @@ namespace Lorvomex.Detal.Common.UI.Pages.SubPages
 				},
 					options: new DialogOptions
 					{
-						DisableBackdropClick = true,
+						BackdropClick = false,
 						NoHeader = true
 					});
 

@@ -2,7 +2,6 @@ using MediatR;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
-using Lorvomex.Detal.Common.Application.Features.Receipts.Models;
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.Application.Models.CacheEntities;
 using Lorvomex.Detal.Common.UI.Components;
@@ -112,7 +111,7 @@ public partial class ProductsListOfCategory : IDisposable
 			{
 				Filters.Add(new FiltersViewModel(FilterType.OutOfStockProduct,
 					"Pokaż towary z zerowym stanem",
-					OutOfStockProduct: UserSettings.OutOfStockProduct));
+					outOfStockProduct: UserSettings.OutOfStockProduct));
 			}
 
 			var retrieveProductsResult = await Mediator.Send(new RetrieveProductsByGroupAndFiltersQuery(
@@ -337,26 +336,26 @@ public partial class ProductsListOfCategory : IDisposable
 		{
 			Filters.Add(new FiltersViewModel(FilterType.MaxPrice,
 				$"Cena do: {args.MaxPrice}",
-				MaxPrice: args.MaxPrice));
+				maxPrice: args.MaxPrice));
 		}
 
 		if (args.MinPrice != null)
 		{
 			Filters.Add(new FiltersViewModel(FilterType.MinPrice,
 				$"Cena od: {args.MinPrice}",
-				MinPrice: args.MinPrice));
+				minPrice: args.MinPrice));
 		}
 
 		if (args.Sorting != SortingOptions.None)
 		{
-			Filters.Add(new FiltersViewModel(FilterType.Sorting, args.Sorting.GetDescription(), Sorting: args.Sorting));
+			Filters.Add(new FiltersViewModel(FilterType.Sorting, args.Sorting.GetDescription(), sorting: args.Sorting));
 		}
 
 		if (args.OutOfStockProduct)
 		{
 			Filters.Add(new FiltersViewModel(FilterType.OutOfStockProduct,
 				"Pokaż towary z zerowym stanem",
-				OutOfStockProduct: args.OutOfStockProduct));
+				outOfStockProduct: args.OutOfStockProduct));
 		}
 
 		FilterStateChanged();

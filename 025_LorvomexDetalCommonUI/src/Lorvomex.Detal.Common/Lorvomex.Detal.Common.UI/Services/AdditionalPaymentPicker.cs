@@ -24,7 +24,7 @@ public class AdditionalPaymentPicker : IAdditionalPaymentPicker
                                                                                                        new DialogOptions()
                                                                                                        {
                                                                                                            CloseButton = true,
-                                                                                                           DisableBackdropClick = true,
+                                                                                                           BackdropClick = false,
                                                                                                            NoHeader = false,
                                                                                                            FullScreen = false
                                                                                                        }).Result;

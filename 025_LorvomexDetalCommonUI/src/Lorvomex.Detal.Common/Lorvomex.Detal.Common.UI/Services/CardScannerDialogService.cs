@@ -41,7 +41,7 @@ public class CardScannerDialogService : ICardScannerDialogService
 
         var result = await _dialogMessageService.ShowNotification<WaitingForCardScanDialog>(null, parameters, new DialogOptions()
         {
-            DisableBackdropClick = true,
+            BackdropClick = false,
             NoHeader = false,
             FullScreen = false
         }).Result;

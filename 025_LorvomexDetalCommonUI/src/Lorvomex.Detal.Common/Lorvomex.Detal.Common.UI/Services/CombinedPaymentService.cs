@@ -1,4 +1,5 @@
 using MudBlazor;
+using zaltelin.Fiscalization.Abstractions.Models;
 
 using Lorvomex.Detal.Common.Business.Data;
 using Lorvomex.Detal.Common.UI.Components.Dialogs;
@@ -8,11 +9,13 @@ using Lorvomex.Detal.Server.Shared.WellKnown;
 
 namespace Lorvomex.Detal.Common.UI.Services;
 
+public delegate Task<bool> CardPaymentRealized(TerminalPaymentDetails terminalPaymentDetails);
+
 public interface ICombinedPaymentService
 {
     event CardPaymentRealized CardPaymentRealized;
 
-    Task<List<CombinedPaymentDto>> GetCombinedPayments(decimal valueToPay, bool disallowGiftCardPayments);
+    Task<List<CombinedPaymentDto>> GetCombinedPayments(decimal valueToPay, bool disallowGiftCardPayments = false);
 }
 
 public class CombinedPaymentService : ICombinedPaymentService
@@ -37,7 +40,7 @@ public class CombinedPaymentService : ICombinedPaymentService
                                                                                           },
                                                                                           new DialogOptions()
                                                                                           {
-                                                                                              DisableBackdropClick = true,
+                                                                                              BackdropClick = false,
                                                                                               NoHeader = true,
                                                                                               FullScreen = true,
                                                                                           }).Result;

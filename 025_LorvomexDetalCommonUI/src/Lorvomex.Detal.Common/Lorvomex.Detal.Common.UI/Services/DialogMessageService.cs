@@ -32,7 +32,7 @@ public class DialogMessageService : IDialogMessageService
     {
         var dialogOptions = new DialogOptions()
         {
-            DisableBackdropClick = true,    // uniemożliwienie zamknięcia dialogu poprzez klikniecie w ekran
+            BackdropClick = false,    // uniemożliwienie zamknięcia dialogu poprzez klikniecie w ekran
             NoHeader = true
         };
         var dialogParameters = new DialogParameters()
@@ -51,16 +51,16 @@ public class DialogMessageService : IDialogMessageService
         return parameters is { } ? dialogService.Show<T>(title, parameters, options) : dialogService.Show<T>(title, options);
     }
 
-    public void HideNotification(DialogReference dialogReference)
+    public void HideNotification(IDialogReference dialogReference)
     {
         dialogService.Close(dialogReference);
     }
 
-    public async Task<DialogResult> ShowQuestionDialog(CustomizableDialogType type, string question, string title, string submitText, string cancelText, string? additionalText = null)
+    public async Task<DialogResult> ShowQuestionDialog(CustomizableDialogType type, string question, string title = null, string submitText = "Tak", string cancelText = "Nie", string? additionalText = null)
     {
         var dialogOptions = new DialogOptions()
         {
-            DisableBackdropClick = true,    // uniemożliwienie zamknięcia dialogu poprzez klikniecie w ekran
+            BackdropClick = false,    // uniemożliwienie zamknięcia dialogu poprzez klikniecie w ekran
             NoHeader = true
         };
         var dialogParameters = new DialogParameters()

@@ -156,7 +156,7 @@ public class SaleDocumentPositionViewModel
                                                                           new DialogParameters { { "CancellationTokenSource", cancellationTokenSource } },
                                                                           new DialogOptions()
                                                                           {
-                                                                              DisableBackdropClick = true,    // uniemożliwienie zamknięcia dialogu poprzez klikniecie w ekran
+                                                                              BackdropClick = false,    // uniemożliwienie zamknięcia dialogu poprzez klikniecie w ekran
                                                                               NoHeader = true
                                                                           });
         var result = await dialog.Result;

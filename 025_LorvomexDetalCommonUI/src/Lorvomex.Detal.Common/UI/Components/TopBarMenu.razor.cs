@@ -186,7 +186,7 @@ public class TopBarMenu : ComponentBase
 
             var result = await DialogMessageService.ShowNotification<UpgradeUserDialog>(null, dialogParameters, new DialogOptions()
             {
-                DisableBackdropClick = true,
+                BackdropClick = false,
                 NoHeader = true
             }).Result;
 

@@ -1,7 +1,6 @@
 using AutoMapper;
 using zaltelin.Fiscalization.Abstractions.Enums;
 using zaltelin.Fiscalization.Abstractions.Models;
-using zaltelin.Payments.Abstractions.DataDefinitions;
 using MediatR;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
@@ -20,7 +19,6 @@ using Lorvomex.Detal.Common.Infrastructure.Services;
 using Lorvomex.Detal.Common.UI.Components;
 using Lorvomex.Detal.Common.UI.Components.Dialogs;
 using Lorvomex.Detal.Common.UI.Components.Drawer;
-using Lorvomex.Detal.Common.UI.Helpers;
 using Lorvomex.Detal.Common.UI.Interfaces;
 using Lorvomex.Detal.Common.UI.Models;
 using Lorvomex.Detal.Common.UI.Pages;
@@ -28,7 +26,6 @@ using Lorvomex.Detal.Common.UI.Pages.SubPages;
 using Lorvomex.Detal.Common.UI.Services;
 using Lorvomex.Detal.Common.UI.ViewModels;
 using Lorvomex.Detal.Server.Application.Features.Contractors.Queries;
-using Lorvomex.Detal.Server.Application.Features.CustomTables.Queries;
 using Lorvomex.Detal.Server.Application.Features.GiftCards.Commands;
 using Lorvomex.Detal.Server.Application.Features.GiftCards.Queries;
 using Lorvomex.Detal.Server.Application.Features.Products.Queries;
@@ -43,8 +40,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Lorvomex.Detal.Client.Auth;
-using Lorvomex.Detal.Client.Auth.DTOs.User;
-using Lorvomex.Detal.Common.Business.Models;
 using Lorvomex.Detal.Common.UI.Services;
 using zaltelin.Payments.eService.Exceptions;
 using System.ComponentModel;
@@ -215,7 +210,7 @@ public partial class MainLayout : ComponentBase, IDisposable
 			if (CurrentCompanyService.RequireVerificationBeforeOpenDrawer)
 			{
 				if ((await DialogMessageService.ShowNotification<UpgradeUserDialog>(null, null,
-				new DialogOptions { DisableBackdropClick = true, NoHeader = true }).Result).Canceled) return;
+				new DialogOptions { BackdropClick = false, NoHeader = true }).Result).Canceled) return;
 			}
 		}
 		finally
@@ -286,7 +281,7 @@ public partial class MainLayout : ComponentBase, IDisposable
 					},
 				new DialogOptions
 				{
-					DisableBackdropClick = true,
+					BackdropClick = false,
 					NoHeader = true,
 					FullScreen = true
 				}).Result;
@@ -396,7 +391,7 @@ public partial class MainLayout : ComponentBase, IDisposable
 		{
 			if (!canCancelSale)
 			{
-				if ((await DialogMessageService.ShowNotification<UpgradeUserDialog>(null, new DialogParameters() { { nameof(UpgradeUserDialog.Permission), Permission.SaleCancelation } }, new DialogOptions { DisableBackdropClick = true, NoHeader = true }).Result).Canceled) return;
+				if ((await DialogMessageService.ShowNotification<UpgradeUserDialog>(null, new DialogParameters() { { nameof(UpgradeUserDialog.Permission), Permission.SaleCancelation } }, new DialogOptions { BackdropClick = false, NoHeader = true }).Result).Canceled) return;
 			}
 
 			if ((await DialogMessageService.ShowQuestionDialog(CustomizableDialogType.Warning, "Czy chcesz usunąć wszystkie pozycje z paragonu?", "Usunięcie pozycji", "Usuń", "Anuluj")).Canceled) return;
@@ -480,7 +475,7 @@ public partial class MainLayout : ComponentBase, IDisposable
 			},
 			new DialogOptions
 			{
-				DisableBackdropClick = true,
+				BackdropClick = false,
 				NoHeader = true,
 				FullScreen = true
 			}).Result;
@@ -654,7 +649,7 @@ public partial class MainLayout : ComponentBase, IDisposable
 							},
 							new DialogOptions
 							{
-								DisableBackdropClick = true,
+								BackdropClick = false,
 								NoHeader = true
 							});
 					}
@@ -956,7 +951,7 @@ public partial class MainLayout : ComponentBase, IDisposable
 		var result = DialogMessageService.ShowNotification<SelectDocumentConversionDialog>(
 			null,
 			null,
-			new DialogOptions { DisableBackdropClick = true, NoHeader = true, FullScreen = false });
+			new DialogOptions { BackdropClick = false, NoHeader = true, FullScreen = false });
 
 		var dialogResult = await result.Result;
 		if (dialogResult?.Canceled ?? true)
@@ -1033,7 +1028,7 @@ public partial class MainLayout : ComponentBase, IDisposable
 				new DialogParameters { { nameof(SelectContractor.ContractorIdentifier), ViewModel.ContractorIdentifier } },
 				new DialogOptions
 				{
-					DisableBackdropClick = true,
+					BackdropClick = false,
 					NoHeader = true,
 					FullScreen = true
 				}).Result;
@@ -1064,7 +1059,7 @@ public partial class MainLayout : ComponentBase, IDisposable
 				new DialogParameters { { nameof(SelectContractor.ContractorIdentifier), ViewModel.ContractorIdentifier } },
 				new DialogOptions
 				{
-					DisableBackdropClick = true,
+					BackdropClick = false,
 					NoHeader = true,
 					FullScreen = true
 				}).Result;
@@ -1111,7 +1106,7 @@ public partial class MainLayout : ComponentBase, IDisposable
 				},
 				new DialogOptions
 				{
-					DisableBackdropClick = true,
+					BackdropClick = false,
 					NoHeader = true
 				});
 
@@ -1196,7 +1191,7 @@ public partial class MainLayout : ComponentBase, IDisposable
                     },
 						new DialogOptions
 						{
-							DisableBackdropClick = true,
+							BackdropClick = false,
 							NoHeader = true
 						}).Result;
 
@@ -1248,7 +1243,7 @@ public partial class MainLayout : ComponentBase, IDisposable
 						},
 						new DialogOptions
 						{
-							DisableBackdropClick = true,
+							BackdropClick = false,
 							NoHeader = true
 						}).Result;
 
@@ -1312,7 +1307,7 @@ public partial class MainLayout : ComponentBase, IDisposable
 
 			DialogResult result = null;
 
-			if (terminalPaymentDetails != null && terminalPaymentDetails.TransactionResult == TransactionResult.OK)
+			if (terminalPaymentDetails != null && terminalPaymentDetails.TransactionResult == TransactionResult.Success)
 			{
 				result = await DialogMessageService.ShowQuestionDialog(CustomizableDialogType.Information,
 					"Czy chcesz wydrukować kopię dla klienta?",
@@ -1396,7 +1391,7 @@ public partial class MainLayout : ComponentBase, IDisposable
 						},
 					new DialogOptions
 					{
-						DisableBackdropClick = true,
+						BackdropClick = false,
 						NoHeader = true
 					}).Result;
 
@@ -1425,9 +1420,9 @@ public partial class MainLayout : ComponentBase, IDisposable
 		{
 			switch (await ChangeToInvoiceQuestion())
 			{
-				case ChangeToInvoiceAnswer.No:
+				case ChangeToInvoiceAnswer.Continue:
 					break;
-				case ChangeToInvoiceAnswer.Yes:
+				case ChangeToInvoiceAnswer.ChangeToInvoice:
 					await ChangeToInvoice();
 					if (ViewModel.DocumentType == enumDocumentType.Invoice)
 					{
@@ -1454,7 +1449,7 @@ public partial class MainLayout : ComponentBase, IDisposable
 					{ nameof(UpgradeUserDialog.Permission),
 					Permission.MarkPaymentAsCompleted } }, new DialogOptions
 					{
-						DisableBackdropClick = true,
+						BackdropClick = false,
 						NoHeader = true
 					}).Result).Canceled) return;
 			}
@@ -1637,7 +1632,7 @@ public partial class MainLayout : ComponentBase, IDisposable
 				},
 				new DialogOptions
 				{
-					DisableBackdropClick = true,
+					BackdropClick = false,
 					NoHeader = true,
 					MaxWidth = MaxWidth.Medium
 				}).Result;

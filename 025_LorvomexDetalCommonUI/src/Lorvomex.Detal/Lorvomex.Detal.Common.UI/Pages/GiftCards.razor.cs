@@ -117,14 +117,14 @@ public partial class GiftCards : ComponentBase, IDisposable
                 return false;
 
             DialogResult? result = null;
-            if (terminalPaymentDetails != null && terminalPaymentDetails.TransactionResult == TransactionResult.Ok)
+            if (terminalPaymentDetails != null && terminalPaymentDetails.TransactionResult == TransactionResult.Success)
             {
                 result = await DialogMessageService.ShowQuestionDialog(CustomizableDialogType.Information,
                     "Czy chcesz wydrukować kopię dla klienta?", "Potwierdzenie płatności", "Tak", "Nie");
             }
 
-            if (terminalPaymentDetails == null || terminalPaymentDetails.TransactionResult == TransactionResult.TransactionCanceled
-                || (terminalPaymentDetails.CardReaderType == CardReaderType.NFC && string.IsNullOrEmpty(terminalPaymentDetails.MaskedCardNumber)))
+            if (terminalPaymentDetails == null || terminalPaymentDetails.TransactionResult == TransactionResult.Cancelled
+                || (terminalPaymentDetails.CardReaderType == CardReaderType.Contactless && string.IsNullOrEmpty(terminalPaymentDetails.MaskedCardNumber)))
             {
                 return false;
             }
@@ -134,7 +134,7 @@ public partial class GiftCards : ComponentBase, IDisposable
                 await FiscalPrinterService.PrintTerminalPaymentClient(terminalPaymentDetails);
             }
 
-            var usePin = terminalPaymentDetails.AuthorizationMethod == AuthorizationMethod.CardWithPin;
+            var usePin = terminalPaymentDetails.AuthorizationMethod == AuthorizationMethod.PIN;
             await FiscalPrinterService.PrintTerminalPaymentSeller(terminalPaymentDetails, usePin);
             return true;
         }

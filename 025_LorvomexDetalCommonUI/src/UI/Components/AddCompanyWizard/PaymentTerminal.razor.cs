@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Components;
 using Lorvomex.Detal.Common.Application.Models;
-using Lorvomex.Detal.Common.UI.Components.AuthenticationComponents;
 
 namespace Lorvomex.Detal.Common.UI.Components.AddCompanyWizard;
 

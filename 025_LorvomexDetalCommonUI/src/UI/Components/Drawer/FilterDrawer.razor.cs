@@ -72,7 +72,7 @@ public class FilterDrawer : ComponentBase
         Args = new FilterSubmitEventArgs(null, null, SortingOptions.None, false, null, null);
     }
 
-    public void PrepareFilterValues(decimal? minPrice, decimal? maxPrice, SortingOptions sorting, bool outOfStockProduct, DateTime? minDate, DateTime? maxDate)
+    public void PrepareFilterValues(decimal? minPrice = null, decimal? maxPrice = null, SortingOptions sorting = SortingOptions.None, bool outOfStockProduct = false, DateTime? minDate = null, DateTime? maxDate = null)
     {
         Args = new FilterSubmitEventArgs(minPrice, maxPrice, sorting, outOfStockProduct, minDate, maxDate);
     }
@@ -186,7 +186,7 @@ public class FilterDrawer : ComponentBase
         builder.AddComponentParameter(7, "Class", "inputTextField inputColors");
         builder.AddComponentParameter(8, "AdornmentIcon", CustomIcons.ChevronDown);
         builder.AddComponentParameter(9, "AnchorOrigin", Origin.BottomCenter);
-        builder.AddComponentParameter(10, "DisableUnderLine", true);
+        builder.AddComponentParameter(10, "Underline", false);
         builder.AddComponentParameter(11, "Variant", Variant.Text);
         builder.AddComponentParameter(12, "Value", Args!.Sorting);
         builder.AddComponentParameter(13, "ValueChanged", EventCallback.Factory.Create<SortingOptions>(this, value => Args!.Sorting = value));
@@ -232,7 +232,7 @@ public class FilterDrawer : ComponentBase
                 item.AddComponentParameter(14, "Class", InputClass);
                 item.AddComponentParameter(15, "Clearable", true);
                 item.AddComponentParameter(16, "AdornmentColor", Color.Primary);
-                item.AddComponentParameter(17, "DisableUnderLine", true);
+                item.AddComponentParameter(17, "Underline", false);
                 item.AddComponentParameter(18, "Label", "Od");
                 item.AddComponentParameter(19, "Date", Args!.MinDate);
                 item.AddComponentParameter(20, "DateChanged", EventCallback.Factory.Create<DateTime?>(this, value => Args!.MinDate = value));
@@ -248,7 +248,7 @@ public class FilterDrawer : ComponentBase
                 item.AddComponentParameter(25, "DateFormat", "dd.MM.yyyy");
                 item.AddComponentParameter(26, "Color", Color.Primary);
                 item.AddComponentParameter(27, "Class", InputClass);
-                item.AddComponentParameter(28, "DisableUnderLine", true);
+                item.AddComponentParameter(28, "Underline", false);
                 item.AddComponentParameter(29, "Clearable", true);
                 item.AddComponentParameter(30, "AdornmentColor", Color.Primary);
                 item.AddComponentParameter(31, "Label", "Do");
@@ -308,8 +308,8 @@ public class FilterDrawer : ComponentBase
     {
         builder.OpenComponent<MudCheckBox<bool>>(0);
         builder.AddComponentParameter(1, "Class", "checkButton");
-        builder.AddComponentParameter(2, "Checked", Args!.OutOfStockProduct);
-        builder.AddComponentParameter(3, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => Args!.OutOfStockProduct = value));
+        builder.AddComponentParameter(2, "Value", Args!.OutOfStockProduct);
+        builder.AddComponentParameter(3, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => Args!.OutOfStockProduct = value));
         builder.AddAttribute(4, "ChildContent", (RenderFragment)(checkBox =>
         {
             checkBox.OpenComponent<MudText>(5);

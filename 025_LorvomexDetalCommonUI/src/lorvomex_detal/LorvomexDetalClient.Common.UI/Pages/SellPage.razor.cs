@@ -97,7 +97,7 @@ namespace Lorvomex.Detal.Common.UI.Pages
 
             var dialog = DialogMessageService.ShowNotification<SelectQuickSaleProduct>(null, new DialogParameters(), new DialogOptions
             {
-                DisableBackdropClick = true,
+                BackdropClick = false,
                 NoHeader = true,
                 FullScreen = true
             });

@@ -17,8 +17,8 @@ using Lorvomex.Detal.Common.Application.Models;
 using Lorvomex.Detal.Common.UI.Services;
 using Lorvomex.Detal.Server.Shared.Utilty;
 using Lorvomex.Detal.Server.Shared.WellKnown;
-using Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
-using Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
+using static Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
+using static Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
 using System.Net;
 using System.Text.RegularExpressions;
 

@@ -25,7 +25,6 @@ using Lorvomex.Detal.Client.Auth.Services;
 using Lorvomex.Detal.Common.Application.Features.Settings.Queries;
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.Application.Models;
-using Lorvomex.Detal.Common.Application.Services;
 using Lorvomex.Detal.Common.UI.Interfaces;
 using Lorvomex.Detal.Server.Application.Features.Payments.Commands;
 using System;
@@ -520,7 +519,7 @@ namespace Lorvomex.Detal.Common.Infrastructure.Services
                             {
                                 if (IsTerminalWithPrinter.HasValue && IsTerminalWithPrinter!.Value == false && !IsSignVerified)
                                 {
-                                    fiscalPrinterService.PrintTerminalPaymentSeller(newTerminalData);
+                                    fiscalPrinterService.PrintTerminalPaymentSeller(newTerminalData, false);
                                     IsSignVerified = true;
                                 }
                             }
@@ -726,7 +725,7 @@ namespace Lorvomex.Detal.Common.Infrastructure.Services
                             {
                                 if (IsTerminalWithPrinter.HasValue && IsTerminalWithPrinter!.Value == false && !IsSignVerified)
                                 {
-                                    fiscalPrinterService.PrintTerminalPaymentSeller(newTerminalData);
+                                    fiscalPrinterService.PrintTerminalPaymentSeller(newTerminalData, false);
                                     IsSignVerified = true;
                                 }
                             }
@@ -903,7 +902,7 @@ namespace Lorvomex.Detal.Common.Infrastructure.Services
                 }
                 else if (TerminalModel == POSSettingsModel.TerminalModelType.PolCardUdp)
                 {
-                    var polcardDailyReport = (DailyReport)await terminalService.RetrieveDaylyReport();
+                    var polcardDailyReport = (zaltelin.Payments.PolCard.Models.DailyReport)await terminalService.RetrieveDaylyReport();
                     if (!polcardDailyReport.IsSuccess)
                         return new DailyReportResult { Succedeed = false };
                 }

@@ -1,3 +1,4 @@
+using zaltelin.Fiscalization.Abstractions.Enums;
 using MediatR;
 using Lorvomex.Detal.Common.Application.Features.Settings.Commands;
 using Lorvomex.Detal.Common.Application.Features.Settings.Queries;

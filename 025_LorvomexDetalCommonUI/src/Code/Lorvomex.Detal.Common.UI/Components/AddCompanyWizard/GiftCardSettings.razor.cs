@@ -390,7 +390,7 @@ public class GiftCardSettings : ComponentBase, ICompanyWizardStep
         builder.AddComponentParameter(5, "Value", value);
         builder.AddComponentParameter(6, "For", valueExpression);
         builder.AddComponentParameter(7, "ValueChanged", valueChanged);
-        builder.AddComponentParameter(8, "DisableUnderLine", true);
+        builder.AddComponentParameter(8, "Underline", false);
         builder.AddComponentParameter(9, "Variant", Variant.Text);
         builder.AddComponentParameter(10, "Error", !string.IsNullOrEmpty(error));
         builder.AddComponentParameter(11, "ErrorText", error);

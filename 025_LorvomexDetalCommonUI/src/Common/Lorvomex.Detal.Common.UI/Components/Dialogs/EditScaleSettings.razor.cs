@@ -6,16 +6,14 @@ using Microsoft.Extensions.Logging;
 using MudBlazor;
 using Lorvomex.Detal.Common.Application.Features.Settings.Queries;
 using Lorvomex.Detal.Common.Application.Features.Settings.Responses;
-using Lorvomex.Detal.Common.Application.Features.TerminalMappings.Queries;
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.Application.Models;
 using Lorvomex.Detal.Common.Infrastructure.Interfaces;
 using Lorvomex.Detal.Common.UI.Components.Layouts;
 using Lorvomex.Detal.Common.UI.Icons;
 using Lorvomex.Detal.Common.UI.Interfaces;
-using Lorvomex.Detal.Common.UI.Providers;
 using Lorvomex.Detal.Server.Shared.Utilty;
-using Enum = Lorvomex.Detal.Server.Shared.Utilty.Enum;
+using Lorvomex.Detal.Server.Shared.Utilty;
 
 namespace Lorvomex.Detal.Common.UI.Components.Dialogs;
 

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using MudBlazor;
-using Lorvomex.Detal.Common.Application.Features.Auth.Queries.RetrieveAllAssignedCompanies;
 using Lorvomex.Detal.Common.Application.Helpers;
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.Application.Models;
@@ -13,14 +12,11 @@ using Lorvomex.Detal.Common.UI.Components.Dialogs;
 using Lorvomex.Detal.Common.UI.Interfaces;
 using Lorvomex.Detal.Common.UI.Models;
 using Lorvomex.Detal.Common.UI.Pages;
-using Lorvomex.Detal.Common.UI.Pages.Dialogs;
-using Lorvomex.Detal.Common.UI.Pages.SubPages.Dialogs;
 using Lorvomex.Detal.Common.UI.ViewModels;
 using Lorvomex.Detal.Common.UI.Icons;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using static Lorvomex.Detal.Common.Application.Models.ReportModel;
 
 namespace Lorvomex.Detal.Common.UI.Pages.SubPages
 {
@@ -165,7 +161,7 @@ namespace Lorvomex.Detal.Common.UI.Pages.SubPages
                 },
                 options: new()
                 {
-                    DisableBackdropClick = true,
+                    BackdropClick = false,
                     NoHeader = true
                 }
                 );
@@ -188,10 +184,10 @@ namespace Lorvomex.Detal.Common.UI.Pages.SubPages
                     if (!(PaymentService.IsTerminalWithPrinter ?? true))
                     {
                         answer = await this.DialogMessageService.ShowQuestionDialog(CustomizableDialogType.Warning,
-                            message: "Problem z zamknięciem dnia! Sprawdź status na terminalu",
+                            question: "Problem z zamknięciem dnia! Sprawdź status na terminalu",
                             title: "Zamknięcie dnia",
-                            cancelText: "Tak", confirmationText: "Nie",
-                            description: "Czy chcesz wydrukować zamknięcie dnia?");
+                            cancelText: "Tak", submitText: "Nie",
+                            additionalText: "Czy chcesz wydrukować zamknięcie dnia?");
                         
                     }
                     else

@@ -12,11 +12,9 @@ using Lorvomex.Detal.Common.Application.Models.CacheEntities;
 using Lorvomex.Detal.Common.Application.WellKnown;
 using Lorvomex.Detal.Common.UI.Components;
 using Lorvomex.Detal.Common.UI.Components.Dialogs;
-using Lorvomex.Detal.Common.UI.Context;
 using Lorvomex.Detal.Common.UI.Icons;
 using Lorvomex.Detal.Common.UI.Interfaces;
 using Lorvomex.Detal.Common.UI.Models;
-using Lorvomex.Detal.Common.UI.Pages.Dialogs;
 using Lorvomex.Detal.Common.UI.Services;
 using Lorvomex.Detal.Common.UI.ViewModels;
 using Lorvomex.Detal.Server.Application.Features.Products.Queries;
@@ -223,7 +221,7 @@ namespace Lorvomex.Detal.Common.UI.Pages.SubPages
 					},
 					{
 						"CurrentMode",
-						WellKnown.SearchMode.Search
+						SearchMode.Product
 					}
 				});
 			}

@@ -28,13 +28,13 @@ public partial class SelectDocumentConversionDialog
 
 	void SelectInvoice()
 	{
-		MudDialog.Close(DialogResult.Ok(DocumentConversionType.ToInvoice));
+		MudDialog.Close(DialogResult.Ok(DocumentConversionType.Invoice));
 		WaiterService.HideWaiter();
 	}
 
 	void SelectWarehouseDocument()
 	{
-		MudDialog.Close(DialogResult.Ok(DocumentConversionType.ToWarehouseDocument));
+		MudDialog.Close(DialogResult.Ok(DocumentConversionType.WarehouseDocument));
 		WaiterService.HideWaiter();
 	}
 

@@ -5,7 +5,6 @@ using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.UI.Interfaces;
 using Lorvomex.Detal.Common.UI.ViewModels;
 using Lorvomex.Detal.Server.Application.Features.Products.Queries;
-using Lorvomex.Detal.Server.Shared.Models.Products;
 
 namespace Lorvomex.Detal.Common.UI.Components.Dialogs;
 

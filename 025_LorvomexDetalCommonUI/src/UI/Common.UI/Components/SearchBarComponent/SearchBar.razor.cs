@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 using Lorvomex.Detal.Common.UI.Icons;
-using static Lorvomex.Detal.Common.Business.Constants.TransactionConsts;
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.UI.Interfaces;
 using MediatR;

@@ -316,7 +316,7 @@ public class EditPOSSettings : ComponentBase
 		builder.AddComponentParameter(4, "AnchorOrigin", Origin.BottomCenter);
 		builder.AddComponentParameter(5, "Class", "inputColors inputTextField");
 		builder.AddComponentParameter(6, "AdornmentIcon", CustomIcons.ChevronDown);
-		builder.AddComponentParameter(7, "DisableUnderLine", true);
+		builder.AddComponentParameter(7, "Underline", false);
 		builder.AddComponentParameter(8, "Variant", Variant.Text);
 	}
 
@@ -374,7 +374,7 @@ public class EditPOSSettings : ComponentBase
 		builder.AddComponentParameter(4, "ErrorText", error);
 		builder.AddComponentParameter(5, "id", "inputLabelId");
 		builder.AddComponentParameter(6, "Immediate", true);
-		builder.AddComponentParameter(7, "DisableUnderLine", true);
+		builder.AddComponentParameter(7, "Underline", false);
 		builder.AddComponentParameter(8, "InputType", inputType);
 		builder.AddComponentParameter(9, "Value", value);
 		builder.AddComponentParameter(10, "ValueChanged", EventCallback.Factory.Create<string>(this, valueChanged));
@@ -391,7 +391,7 @@ public class EditPOSSettings : ComponentBase
 		builder.AddComponentParameter(5, attributeName, attributeValue);
 		builder.AddComponentParameter(6, "Immediate", true);
 		builder.AddComponentParameter(7, "HideSpinButtons", true);
-		builder.AddComponentParameter(8, "DisableUnderLine", true);
+		builder.AddComponentParameter(8, "Underline", false);
 		builder.AddComponentParameter(9, "Value", value);
 		builder.AddComponentParameter(10, "ValueChanged", EventCallback.Factory.Create<int>(this, valueChanged));
 		builder.CloseComponent();
@@ -407,7 +407,7 @@ public class EditPOSSettings : ComponentBase
 		builder.AddComponentParameter(5, "Pattern", "[0-9]");
 		builder.AddComponentParameter(6, "MaxLength", 8);
 		builder.AddComponentParameter(7, "HideSpinButtons", true);
-		builder.AddComponentParameter(8, "DisableUnderLine", true);
+		builder.AddComponentParameter(8, "Underline", false);
 		builder.AddComponentParameter(9, "Value", value);
 		builder.AddComponentParameter(10, "ValueChanged", EventCallback.Factory.Create<TValue>(this, valueChanged));
 		builder.CloseComponent();
@@ -422,8 +422,8 @@ public class EditPOSSettings : ComponentBase
 	{
 		builder.OpenComponent<MudCheckBox<bool>>(0);
 		builder.AddComponentParameter(1, "Class", "checkButton");
-		builder.AddComponentParameter(2, "Checked", Model.IsTerminalWithPrinter);
-		builder.AddComponentParameter(3, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => Model.IsTerminalWithPrinter = value));
+		builder.AddComponentParameter(2, "Value", Model.IsTerminalWithPrinter);
+		builder.AddComponentParameter(3, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => Model.IsTerminalWithPrinter = value));
 		builder.AddComponentParameter(4, "ChildContent", (RenderFragment)(textBuilder => RenderText(textBuilder, null, "Drukuj potwierdzenia na drukarce fiskalnej")));
 		builder.CloseComponent();
 	}

@@ -114,7 +114,7 @@ public class SelectContractor : ComponentBase
 
                 var options = new DialogOptions()
                 {
-                    DisableBackdropClick = true,
+                    BackdropClick = false,
                     NoHeader = true,
                     FullScreen = true
                 };
@@ -166,7 +166,7 @@ public class SelectContractor : ComponentBase
 
         var options = new DialogOptions()
         {
-            DisableBackdropClick = true,
+            BackdropClick = false,
             NoHeader = true,
             FullScreen = true
         };

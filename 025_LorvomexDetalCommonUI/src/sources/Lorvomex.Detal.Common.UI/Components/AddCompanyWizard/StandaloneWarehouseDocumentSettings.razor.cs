@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using MudBlazor;
 using Lorvomex.Detal.Common.Application.Interfaces;
-using Lorvomex.Detal.Common.UI.Components.Base;
 using Lorvomex.Detal.Common.UI.Icons;
 using Lorvomex.Detal.Common.UI.Interfaces;
 using Lorvomex.Detal.Server.Application.Features.Common.Queries;
@@ -213,7 +212,7 @@ public class StandaloneWarehouseDocumentSettings : ComponentBase, ICompanyWizard
         builder.AddAttribute(4, "Class", "formField");
         builder.AddAttribute(5, "Value", value);
         builder.AddAttribute(6, "ValueChanged", valueChanged);
-        builder.AddAttribute(7, "DisableUnderLine", true);
+        builder.AddAttribute(7, "Underline", false);
         builder.AddAttribute(8, "Variant", Variant.Text);
         builder.AddAttribute(9, "Error", !string.IsNullOrEmpty(error));
         builder.AddAttribute(10, "ErrorText", error);

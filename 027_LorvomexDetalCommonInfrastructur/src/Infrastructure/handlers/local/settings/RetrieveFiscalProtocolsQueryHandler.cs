@@ -35,7 +35,7 @@ public class RetrieveFiscalProtocolsQueryHandler(
                 new()
                 {
                     FriendlyName = "Posnet Online",
-                    Protocol = Protocol.PosnetOnline
+                    Protocol = Protocol.Posnet
                 },
                 new ()
                 {
@@ -45,7 +45,7 @@ public class RetrieveFiscalProtocolsQueryHandler(
                 new()
                 {
                     FriendlyName = "ElzabSTX",
-                    Protocol = Protocol.ElzabSTX
+                    Protocol = Protocol.Elzab
                 }
 
             });

@@ -1,3 +1,4 @@
+using zaltelin.Fiscalization.Abstractions.Enums;
 using AutoMapper;
 using MediatR;
 using Microsoft.Extensions.Logging;

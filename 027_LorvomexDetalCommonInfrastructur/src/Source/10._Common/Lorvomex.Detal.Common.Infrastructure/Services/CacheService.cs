@@ -1,8 +1,6 @@
 using AutoMapper;
 using MediatR;
 using Microsoft.Extensions.Caching.Memory;
-using Lorvomex.Detal.Common.Application.Features.Products.Queries;
-using Lorvomex.Detal.Common.Application.Features.Products.Responses;
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Server.Application.Features.Auth.Queries;
 using Lorvomex.Detal.Server.Application.Features.Auth.Responses;

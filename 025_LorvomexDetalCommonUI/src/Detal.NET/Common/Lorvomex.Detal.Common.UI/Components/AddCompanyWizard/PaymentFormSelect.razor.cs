@@ -30,7 +30,7 @@ public class PaymentFormSelect : ComponentBase
             return forms.FirstOrDefault(form => form.Id == id)?.ToString();
         }));
         builder.AddComponentParameter(5, "Class", "formField");
-        builder.AddComponentParameter(6, "DisableUnderLine", true);
+        builder.AddComponentParameter(6, "Underline", false);
         builder.AddComponentParameter(7, "Variant", Variant.Text);
         builder.AddComponentParameter(8, "AdornmentIcon", CustomIcons.ChevronDown);
         builder.AddComponentParameter(9, "TransformOrigin", Origin.TopCenter);

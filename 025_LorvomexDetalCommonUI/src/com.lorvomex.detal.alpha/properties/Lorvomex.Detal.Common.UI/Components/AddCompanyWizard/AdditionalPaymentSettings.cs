@@ -369,7 +369,7 @@ namespace Lorvomex.Detal.Common.UI.Components.AddCompanyWizard
 			builder.AddComponentParameter(sequence + 3, "AnchorOrigin", Origin.BottomCenter);
 			builder.AddComponentParameter(sequence + 4, "Class", "formField");
 			builder.AddComponentParameter(sequence + 5, "AdornmentIcon", CustomIcons.ChevronDown);
-			builder.AddComponentParameter(sequence + 6, "DisableUnderLine", true);
+			builder.AddComponentParameter(sequence + 6, "Underline", false);
 			builder.AddComponentParameter(sequence + 7, "Variant", Variant.Text);
 			builder.AddComponentParameter(sequence + 8, "Error", !string.IsNullOrEmpty(error));
 			builder.AddComponentParameter(sequence + 9, "ErrorText", error);

@@ -1,3 +1,5 @@
+using LiteDB;
+using Lorvomex.Detal.Common.DAL.DTO;
 namespace Lorvomex.Detal.Common.Infrastructure.Handlers.Local.Companies;
 
 internal class AddNewCompanyCommandHandler : IRequestHandler<AddNewCompanyCommand, IResult<AddNewCompanyCommandResponse>>

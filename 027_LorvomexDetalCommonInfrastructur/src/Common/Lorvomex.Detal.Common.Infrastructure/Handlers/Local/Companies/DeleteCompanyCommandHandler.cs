@@ -1,3 +1,5 @@
+using LiteDB;
+using Lorvomex.Detal.Common.DAL.DTO;
 using Lorvomex.Detal.Common.Application.Features.Companies.Commands;
 
 namespace Lorvomex.Detal.Common.Infrastructure.Handlers.Local.Companies;

@@ -48,7 +48,7 @@ public class RetrieveAllSaleDocumentsQueryHandler : IRequestHandler<RetrieveAllS
                 ? await Result<RetrieveAllSaleDocumentsQueryResponse>.SuccessAsync(apiResult.Result!) as IResult<RetrieveAllSaleDocumentsQueryResponse>
                 : await Result<RetrieveAllSaleDocumentsQueryResponse>.FailAsync(
                     message: apiResult.FailureResult!,
-                    errorCode: (int)apiResult.StatusCode) as IResult<RetrieveAllSaleDocumentsQueryResponse>;
+                    code: (int)apiResult.StatusCode) as IResult<RetrieveAllSaleDocumentsQueryResponse>;
         }
         catch (Exception ex)
         {

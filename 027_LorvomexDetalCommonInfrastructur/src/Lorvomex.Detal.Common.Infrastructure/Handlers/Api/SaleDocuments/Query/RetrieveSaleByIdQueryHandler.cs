@@ -48,7 +48,7 @@ internal class RetrieveSaleByIdQueryHandler : IRequestHandler<RetrieveSaleByIdQu
                 ? await Result<RetrieveSaleByIdQueryResponse>.SuccessAsync(apiResult.Result!) as IResult<RetrieveSaleByIdQueryResponse>
                 : await Result<RetrieveSaleByIdQueryResponse>.FailAsync(
                     message: apiResult.FailureResult!,
-                    errorCode: (int)apiResult.StatusCode) as IResult<RetrieveSaleByIdQueryResponse>;
+                    code: (int)apiResult.StatusCode) as IResult<RetrieveSaleByIdQueryResponse>;
         }
         catch (Exception ex)
         {

@@ -48,7 +48,7 @@ internal class RetrieveVerificationInfoForSaleDocumentCorrectionQueryHandler : I
                 ? await Result<RetrieveVerificationInfoForSaleDocumentCorrectionQueryResponse>.SuccessAsync(apiResult.Result!) as IResult<RetrieveVerificationInfoForSaleDocumentCorrectionQueryResponse>
                 : await Result<RetrieveVerificationInfoForSaleDocumentCorrectionQueryResponse>.FailAsync(
                     message: apiResult.FailureResult!,
-                    errorCode: (int)apiResult.StatusCode) as IResult<RetrieveVerificationInfoForSaleDocumentCorrectionQueryResponse>;
+                    code: (int)apiResult.StatusCode) as IResult<RetrieveVerificationInfoForSaleDocumentCorrectionQueryResponse>;
         }
         catch (Exception ex)
         {

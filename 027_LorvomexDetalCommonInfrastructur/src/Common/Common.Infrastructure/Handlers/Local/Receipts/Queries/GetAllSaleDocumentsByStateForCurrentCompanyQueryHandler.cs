@@ -5,7 +5,6 @@ using MediatR;
 using Microsoft.Extensions.Logging;
 
 using Lorvomex.Detal.Common.Application.Features.Receipts.Queries;
-using Lorvomex.Detal.Common.Application.Features.Receipts.Queries.Models;
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.DAL.DTO;
 using Lorvomex.Detal.Server.Shared.Wrappers;

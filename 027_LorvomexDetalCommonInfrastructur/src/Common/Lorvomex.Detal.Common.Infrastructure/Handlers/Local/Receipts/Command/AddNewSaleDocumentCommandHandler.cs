@@ -1,3 +1,5 @@
+using LiteDB;
+using Lorvomex.Detal.Common.DAL.DTO;
 namespace Lorvomex.Detal.Common.Infrastructure.Handlers.Local.Receipts.Command;
 
 public class AddNewSaleDocumentCommandHandler(

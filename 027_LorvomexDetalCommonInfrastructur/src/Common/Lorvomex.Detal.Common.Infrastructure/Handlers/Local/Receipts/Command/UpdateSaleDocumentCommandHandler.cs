@@ -1,3 +1,5 @@
+using LiteDB;
+using Lorvomex.Detal.Common.DAL.DTO;
 using Lorvomex.Detal.Common.Application.Features.Receipts.Commands;
 
 namespace Lorvomex.Detal.Common.Infrastructure.Handlers.Local.Receipts.Command;
@@ -15,7 +17,7 @@ public class UpdateSaleDocumentCommandHandler(ILiteRepository repository, ILogge
                 return Result<Unit>.Fail($"Nie udało się pobrać paragonu o id {request.Id}");
 
             document.LastProcessingDate = DateTime.Now;
-            document.State = request.NewSendState;
+            document.State = (ReceiptSendState)request.NewSendState;
             if (request.NewGuid is not null)
                 document.Guid = request.NewGuid.Value;
             repository.Update(document);
