@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
+using Severity = MudBlazor.Severity;
 using Lorvomex.Detal.Server.Application.Features.Common.Commands;
 using Lorvomex.Detal.Server.Application.Features.Common.Queries;
 using Lorvomex.Detal.Server.Application.Features.Common.Responses;
@@ -507,7 +508,7 @@ public class Settings : ComponentBase
 		{
 			cellBuilder.OpenComponent<MudCheckBox<bool>>(0);
 			cellBuilder.AddComponentParameter(1, "ReadOnly", true);
-			cellBuilder.AddComponentParameter(2, "Checked", context.IsAvailable);
+			cellBuilder.AddComponentParameter(2, "Value", context.IsAvailable);
 			cellBuilder.CloseComponent();
 		});
 		AddCell(builder, 2, "Opcje", cellBuilder => AddDeleteButton(cellBuilder, () => DeleteItem(context), !Model.CanAddRemoveAdditionalPaymentMethod));
@@ -528,8 +529,8 @@ public class Settings : ComponentBase
 		AddCell(builder, 1, "Aktywna", cellBuilder =>
 		{
 			cellBuilder.OpenComponent<MudCheckBox<bool>>(0);
-			cellBuilder.AddComponentParameter(1, "Checked", context.IsAvailable);
-			cellBuilder.AddComponentParameter(2, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => context.IsAvailable = value));
+			cellBuilder.AddComponentParameter(1, "Value", context.IsAvailable);
+			cellBuilder.AddComponentParameter(2, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => context.IsAvailable = value));
 			cellBuilder.CloseComponent();
 		});
 		AddCell(builder, 2, null, null);
@@ -719,8 +720,8 @@ public class Settings : ComponentBase
 		builder.OpenRegion(sequence);
 		builder.OpenComponent<MudCheckBox<bool>>(0);
 		builder.AddComponentParameter(1, "Label", label);
-		builder.AddComponentParameter(2, "Checked", value);
-		builder.AddComponentParameter(3, "CheckedChanged", EventCallback.Factory.Create<bool>(this, setValue));
+		builder.AddComponentParameter(2, "Value", value);
+		builder.AddComponentParameter(3, "ValueChanged", EventCallback.Factory.Create<bool>(this, setValue));
 		builder.CloseComponent();
 		builder.CloseRegion();
 	}

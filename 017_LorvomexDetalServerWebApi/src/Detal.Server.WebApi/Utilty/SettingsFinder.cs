@@ -1,4 +1,4 @@
-using Lorvomex.Detal.Server.Application.Features.Common.Queries.RetrieveAllSettingsQuery.Response;
+using static Lorvomex.Detal.Server.Application.Features.Common.Queries.RetrieveAllSettingsQuery.Response;
 using Lorvomex.Detal.Server.Shared.Interfaces;
 using Setting = Lorvomex.Detal.Server.Application.Features.Common.Queries.RetrieveAllSettingsQuery.Response.Setting;
 

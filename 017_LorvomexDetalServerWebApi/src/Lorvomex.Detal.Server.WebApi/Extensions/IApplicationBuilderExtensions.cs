@@ -22,7 +22,7 @@ public static class IApplicationBuilderExtensions
             var connectionStringContainer = scope.ServiceProvider.GetRequiredService<IConnectionStringContainer>();
 
             if (connectionStringContainer.TryGet("Default", out var connectionString)
-                && !Program.PlaceholderRegex.IsMatch(connectionString))
+                && !Lorvomex.Detal.Server.Shared.WellKnown.Program.PlaceholderRegex.IsMatch(connectionString))
             {
                 var guard = new DetalServerGuard(connectionString!);
                 

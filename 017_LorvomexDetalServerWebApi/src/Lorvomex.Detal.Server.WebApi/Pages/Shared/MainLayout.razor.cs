@@ -21,11 +21,11 @@ public class MainLayout : LayoutComponentBase
 
     private MudTheme defaultTheme = new MudTheme()
     {
-        Palette = new Palette()
+        PaletteLight = new PaletteLight()
         {
             Primary = "#1E88E5",
             AppbarBackground = "#1E88E5",
-            Background = Colors.Grey.Lighten5,
+            Background = Colors.Gray.Lighten5,
             DrawerBackground = "#FFF",
             DrawerText = "rgba(0,0,0, 0.7)",
             Success = "#007E33"
@@ -40,6 +40,9 @@ public class MainLayout : LayoutComponentBase
 
         builder.OpenComponent<MudThemeProvider>(4);
         builder.AddComponentParameter(5, "Theme", defaultTheme);
+        builder.CloseComponent();
+
+        builder.OpenComponent<MudPopoverProvider>(6);
         builder.CloseComponent();
 
         builder.OpenComponent<MudDialogProvider>(7);
@@ -97,7 +100,7 @@ public class MainLayout : LayoutComponentBase
         appBar.CloseComponent();
 
         appBar.OpenComponent<MudToolBar>(26);
-        appBar.AddComponentParameter(27, "DisableGutters", true);
+        appBar.AddComponentParameter(27, "Gutters", false);
         appBar.AddAttribute(28, "ChildContent", (RenderFragment)(toolBar =>
         {
             toolBar.OpenComponent<MudIconButton>(29);

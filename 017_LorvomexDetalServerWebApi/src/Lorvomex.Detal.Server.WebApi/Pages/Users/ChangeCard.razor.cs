@@ -7,6 +7,7 @@ using Lorvomex.Detal.Server.Application.Features.Auth.Queries;
 using Lorvomex.Detal.Server.Application.Features.Auth.Commands;
 using Lorvomex.Detal.Server.Shared.Extensions;
 using MudBlazor;
+using Severity = MudBlazor.Severity;
 using FluentValidation;
 using Lorvomex.Detal.Server.WebApi.Pages.Users.Models;
 using Lorvomex.Detal.Server.WebApi.Pages.Users.Validators;

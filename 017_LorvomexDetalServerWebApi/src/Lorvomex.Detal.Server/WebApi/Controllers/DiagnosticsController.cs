@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Lorvomex.Detal.Server.Auth.Attributes;
 using Lorvomex.Detal.Server.Auth.Services;

@@ -64,9 +64,9 @@ public class WarehouseDocumentsController(IMediator mediator) : ControllerBase
                 {
                     400 => BadRequest(data),
                     401 => Unauthorized(data),
-                    exceptionCode when exceptionCode == 94409 || exceptionCode == 95409 => Conflict(data),
-                    exceptionCode when exceptionCode == 97403 => StatusCode(403, data),
-                    exceptionCode when exceptionCode == 96422 => UnprocessableEntity(data),
+                    var exceptionCode when exceptionCode == 94409 || exceptionCode == 95409 => Conflict(data),
+                    var exceptionCode when exceptionCode == 97403 => StatusCode(403, data),
+                    var exceptionCode when exceptionCode == 96422 => UnprocessableEntity(data),
                     _ => BadRequest(data)
                 };
             }

@@ -662,8 +662,8 @@ public class Settings : ComponentBase
 			{
 				itemBuilder.OpenComponent<MudCheckBox<bool>>(88);
 				itemBuilder.AddComponentParameter(89, "Label", "Wystawiaj dokumenty magazynowe do dokumentów sprzedaży");
-				itemBuilder.AddComponentParameter(90, "Checked", Model.IssueWarehouseDocumentEnable);
-				itemBuilder.AddComponentParameter(91, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => Model.IssueWarehouseDocumentEnable = value));
+				itemBuilder.AddComponentParameter(90, "Value", Model.IssueWarehouseDocumentEnable);
+				itemBuilder.AddComponentParameter(91, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => Model.IssueWarehouseDocumentEnable = value));
 				itemBuilder.CloseComponent();
 			});
 		});

@@ -65,7 +65,7 @@ public class ProductGroups : ComponentBase
             MaxWidth = MaxWidth.Medium
         }).Result;
 
-        if (!dialog.Cancelled)
+        if (!dialog.Canceled)
         {
             await RefreshData();
         }
@@ -83,7 +83,7 @@ public class ProductGroups : ComponentBase
             MaxWidth = MaxWidth.Medium
         }).Result;
 
-        if (!dialog.Cancelled)
+        if (!dialog.Canceled)
         {
             await RefreshData();
         }
@@ -94,7 +94,7 @@ public class ProductGroups : ComponentBase
         var dialogResult = await DefaultDialogService.ShowDialog("Uwaga",
             $"Czy na pewno chcesz usunąć grupę towarów {item.Name}?", "Usuń", Color.Error);
 
-        if (!dialogResult.Cancelled)
+        if (!dialogResult.Canceled)
         {
             var response = await Mediator.Send(new DeleteProductGroupCommand(item.ElementId));
             if (response.IsSuccess)

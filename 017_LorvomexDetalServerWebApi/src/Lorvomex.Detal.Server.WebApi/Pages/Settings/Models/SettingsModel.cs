@@ -1,7 +1,5 @@
 using System.Reflection;
-using Lorvomex.Detal.Server.Application.Features.Common.Requests;
 using Lorvomex.Detal.Server.Application.Features.Common.Responses;
-using Lorvomex.Detal.Server.Application.Features.Products.Requests;
 using Lorvomex.Detal.Server.Application.Features.Products.Responses;
 using Lorvomex.Detal.Server.Shared.WellKnown;
 using Lorvomex.Detal.Server.WebApi.Attributes;

@@ -6,7 +6,7 @@ using MudBlazor;
 
 using Lorvomex.Detal.Server.Application.Features.Common.Commands;
 using Lorvomex.Detal.Server.Application.Features.Common.Queries;
-using Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
+using static Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
 using Lorvomex.Detal.Server.WebApi.BlazorServices;
 
 using System.ComponentModel.DataAnnotations;

@@ -13,7 +13,7 @@ using Lorvomex.Detal.Server.WebApi.BlazorServices;
 
 namespace Lorvomex.Detal.Server.WebApi.Pages.Labels;
 
-[CookieAuthorize(Shared.WellKnown.Permission.Access_EditorPanel)]
+[CookieAuthorize(Server.Shared.WellKnown.Permission.Access_EditorPanel)]
 [Route("/Labels/")]
 public class Labels : ComponentBase
 {

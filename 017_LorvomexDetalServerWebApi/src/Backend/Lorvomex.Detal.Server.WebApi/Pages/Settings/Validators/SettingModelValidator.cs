@@ -37,7 +37,7 @@ public class SettingModelValidator : AbstractValidator<SettingsModel>
         RuleFor(s => s.SalePriceType)
             .NotEmpty()
             .WithMessage("Pole 'Typ cena sprzedaży' jest wymagane")
-            .Must(s => s is null || s.Kind is Shared.WellKnown.LorvomexEnums.PriceKind.Gross)
+            .Must(s => s is null || s.Kind is Server.Shared.WellKnown.LorvomexEnums.PriceKind.Gross)
             .WithMessage("Wybrano nieprawidłową cenę sprzedaży. Cena sprzedaży musi być ceną brutto");
         
         RuleForEach(x => x.AdditionalPaymentMethods)

@@ -2,9 +2,7 @@ namespace Lorvomex.Detal.Server.WebApi.Controllers;
 
 using MediatR;
 using Microsoft.AspNetCore.Mvc;
-using Lorvomex.Detal.Server.Application.Common;
 using Lorvomex.Detal.Server.Application.Features.Payments.Commands;
-using Lorvomex.Detal.Server.Shared.Constants.Permission;
 using Lorvomex.Detal.Server.WebApi.Extensions;
 
 [Route("api/[controller]")]

@@ -171,7 +171,7 @@ namespace Lorvomex.Detal.Server.WebApi.Pages.Setup
                     new DialogOptions {
                         CloseOnEscapeKey = false,
                         CloseButton = false,
-                        DisableBackdropClick = true,
+                        BackdropClick = false,
                         MaxWidth = MaxWidth.Medium,
                         FullWidth = true } );
             }
