@@ -2,76 +2,31 @@ using Bunit;
 using MediatR;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using MudBlazor;
-using Lorvomex.Detal.Client.Auth;
-using Lorvomex.Detal.Client.Tests.Core;
 using Lorvomex.Detal.Common.Application.Features.Companies.Commands;
-using Lorvomex.Detal.Common.Application.Interfaces;
-using Lorvomex.Detal.Common.Business;
-using Lorvomex.Detal.Common.DAL;
-using Lorvomex.Detal.Common.Infrastructure;
-using Lorvomex.Detal.Common.Infrastructure.Interfaces;
-using Lorvomex.Detal.Common.UI;
 using Lorvomex.Detal.Common.UI.Components.Dialogs;
 using Lorvomex.Detal.Common.UI.Layouts;
 using Lorvomex.Detal.Common.UI.Models;
 using Lorvomex.Detal.Server.Shared.WellKnown;
 using Lorvomex.Detal.Server.Shared.Wrappers;
-using Lorvomex.Detal.Windows.Infrastructure;
 using Xunit;
 
 namespace Lorvomex.Detal.Client.Tests.UI;
 
 // Ekrany 025 w bUnit, z usługami zarejestrowanymi jak w Program klienta; serwer firmy na 127.0.0.1.
-public class ScreenTests : IAsyncLifetime
+public class ScreenTests : ScreenContext
 {
-    private readonly BunitContext ctx = new();
-    private readonly string dir = Directory.CreateTempSubdirectory().FullName;
-    private readonly IRenderedComponent<MudDialogProvider> dialogs;
-
-    public ScreenTests()
+    private static Task<WebApplication> Server(List<string> tokenRequests) => Peer(server =>
     {
-        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        ctx.Services.AddLogging();
-        ctx.Services.AddAuth().BuildPolicy<Permission>();
-        ctx.Services.AddCommonEventBus();
-        ctx.Services.AddCommonUI();
-        ctx.Services.AddBusinessDomain();
-        ctx.Services.AddInfrastructureLayer(_ => { });
-        ctx.Services.AddWindowsInfrastructureLayer();
-        ctx.Services.AddCommonDAL();
-        ctx.Services.AddSingleton(Fake<IFileAccessService>.Create(("GetLocalFilePath", (Func<string, string>)(f => Path.Combine(dir, f)))));
-        ctx.Services.AddSingleton(Fake<IEnvironmentSpecificInfo>.Create(("Version", "1.0")));
-        ctx.Services.AddSingleton(Fake<IEnvironmentSpecificAction>.Create());
-        ctx.Render<MudPopoverProvider>();
-        dialogs = ctx.Render<MudDialogProvider>();
-    }
-
-    public Task InitializeAsync() => Task.CompletedTask;
-
-    public async Task DisposeAsync()
-    {
-        await ctx.DisposeAsync();
-        Directory.Delete(dir, true);
-    }
-
-    private static async Task<WebApplication> Server(List<string> tokenRequests)
-    {
-        var builder = WebApplication.CreateSlimBuilder();
-        builder.WebHost.UseUrls("http://127.0.0.1:0");
-        var server = builder.Build();
         server.MapGet("/api/SystemInformation", () => Results.Json(new { ClientNumber = "K1", AdditionalPaymentMethods = Array.Empty<object>() }));
         server.MapPost("/api/Auth/Token", async (HttpRequest r) =>
         {
             tokenRequests.Add(await new StreamReader(r.Body).ReadToEndAsync());
             return Results.Json(new FailedResponse(401, ["Nieprawidłowy login lub hasło"]), statusCode: 401);
         });
-        await server.StartAsync();
-        return server;
-    }
+    });
 
     private async Task<IRenderedComponent<LoginLayout>> LoginScreen(string address)
     {
