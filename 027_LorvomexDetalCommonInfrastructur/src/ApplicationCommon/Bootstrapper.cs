@@ -87,6 +87,7 @@ public static class Bootstrapper {
 		services.AddScoped<IPaymentService, PaymentService>();
 		services.AddScoped<ICacheService, CacheService>();
 		services.AddSingleton<ITranslator, Translator>();
+		services.AddSingleton<ITranslation, IssueTokenTranslation>();
 		services.AddSingleton<IUserSettings, UserSettings>();
 		services.AddSingleton<IDetalScaleService, DetalScaleService>();
 		services.AddSingleton<ICurrentUserPermission, CurrentUserPermission>();
