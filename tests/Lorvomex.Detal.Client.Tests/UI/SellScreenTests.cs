@@ -34,14 +34,14 @@ public class SellScreenTests : ScreenContext
         var company = ctx.Services.GetRequiredService<ICurrentCompanyService>();
         (company.APIUri, company.SalePriceType, company.ClientNumber) = (new Uri(server.Urls.First()), LorvomexEnums.SalePriceType.PriceA, "K1");
         var screen = ctx.Render<MainLayout>();
-        screen.WaitForAssertion(() => Assert.NotNull(screen.Find("#receiptProductList")));
+        screen.WaitForAssertion(() => Assert.NotNull(screen.Find("#receiptProductList")), TimeSpan.FromSeconds(5));
 
         var scanner = ctx.Services.GetRequiredService<IBarcodeScannerService>();
         var total = () => screen.Find(".outcomeInfoCash").TextContent.Trim();
-        foreach (var (code, expected) in new[] { ("5900000000011", 12.34m), ("5900000000011", 24.68m), ("5900000000028", 26.18m) })
+        foreach (var (code, expected, rows) in new[] { ("5900000000011", 12.34m, 1), ("5900000000011", 24.68m, 1), ("5900000000028", 26.18m, 2) })
         {
             await screen.InvokeAsync(() => scanner.BarcodeScanned(code));
-            screen.WaitForAssertion(() => Assert.Equal(expected.ToString("n2") + " zł", total()), TimeSpan.FromSeconds(5));
+            screen.WaitForAssertion(() => Assert.Equal((expected.ToString("n2") + " zł", rows), (total(), screen.FindComponents<SaleDocumentPosition>().Count)), TimeSpan.FromSeconds(5));
         }
 
         screen.WaitForAssertion(() => Assert.Equal([("1", "5900000000011", "2", 12.34m.ToString("n2")), ("2", "5900000000028", "1", 1.50m.ToString("n2"))],

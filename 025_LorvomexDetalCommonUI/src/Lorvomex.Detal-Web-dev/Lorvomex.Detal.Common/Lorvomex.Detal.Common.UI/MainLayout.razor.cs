@@ -215,6 +215,9 @@ public class MainLayout : LayoutComponentBase
         builder.OpenComponent<MudSnackbarProvider>(3);
         builder.CloseComponent();
 
+        builder.OpenComponent<MudPopoverProvider>(4);
+        builder.CloseComponent();
+
         builder.OpenElement(5, "div");
         builder.AddAttribute(6, "class", "page appMainContainer");
 
