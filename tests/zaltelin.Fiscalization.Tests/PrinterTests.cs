@@ -136,6 +136,7 @@ public class PrinterTests
         var payload = $"11{FS}AMleko{RS}B2,00{RS}CA{RS}D3,49{RS}E6,98";
         Assert.Equal(STX + payload + encoding.ComputeChecksum(Encoding.ASCII.GetBytes(payload)) + ETX, peer.Frames[2]);
         Assert.Equal(new[] { "4", "10", "11", "14", "15", "3" }, peer.Frames.Select(x => x[1..x.IndexOf(FS)]));
+        Assert.Equal($"{STX}4{FS}0917{ETX}", peer.Frames[0]); // CRC poniżej 0x1000 też w czterech cyfrach
         Assert.StartsWith($"{STX}15{FS}A6,98{RS}B0,00{RS}C10,00{RS}D3,02", peer.Frames[4]);
     }
 

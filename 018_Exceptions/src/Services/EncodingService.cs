@@ -74,7 +74,7 @@ namespace zaltelin.Fiscalization.ElzabSTX.Services
                 crc = (ushort)((crc >> 8) ^ table[index]);
             }
 
-            return crc.ToString("X");
+            return crc.ToString("X4");
         }
 
         /// <summary>

@@ -5,8 +5,8 @@ using Lorvomex.Detal.Common.Infrastructure.Services;
 namespace Lorvomex.Detal.Common.Infrastructure.Handlers.Api.Diagnostics;
 
 // Wysyła logi z ostatnich 7 dni jako paczkę ZIP (pole formularza "archive").
-public class UploadClientLogsCommandHandler(IHttpClientFactory f, ClientLogBundleService logBundleService, ILogger<UploadClientLogsCommandHandler> l)
-    : ApiHandler<UploadClientLogsCommand, UploadClientLogsResponse>(f, l, (x, r, ct) =>
+public class UploadClientLogsCommandHandler(IHttpClientFactory httpClientFactory, ClientLogBundleService logBundleService, ILogger<UploadClientLogsCommandHandler> logger)
+    : ApiHandler<UploadClientLogsCommand, UploadClientLogsResponse>(httpClientFactory, logger, (x, r, ct) =>
     {
         var archive = new StreamContent(logBundleService.CreateBundle(TimeSpan.FromDays(7)));
         archive.Headers.ContentType = new MediaTypeHeaderValue("application/zip");

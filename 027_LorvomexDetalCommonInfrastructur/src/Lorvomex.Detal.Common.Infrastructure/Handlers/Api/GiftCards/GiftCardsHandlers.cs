@@ -3,11 +3,11 @@ using Lorvomex.Detal.Server.Application.Features.GiftCards.Commands;
 
 namespace Lorvomex.Detal.Common.Infrastructure.Handlers.Api.GiftCards;
 
-public class AddGiftCardTransactionCommandHandler(IHttpClientFactory f, ILogger<AddGiftCardTransactionCommandHandler> l)
-    : ApiHandler<AddGiftCardTransactionCommand, AddGiftCardTransactionCommand.Response>(f, l, (x, r, ct) => x.PostAsJsonAsync("/api/GiftCards/Transaction", r, ct));
+public class AddGiftCardTransactionCommandHandler(IHttpClientFactory httpClientFactory, ILogger<AddGiftCardTransactionCommandHandler> logger)
+    : ApiHandler<AddGiftCardTransactionCommand, AddGiftCardTransactionCommand.Response>(httpClientFactory, logger, (x, r, ct) => x.PostAsJsonAsync("/api/GiftCards/Transaction", r, ct));
 
-public class DeleteGiftCardTransactionCommandHandler(IHttpClientFactory f, ILogger<DeleteGiftCardTransactionCommandHandler> l)
-    : ApiHandler<DeleteGiftCardTransactionCommand>(f, l, (x, r, ct) => x.DeleteAsync($"/api/GiftCards/Transaction/{r.GiftCardTransactionId}", ct));
+public class DeleteGiftCardTransactionCommandHandler(IHttpClientFactory httpClientFactory, ILogger<DeleteGiftCardTransactionCommandHandler> logger)
+    : ApiHandler<DeleteGiftCardTransactionCommand>(httpClientFactory, logger, (x, r, ct) => x.DeleteAsync($"/api/GiftCards/Transaction/{r.GiftCardTransactionId}", ct));
 
-public class ReleaseGiftCardCommandHandler(IHttpClientFactory f, ILogger<ReleaseGiftCardCommandHandler> l)
-    : ApiHandler<ReleaseGiftCardCommand>(f, l, (x, r, ct) => x.PostAsJsonAsync("/api/GiftCards/Release", r, ct));
+public class ReleaseGiftCardCommandHandler(IHttpClientFactory httpClientFactory, ILogger<ReleaseGiftCardCommandHandler> logger)
+    : ApiHandler<ReleaseGiftCardCommand>(httpClientFactory, logger, (x, r, ct) => x.PostAsJsonAsync("/api/GiftCards/Release", r, ct));

@@ -5,8 +5,8 @@ using Lorvomex.Detal.Server.Application.Features.Common.Responses;
 namespace Lorvomex.Detal.Common.Infrastructure.Handlers.Api.Status;
 
 // Ping zalogowanego stanowiska (wskaźnik połączenia).
-public class PingQueryHandler(IHttpClientFactory f, ILogger<PingQueryHandler> l)
-    : ApiHandler<PingQuery, PongResponse>(f, l, (x, r, ct) => x.GetAsync("/api/Status/Ping", ct));
+public class PingQueryHandler(IHttpClientFactory httpClientFactory, ILogger<PingQueryHandler> logger)
+    : ApiHandler<PingQuery, PongResponse>(httpClientFactory, logger, (x, r, ct) => x.GetAsync("/api/Status/Ping", ct));
 
 // Test adresu serwera podanego w kreatorze / edycji firmy, przed zalogowaniem: Status/Alive nie wymaga tokenu.
 public class CustomAddressPingQueryHandler(ILogger<CustomAddressPingQueryHandler> logger)
