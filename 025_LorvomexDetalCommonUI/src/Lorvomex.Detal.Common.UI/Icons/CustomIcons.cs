@@ -16,6 +16,7 @@ public static class CustomIcons
     public const string Error = "<path d=\"M12 2a10 10 0 1 0 0 20 10 10 0 0 0 0-20zm1 15h-2v-2h2v2zm0-4h-2V7h2v6z\"/>";
     public const string Warrning = "<path d=\"M1 21h22L12 2 1 21zm12-3h-2v-2h2v2zm0-4h-2v-4h2v4z\"/>";
     public const string ExclamationMark = "<path d=\"M11 4h2v11h-2zm0 13h2v3h-2z\"/>";
+    public const string Copy = "<path d=\"M16 1H4a2 2 0 0 0-2 2v14h2V3h12V1zm3 4H8a2 2 0 0 0-2 2v14a2 2 0 0 0 2 2h11a2 2 0 0 0 2-2V7a2 2 0 0 0-2-2zm0 16H8V7h11v14z\"/>";
     public const string Edit = "<path d=\"M3 17.25V21h3.75L17.81 9.94l-3.75-3.75L3 17.25zM20.71 7.04a1 1 0 0 0 0-1.41l-2.34-2.34a1 1 0 0 0-1.41 0l-1.83 1.83 3.75 3.75 1.83-1.83z\"/>";
     public const string Plus = "<path d=\"M19 13h-6v6h-2v-6H5v-2h6V5h2v6h6v2z\"/>";
     public const string Minus = "<path d=\"M19 13H5v-2h14v2z\"/>";
