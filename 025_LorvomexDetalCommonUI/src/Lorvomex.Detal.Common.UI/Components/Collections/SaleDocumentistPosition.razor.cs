@@ -1,6 +1,7 @@
 using MediatR;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.UI.Interfaces;
@@ -171,6 +172,21 @@ public class SaleDocumentistPosition : ComponentBase
 						text.AddMarkupContent(77, " ZŁ");
 					}));
 					value.CloseComponent();
+				}));
+				details.CloseComponent();
+
+				details.OpenComponent<MudItem>(78);
+				details.AddComponentParameter(79, "xs", 4);
+				details.AddComponentParameter(80, "Class", "d-inline");
+				details.AddAttribute(81, "ChildContent", (RenderFragment)(action =>
+				{
+					action.OpenComponent<MudButton>(82);
+					action.AddComponentParameter(83, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnReturnClick.InvokeAsync(Model)));
+					action.AddComponentParameter(84, "FullWidth", true);
+					action.AddComponentParameter(85, "Color", Color.Primary);
+					action.AddComponentParameter(86, "Variant", Variant.Filled);
+					action.AddAttribute(87, "ChildContent", (RenderFragment)(text => text.AddContent(88, "Zwrot")));
+					action.CloseComponent();
 				}));
 				details.CloseComponent();
 			}));
