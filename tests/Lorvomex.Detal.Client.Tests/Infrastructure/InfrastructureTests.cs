@@ -24,12 +24,12 @@ using Lorvomex.Detal.Server.Shared.Wrappers;
 using Lorvomex.Detal.Windows.Infrastructure;
 using zaltelin.Fiscalization.Abstractions.Enums;
 using Xunit;
+using static Lorvomex.Detal.Client.Tests.Infrastructure.DevicePeers;
 
 namespace Lorvomex.Detal.Client.Tests.Infrastructure;
 
 public class InfrastructureTests : IDisposable
 {
-    private const char FS = '\x1C', GS = '\x1D', RS = '\x1E', STX = '\x02', ETX = '\x03';
     private readonly string dir = Directory.CreateTempSubdirectory().FullName;
     private readonly ICurrentCompanyService company = Fake<ICurrentCompanyService>.Create(("CompanyId", (int?)1));
 
@@ -50,9 +50,6 @@ public class InfrastructureTests : IDisposable
         foreach (var (service, instance) in replaced) services.AddSingleton(service, instance);
         return services.BuildServiceProvider();
     }
-
-    private static async Task<string> LocalInterfaceId(IMediator mediator)
-        => (await mediator.Send(new RetrieveLocalInterfacesQuery())).Data.First().InterfaceID.ToString();
 
     [Fact]
     public async Task Company_is_added_listed_edited_and_deleted_in_LiteDB()
@@ -144,36 +141,6 @@ public class InfrastructureTests : IDisposable
         Assert.Equal("AUTH01", result.TerminalData.AuthorizationCode);
         Assert.Contains($"21{FS}1{FS}1{FS}1234", requests);
     }
-
-    private static async Task<string?> ReadFrame(NetworkStream stream, byte last, int trailing = 1)
-    {
-        var frame = new List<byte>();
-        var b = new byte[1];
-        while (await stream.ReadAsync(b) == 1)
-        {
-            frame.Add(b[0]);
-            if (frame.Count > trailing && frame[^(trailing + 1)] == last) return Encoding.Latin1.GetString(frame.ToArray());
-        }
-        return null;
-    }
-
-    // Drukarka na 127.0.0.1 dla protokołu: odpowiedź na tabelę PTU i na pozostałe polecenia paragonu.
-    private static string PrinterReply(Protocol protocol, string frame) => protocol switch
-    {
-        Protocol.Posnet => STX + (frame[1..].Split('\t')[0] switch
-        {
-            "sfsk" => "sfsk\tva23,00\tvb8,00\tvc5,00\tvd0,00\tve100,00\tvf101,00\tvg101,00\t",
-            "scnt" => "scnt\thn123\tbt45\tnuABC12345678\t",
-            var cmd => cmd + "\t"
-        }) + "#0000" + ETX,
-        _ => STX + frame[1..frame.IndexOf(FS)] + FS + (frame[1..frame.IndexOf(FS)] switch
-        {
-            "1" => $"{GS}AA23,00{RS}B8,00{RS}C5,00{RS}D0,00{RS}E={RS}F?{RS}G?",
-            "4" => GS + "ABC123",
-            "3" => GS + "45",
-            _ => ""
-        }) + "0000" + ETX
-    };
 
     [Theory]
     [InlineData(Protocol.Posnet, "trline\tnaMleko A\tvt0\tpr349\til2\t")]
