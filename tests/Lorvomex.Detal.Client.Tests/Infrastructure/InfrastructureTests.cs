@@ -24,12 +24,12 @@ using Lorvomex.Detal.Server.Shared.Wrappers;
 using Lorvomex.Detal.Windows.Infrastructure;
 using zaltelin.Fiscalization.Abstractions.Enums;
 using Xunit;
+using static Lorvomex.Detal.Client.Tests.Infrastructure.DevicePeer;
 
 namespace Lorvomex.Detal.Client.Tests.Infrastructure;
 
 public class InfrastructureTests : IDisposable
 {
-    private const char FS = '\x1C', GS = '\x1D', RS = '\x1E', STX = '\x02', ETX = '\x03';
     private readonly string dir = Directory.CreateTempSubdirectory().FullName;
     private readonly ICurrentCompanyService company = Fake<ICurrentCompanyService>.Create(("CompanyId", (int?)1));
 
@@ -102,100 +102,44 @@ public class InfrastructureTests : IDisposable
     [InlineData("1", false)]
     public async Task Card_payment_goes_through_an_eService_terminal_and_comes_back_mapped(string transactionResult, bool accepted)
     {
-        using var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var requests = new List<string>();
-        var peer = Task.Run(async () =>
+        bool started = false;
+        int polls = 0;
+        using var terminal = DevicePeer.EService(data =>
         {
-            using var tcp = await listener.AcceptTcpClientAsync();
-            var stream = tcp.GetStream();
-            bool started = false;
-            int polls = 0;
-            while (await ReadFrame(stream, 3) is { } frame)
+            started |= data.StartsWith("21");
+            return data.Split(FS)[0] switch
             {
-                var data = frame[1..^2];
-                requests.Add(data);
-                started |= data.StartsWith("21");
-                var reply = data.Split(FS)[0] switch
-                {
-                    "20" when !started => $"20{FS}0{FS}0",
-                    "20" => ++polls == 1 ? $"20{FS}0{FS}1{FS}0{FS}16,1,1,0,Zbliz karte" : $"20{FS}0{FS}6",
-                    "21" => $"21{FS}0",
-                    _ => $"22{FS}0{FS}1{FS}{transactionResult}{FS}AUTH01" + new string(',', 33) + "DF05022512"
-                };
-                var bytes = Encoding.ASCII.GetBytes(reply);
-                byte[] framed = [2, .. bytes, 3, bytes.Aggregate((byte)3, (lrc, b) => (byte)(lrc ^ b))];
-                await stream.WriteAsync(framed);
-            }
+                "20" when !started => $"20{FS}0{FS}0",
+                "20" => ++polls == 1 ? $"20{FS}0{FS}1{FS}0{FS}16,1,1,0,Zbliz karte" : $"20{FS}0{FS}6",
+                "21" => $"21{FS}0",
+                _ => $"22{FS}0{FS}1{FS}{transactionResult}{FS}AUTH01" + new string(',', 33) + "DF05022512"
+            };
         });
         POSSettingsModel settings = null!;
         using var client = Client((typeof(ITerminalConfigurationService), Fake<ITerminalConfigurationService>.Create(("GetTerminalConfigurationAsync", (Func<Task<POSSettingsModel>>)(() => Task.FromResult(settings))))),
             (typeof(IFiscalPrinterService), Fake<IFiscalPrinterService>.Create()));
-        settings = new POSSettingsModel { Protocol = POSSettingsModel.TerminalModelType.EService, TerminalIp = "127.0.0.1", TerminalPort = ((IPEndPoint)listener.LocalEndpoint).Port,
+        settings = new POSSettingsModel { Protocol = POSSettingsModel.TerminalModelType.EService, TerminalIp = "127.0.0.1", TerminalPort = terminal.Port,
             LocalInterfaceId = await LocalInterfaceId(client.GetRequiredService<IMediator>()), Timeout = 20 };
         var payments = client.GetRequiredService<IPaymentService>();
 
         await payments.InitializeAsync();
         var result = await payments.SendCardPaymentAsync(12.34m, msg: new Progress<PaymentStatusMessage>());
         ((IDisposable)payments).Dispose();
-        listener.Stop();
 
         Assert.Equal(accepted, result.Succedeed);
         Assert.Equal("AUTH01", result.TerminalData.AuthorizationCode);
-        Assert.Contains($"21{FS}1{FS}1{FS}1234", requests);
+        Assert.Contains($"21{FS}1{FS}1{FS}1234", terminal.Requests);
     }
-
-    private static async Task<string?> ReadFrame(NetworkStream stream, byte last, int trailing = 1)
-    {
-        var frame = new List<byte>();
-        var b = new byte[1];
-        while (await stream.ReadAsync(b) == 1)
-        {
-            frame.Add(b[0]);
-            if (frame.Count > trailing && frame[^(trailing + 1)] == last) return Encoding.Latin1.GetString(frame.ToArray());
-        }
-        return null;
-    }
-
-    // Drukarka na 127.0.0.1 dla protokołu: odpowiedź na tabelę PTU i na pozostałe polecenia paragonu.
-    private static string PrinterReply(Protocol protocol, string frame) => protocol switch
-    {
-        Protocol.Posnet => STX + (frame[1..].Split('\t')[0] switch
-        {
-            "sfsk" => "sfsk\tva23,00\tvb8,00\tvc5,00\tvd0,00\tve100,00\tvf101,00\tvg101,00\t",
-            "scnt" => "scnt\thn123\tbt45\tnuABC12345678\t",
-            var cmd => cmd + "\t"
-        }) + "#0000" + ETX,
-        _ => STX + frame[1..frame.IndexOf(FS)] + FS + (frame[1..frame.IndexOf(FS)] switch
-        {
-            "1" => $"{GS}AA23,00{RS}B8,00{RS}C5,00{RS}D0,00{RS}E={RS}F?{RS}G?",
-            "4" => GS + "ABC123",
-            "3" => GS + "45",
-            _ => ""
-        }) + "0000" + ETX
-    };
 
     [Theory]
     [InlineData(Protocol.Posnet, "trline\tnaMleko A\tvt0\tpr349\til2\t")]
     [InlineData(Protocol.Elzab, "11\u001CAMleko A\u001EB2,00\u001ECA")]
     public async Task Fiscal_printer_service_picks_the_driver_of_the_protocol_and_prints_the_receipt(Protocol protocol, string line)
     {
-        using var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var frames = new List<string>();
-        var peer = Task.Run(async () =>
-        {
-            using var tcp = await listener.AcceptTcpClientAsync();
-            var stream = tcp.GetStream();
-            while (await ReadFrame(stream, 3, 0) is { } frame)
-            {
-                lock (frames) frames.Add(frame);
-                await stream.WriteAsync(Encoding.Latin1.GetBytes(PrinterReply(protocol, frame)));
-            }
-        });
+        using var printerPeer = DevicePeer.Printer(protocol);
         FiscalPrinterSettingsModel settings = null!;
         using var client = Client((typeof(IFiscalPrinterConfigurationService), Fake<IFiscalPrinterConfigurationService>.Create(("GetConfigurationAsync", (Func<Task<FiscalPrinterSettingsModel>>)(() => Task.FromResult(settings))))));
-        settings = new FiscalPrinterSettingsModel { Protocol = protocol, PrinterIP = "127.0.0.1", PrinterPort = ((IPEndPoint)listener.LocalEndpoint).Port,
+        settings = new FiscalPrinterSettingsModel { Protocol = protocol, PrinterIP = "127.0.0.1", PrinterPort = printerPeer.Port,
             PageCoding = PageCoding.DrukarkaWindows1250, LocalInterfaceId = await LocalInterfaceId(client.GetRequiredService<IMediator>()) };
         using var printer = ActivatorUtilities.CreateInstance<FiscalPrinterService>(client);
         var milk = Fake<IFiscalReceiptPosition>.Create(("VatRateCode", "A"), ("VatRateValue", 0.23m), ("FiscalName", "Mleko"), ("Price", 3.49m), ("Quantity", 2m), ("DiscountValueGross", 0m));
@@ -203,11 +147,10 @@ public class InfrastructureTests : IDisposable
 
         var result = await printer.PrintReceipt([milk], [cash], null!, null!, []);
         printer.Disconnect();
-        listener.Stop();
 
         Assert.True(result!.Succeded);
         Assert.Equal(protocol, printer.CurrentProtocol);
-        Assert.Contains(frames, f => f.Contains(line));
+        Assert.Contains(printerPeer.Requests, f => f.Contains(line));
     }
 
     [Fact]
