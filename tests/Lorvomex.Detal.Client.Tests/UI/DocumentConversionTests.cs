@@ -1,7 +1,4 @@
 using System.Collections.Concurrent;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using Bunit;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -22,7 +19,8 @@ using Lorvomex.Detal.Server.Application.Features.WarehouseDocuments.Commands;
 using Lorvomex.Detal.Server.Shared.WellKnown;
 using zaltelin.Fiscalization.Abstractions.Enums;
 using Xunit;
-using static Lorvomex.Detal.Client.Tests.Infrastructure.DevicePeers;
+using Lorvomex.Detal.Client.Tests.Infrastructure;
+using static Lorvomex.Detal.Client.Tests.Infrastructure.DevicePeer;
 using static Lorvomex.Detal.Server.Application.Features.Products.Responses.RetrieveProductsQueryResponse;
 
 namespace Lorvomex.Detal.Client.Tests.UI;
@@ -93,28 +91,13 @@ public class DocumentConversionTests : ScreenContext
     [Fact]
     public async Task Sale_turned_into_an_invoice_is_issued_printed_on_the_printer_and_marked_fiscalized()
     {
-        using var printer = new TcpListener(IPAddress.Loopback, 0);
-        printer.Start();
-        var frames = new ConcurrentQueue<string>();
-        _ = Task.Run(async () =>
-        {
-            while (await printer.AcceptTcpClientAsync() is { } tcp)
-                _ = Task.Run(async () =>
-                {
-                    using var stream = tcp.GetStream();
-                    while (await ReadFrame(stream, 3, 0) is { } frame)
-                    {
-                        frames.Enqueue(frame);
-                        await stream.WriteAsync(Encoding.Latin1.GetBytes(PrinterReply(Protocol.Posnet, frame)));
-                    }
-                });
-        });
+        using var printer = DevicePeer.Printer(Protocol.Posnet);
         await using var server = await Server();
         var screen = await Sale(server, Goods);
         // Drukarka skonfigurowana w ustawieniach stanowiska: po połączeniu sprzedaż gotówkowa jest dostępna.
         await ctx.Services.GetRequiredService<IFiscalPrinterConfigurationService>().SaveConfigurationAsync(new FiscalPrinterSettingsModel
         {
-            Protocol = Protocol.Posnet, PrinterIP = "127.0.0.1", PrinterPort = ((IPEndPoint)printer.LocalEndpoint).Port, PageCoding = PageCoding.DrukarkaWindows1250,
+            Protocol = Protocol.Posnet, PrinterIP = "127.0.0.1", PrinterPort = printer.Port, PageCoding = PageCoding.DrukarkaWindows1250,
             LocalInterfaceId = await LocalInterfaceId(ctx.Services.GetRequiredService<MediatR.IMediator>())
         });
         screen.WaitForAssertion(() => Assert.False(screen.Find("#sell-cash-button").HasAttribute("disabled")), TimeSpan.FromSeconds(5));
@@ -129,9 +112,9 @@ public class DocumentConversionTests : ScreenContext
         screen.WaitForAssertion(() => Assert.Equal(2, received.Count), TimeSpan.FromSeconds(10));
         var invoice = Assert.IsType<IssueInvoiceCommand>(received.First());
         Assert.Equal((42, 500m, AppEnums.PaymentType.Cash), (invoice.Buyer!.Id, invoice.ValueGross, Assert.Single(invoice.Payments).PaymentType));
-        Assert.Contains(frames, f => f.Contains("trfvnumber\tnbFV/1/2026\t"));
-        Assert.Contains(frames, f => f.Contains("trfvbuyer\tnaFirma Sp. z o.o.\tni" + Nip + "\t"));
-        Assert.Contains(frames, f => f.Contains("trline\tnaRower A\tvt0\tpr50000\t"));
+        Assert.Contains(printer.Requests, f => f.Contains("trfvnumber\tnbFV/1/2026\t"));
+        Assert.Contains(printer.Requests, f => f.Contains("trfvbuyer\tnaFirma Sp. z o.o.\tni" + Nip + "\t"));
+        Assert.Contains(printer.Requests, f => f.Contains("trline\tnaRower A\tvt0\tpr50000\t"));
         var (id, fiscalized) = Assert.IsType<(int, FiscalizeInvoiceCommand)>(received.Last());
         Assert.Equal((7, 123, "ABC12345678"), (id, fiscalized.FiscalNumber, fiscalized.FiscalPrinterNumber));
         screen.WaitForAssertion(() => Assert.Empty(screen.FindComponents<SaleDocumentPosition>()), TimeSpan.FromSeconds(5));
