@@ -50,7 +50,7 @@ public class ModuleSqlVersionRepository : IModuleSqlVersionRepository
             var procName = $"{tableDef.Schema}.{tableDef.Name}_RetrieveByModuleGuid";
 
             return dapperRepository.Retrieve<ModuleSqlVersion?>(procName, parameters);
-        } catch
+        } catch (SqlException e) when (e.Number == 2812)
         {
             return null;
         }
