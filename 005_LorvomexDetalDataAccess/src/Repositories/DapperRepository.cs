@@ -235,9 +235,9 @@ namespace Lorvomex.Detal.DataAccess.Repositories
                     case SqlDbType.Decimal:
                         dbParam.Value = dapperParameters.Get<decimal>(dbParam.ParameterName);
                         break;
-                    // SQL float = C# decimal
+                    // SQL float = C# double
                     case SqlDbType.Float:
-                        dbParam.Value = dapperParameters.Get<decimal>(dbParam.ParameterName);
+                        dbParam.Value = dapperParameters.Get<double>(dbParam.ParameterName);
                         break;
                     // SQL varchar = C# string
                     case SqlDbType.VarChar:
