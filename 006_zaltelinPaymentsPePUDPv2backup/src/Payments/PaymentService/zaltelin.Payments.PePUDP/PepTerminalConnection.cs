@@ -676,6 +676,7 @@ namespace zaltelin.Payments.PePUDP
 
             if (disposing)
             {
+                tokenSource?.Cancel();
                 if (inUdpClient != null)
                 {
                     inUdpClient.Close();
