@@ -567,6 +567,10 @@ namespace zaltelin.Payments.PePUDP.Services
 						rowData = helper.Process(rowData, progressInformation.AdditionalData);
 						break;
 					}
+					if (i == 4)
+					{
+						return;
+					}
 				}
 			} while (!String.IsNullOrEmpty(rowData));
 
