@@ -169,7 +169,7 @@ namespace zaltelin.Payments.eService.Services
 
             stringBuilder.Append(((int)JobIdentifier.TransactionAnalysisDetails).ToString());
             stringBuilder.Append(Convert.ToChar(ConstFlags.FS));
-            stringBuilder.Append("1");
+            stringBuilder.Append(cashRegisterNumber);
             stringBuilder.Append(Convert.ToChar(ConstFlags.FS));
             stringBuilder.Append(transactoionIndex.ToString());
 
@@ -187,7 +187,7 @@ namespace zaltelin.Payments.eService.Services
 
             stringBuilder.Append(((int)JobIdentifier.TransactionEnd).ToString());
             stringBuilder.Append(Convert.ToChar(ConstFlags.FS));
-            stringBuilder.Append("1");
+            stringBuilder.Append(cashRegisterNumber);
 
             return stringBuilder.ToString();
         }
@@ -204,7 +204,7 @@ namespace zaltelin.Payments.eService.Services
 
             stringBuilder.Append(((int)JobIdentifier.SummaryReport).ToString());
             stringBuilder.Append(Convert.ToChar(ConstFlags.FS));
-            stringBuilder.Append("1");
+            stringBuilder.Append(cashRegisterNumber);
             stringBuilder.Append(Convert.ToChar(ConstFlags.FS));
             stringBuilder.Append("00");
 
