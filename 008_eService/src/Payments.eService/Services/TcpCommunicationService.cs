@@ -132,7 +132,7 @@ namespace zaltelin.Payments.eService.Services
 
                             result.Append(Encoding.GetEncoding("windows-1250").GetString(readBuffer, 0, numberOfBytesRead));
                         }
-                        while (stream.DataAvailable);
+                        while (numberOfBytesRead > 0 && (stream.DataAvailable || result.ToString().IndexOf('\u0003') == -1));
                         logger?.LogDebug("<--" + PrepareLogMessage(readBuffer));
                         isLastSendDataSucceeded = true;
                         return result.ToString();
