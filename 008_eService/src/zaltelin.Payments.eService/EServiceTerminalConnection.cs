@@ -97,7 +97,7 @@ namespace zaltelin.Payments.eService
                     _logger.LogDebug($"Pomyślnie odnowiono połączenie z terminalem działającym na adresie IP {TerminalInterface}");
                     tokenSource = new CancellationTokenSource();
                 }
-                return true;
+                return result;
             }
             catch (Exception ex)
             {
@@ -281,7 +281,7 @@ namespace zaltelin.Payments.eService
                 do
                 {
                     details = await TransactionReportTransactionDetails(i++);
-                } while (details.TransactionCompletionStatus != CompletionStatus.RequestedDataNotAvailable);
+                } while (details.TransactionCompletionStatus != CompletionStatus.RequestedDataNotAvailable && details.TransactionCompletionStatus != CompletionStatus.GenericError);
                 var result = await TransactionReportTotalSummary();
                 result.DailyReportData.NumberOfFirstTransaction = printoutHeader.DailyReportData.NumberOfFirstTransaction;
                 result.DailyReportData.NumberOfLastTransaction = printoutHeader.DailyReportData.NumberOfLastTransaction;
@@ -445,7 +445,7 @@ namespace zaltelin.Payments.eService
                 var msg = transactionContentService.PrepareMessage(prompt);
                 string response = await tcpCommunicationService.SendDataAsync(msg, _logger);
                 var terminaldata = messageParseService.Create(response);
-                return true;
+                return terminaldata.TransactionCompletionStatus == CompletionStatus.Successful;
             }
             catch (Exception)
             {
@@ -558,10 +558,10 @@ namespace zaltelin.Payments.eService
                         do
                         {
                             batcheData = await this.ReadBatchData(transactionIndex++);
-                        } while (batcheData.TransactionCompletionStatus != CompletionStatus.RequestedDataNotAvailable);
+                        } while (batcheData.TransactionCompletionStatus != CompletionStatus.RequestedDataNotAvailable && batcheData.TransactionCompletionStatus != CompletionStatus.GenericError);
                         await this.BatchSummary();
                         status = await this.ReadStatus();
-                    } while (status.TransactionStatus != TransactionStatus.Ready);
+                    } while (status.TransactionStatus != TransactionStatus.Ready && batcheData.TransactionCompletionStatus != CompletionStatus.GenericError);
                 }
             }
         }
