@@ -19,7 +19,7 @@ public class PermissionUtils : IPermissionUtils
     public void Install<TPerm>()
         where TPerm : struct, Enum
     {
-        var perms = Enum.GetValues<TPerm>().Distinct().ToList().ConvertAll(x => (Permission) Convert.ChangeType(x, typeof(Permission)));
+        var perms = Enum.GetValues<TPerm>().Distinct().ToList().ConvertAll(x => (Permission) Enum.ToObject(typeof(Permission), x));
         foreach (var perm in perms)
         {
             denormalized!.Add(new PermissionDenormalized(perm));
