@@ -1107,7 +1107,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
 
             if (model.ProductQuantity > 0)
             {
-                frame = frame.AddBytes(CRC16CCITT.GetBytes(@"il")).AddBytes(CRC16CCITT.GetBytes(model.ProductQuantity.ToString())).AddTab();
+                frame = frame.AddBytes(CRC16CCITT.GetBytes(@"il")).AddBytes(CRC16CCITT.GetBytes(model.ProductQuantity.ToString(CultureInfo.InvariantCulture))).AddTab();
             }
 
             if (!string.IsNullOrEmpty(model.ProductDescription))
@@ -1315,7 +1315,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
             }
 
             var bytes = frame.ToArray();
-            Send(CRC16CCITT.PrepareMessage(bytes));
+            SendFormCommand(bytes, endFormOnError: false);
         }
 
         private void FormLine(string lineNumber, string lineData = null)
@@ -1328,7 +1328,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
             }
 
             var bytes = frame.ToArray();
-            Send(CRC16CCITT.PrepareMessage(bytes));
+            SendFormCommand(bytes);
         }
 
         private void FormFormattedLine(string lineData)
@@ -1341,7 +1341,21 @@ namespace zaltelin.Fiscalization.PosnetOnline
             }
 
             var bytes = frame.ToArray();
-            Send(CRC16CCITT.PrepareMessage(bytes));
+            SendFormCommand(bytes);
+        }
+
+        private void SendFormCommand(byte[] bytes, bool endFormOnError = true)
+        {
+            string respose = Send(CRC16CCITT.PrepareMessage(bytes));
+            var error = Error(respose);
+            if (error != null)
+            {
+                if (endFormOnError)
+                {
+                    try { FormEnd(); } catch (Exception) { }
+                }
+                throw new FiscalizationServicePrintReceiptErrorException(error, respose);
+            }
         }
 
         private static string FormatedLine(string left, string center, string right, int width = 39)
@@ -1372,7 +1386,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
         private void FormEnd()
         {
             var frame = Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(new List<byte>() { }, CRC16CCITT.GetBytes(@"formend")).AddTab(), CRC16CCITT.GetBytes(@"fn")).AddBytes(CRC16CCITT.GetBytes("200")).AddTab().ToArray();
-            Send(CRC16CCITT.PrepareMessage(frame));
+            SendFormCommand(frame, endFormOnError: false);
         }
 
         private string ConfigureFooter(FooterConfig model)
