@@ -12,7 +12,7 @@ public static class Extensions
     public static string ToDecimalString(this decimal value)
     {
         return value - Math.Floor(value) > 0
-            ? value.ToString("#.##").Replace(',', '.')
+            ? value.ToString("0.##").Replace(',', '.')
             : Convert.ToInt32(value).ToString();
     }
 
