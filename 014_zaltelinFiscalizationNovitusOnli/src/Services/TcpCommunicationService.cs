@@ -125,15 +125,22 @@ public class TcpCommunicationService : INovitusCommunicationsService, IDisposabl
                 var readBuffer = new byte[1024];
                 var stringBuilder = new StringBuilder();
                 int numberOfBytesRead = 0;
+                int idleMilliseconds = 0;
                 // Nie można sprawdzać CanRead, a ReadTimeout sprawia, że przez okres timeoutu zajmuje mi wątek nawet po przesłaniu odpowiedzi, bo nie zostanie ciągnięte. Musiałem tu zrobić lekki hack, także jeżeli masz coś w buforze to będzie to odblokowywać.
                 do
                 {
                     if (!stream.DataAvailable)
                     {
+                        if (idleMilliseconds >= stream.ReadTimeout)
+                        {
+                            throw new SocketException((int)SocketError.TimedOut);
+                        }
                         Thread.Sleep(1000);
+                        idleMilliseconds += 1000;
                     }
                     else
                     {
+                        idleMilliseconds = 0;
                         numberOfBytesRead = stream.Read(readBuffer, 0, readBuffer.Length);
                         stringBuilder.Append(Encoding.ASCII.GetString(readBuffer, 0, numberOfBytesRead));
                     }
@@ -165,6 +172,7 @@ public class TcpCommunicationService : INovitusCommunicationsService, IDisposabl
                 var stream = client.GetStream();
 
                 stream.WriteByte(data);
+                stream.ReadTimeout = 5000;
 
                 if (!stream.CanRead)
                 {
