@@ -1517,7 +1517,7 @@ namespace zaltelin.Fiscalization.NovitusOnline
             }
 
             var status = this.GetExtendedStatus();
-            return new FiscalizationResult<CountersStatus>(null, new CountersStatus { IdentificationNumber = this.uniqueNumber, LastReceiptNumber = status.LastReceiptNumber });
+            return new FiscalizationResult<CountersStatus>(null, new CountersStatus { IdentificationNumber = this.uniqueNumber, LastReceiptNumber = status?.LastReceiptNumber ?? 0 });
 
         }
 
