@@ -36,6 +36,7 @@ public class Settings : ComponentBase
 	private readonly bool[] isInvalid = new bool[4];
 	private readonly bool[] isValidationRendered = new bool[4];
 	private int selectedTabIndex = 0;
+	private bool settingsLoaded;
 	private MudForm mudForm = default!;
 	private MudTable<AdditionalPaymentMethodModel> tableAdditionalPayments = default!;
 	private MudTable<GiftCardModel> tableGiftCards = default!;
@@ -72,6 +73,12 @@ public class Settings : ComponentBase
 
 	private async Task Submit()
 	{
+		if (!settingsLoaded)
+		{
+			Snackbar.Add("Nie wczytano ustawień, zapis jest niemożliwy", Severity.Error);
+			return;
+		}
+
 		await mudForm.Validate();
 
 		if (await ModelValidator.ValidateAsync(Model) is { IsValid: false } validationResult)
@@ -224,8 +231,11 @@ public class Settings : ComponentBase
 		var response = await Mediator.Send(new RetrieveAllSettingsQuery());
 		if (!response.IsSuccess)
 		{
+			Snackbar.Add("Wystąpił błąd podczas wczytywania ustawień", Severity.Error);
 			return;
 		}
+
+		settingsLoaded = true;
 
 		Model.ClientNumber = SettingsFinder.FindStringValue(response.Data.Settings, CLIENT_NUMBER);
 		Model.AccountManagerName = SettingsFinder.FindStringValue(response.Data.Settings, ACCOUNT_MANAGER_NAME);
