@@ -163,7 +163,7 @@ namespace Lorvomex.Detal.Server.WebApi.Pages.Setup
             if (Error.HasValue)
             {
                 var message = HttpContextAccessor.HttpContext.Session.Get("messages");
-                var messageString = System.Text.Encoding.UTF8.GetString(message);
+                var messageString = message == null ? "[]" : System.Text.Encoding.UTF8.GetString(message);
                 var list = System.Text.Json.JsonSerializer.Deserialize<System.Collections.Generic.List<string>>(messageString);
                 await DialogService.ShowAsync<SetupError>($"Błąd {Error}", new DialogParameters {
                     { "Error", Error.Value },
