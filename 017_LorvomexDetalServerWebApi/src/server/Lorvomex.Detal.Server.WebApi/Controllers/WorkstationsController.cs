@@ -99,6 +99,7 @@ public class WorkstationsController(IMediator mediator) : ControllerBase
     /// Pobiera ustawienia stanowiska o podanym ID.
     /// </summary>
     /// <param name="workstationId">Id stanowiska</param>
+    [JwtAuthorize]
     [HttpGet]
     [Route("{workstationId:int}")]
     public async Task<IActionResult> Get(int workstationId)
