@@ -343,7 +343,15 @@ namespace zaltelin.Fiscalization.ElzabSTX
             var printout = new Printout();
             build(printout);
             Command(StxCommand.NonFiscalBegin);
-            printout.Lines.ForEach(x => Command(StxCommand.NonFiscalLine, x.Text, x.Bold, x.Center));
+            try
+            {
+                printout.Lines.ForEach(x => Command(StxCommand.NonFiscalLine, x.Text, x.Bold, x.Center));
+            }
+            catch
+            {
+                try { Command(StxCommand.NonFiscalEnd); } catch (Exception) { }
+                throw;
+            }
             return Command(StxCommand.NonFiscalEnd);
         });
 
