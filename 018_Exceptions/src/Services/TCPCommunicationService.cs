@@ -164,10 +164,9 @@ namespace zaltelin.Fiscalization.ElzabSTX.Services
 
                     do
                     {
-                        if (!stream.DataAvailable)
+                        if (!stream.DataAvailable && !client.Client.Poll(stream.ReadTimeout * 1000, SelectMode.SelectRead))
                         {
-                            Thread.Sleep(1000);
-                            continue;
+                            throw new SocketException((int)SocketError.TimedOut);
                         }
 
                         numberOfBytesRead = stream.Read(buffer, 0, buffer.Length);
