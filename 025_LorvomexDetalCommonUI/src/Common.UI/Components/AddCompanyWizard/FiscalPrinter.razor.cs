@@ -146,7 +146,7 @@ namespace Lorvomex.Detal.Common.UI.Components.AddCompanyWizard
             builder.AddComponentParameter(13, "ValueChanged", EventCallback.Factory.Create<RetrieveFiscalProtocolsQueryResponse>(this, value => WizardModel.Protocol = value));
             builder.AddAttribute(14, "ChildContent", (RenderFragment)(listBuilder =>
             {
-                foreach (var item in Protocols)
+                foreach (var item in Protocols ?? Enumerable.Empty<RetrieveFiscalProtocolsQueryResponse>())
                 {
                     listBuilder.OpenComponent<MudSelectItem<RetrieveFiscalProtocolsQueryResponse>>(15);
                     listBuilder.AddComponentParameter(16, "Value", item);
@@ -175,7 +175,7 @@ namespace Lorvomex.Detal.Common.UI.Components.AddCompanyWizard
             builder.AddComponentParameter(32, "ValueChanged", EventCallback.Factory.Create<RetrievePageCodingQueryResponse>(this, value => WizardModel.PageCoding = value));
             builder.AddAttribute(33, "ChildContent", (RenderFragment)(listBuilder =>
             {
-                foreach (var item in PageCodings)
+                foreach (var item in PageCodings ?? Enumerable.Empty<RetrievePageCodingQueryResponse>())
                 {
                     listBuilder.OpenComponent<MudSelectItem<RetrievePageCodingQueryResponse>>(34);
                     listBuilder.AddComponentParameter(35, "Value", item);
@@ -216,7 +216,7 @@ namespace Lorvomex.Detal.Common.UI.Components.AddCompanyWizard
             builder.AddComponentParameter(61, "ValueChanged", EventCallback.Factory.Create<RetrieveLocalInterfacesQueryResponse>(this, value => WizardModel.LocalIpAddress = value));
             builder.AddAttribute(62, "ChildContent", (RenderFragment)(listBuilder =>
             {
-                foreach (var item in LocalIpAddresses)
+                foreach (var item in LocalIpAddresses ?? Enumerable.Empty<RetrieveLocalInterfacesQueryResponse>())
                 {
                     listBuilder.OpenComponent<MudSelectItem<RetrieveLocalInterfacesQueryResponse>>(63);
                     listBuilder.AddComponentParameter(64, "Value", item);
