@@ -210,7 +210,7 @@ namespace Lorvomex.Detal.Common.UI.Pages
                 if (string.IsNullOrEmpty(SearchPhrase))
                     Categories.AddRange(CategoriesDataSource);
                 else
-                    Categories.AddRange(CategoriesDataSource.Where(x => x.SearchName.Contains(SearchPhrase, StringComparison.InvariantCultureIgnoreCase)));
+                    Categories.AddRange(CategoriesDataSource.Where(x => x.SearchName.Contains(SearchPhrase.RemoveDiacritics(), StringComparison.InvariantCultureIgnoreCase)));
             }
             finally
             {
