@@ -186,7 +186,7 @@ namespace Lorvomex.Detal.Common.UI.Pages.SubPages
                         answer = await this.DialogMessageService.ShowQuestionDialog(CustomizableDialogType.Warning,
                             question: "Problem z zamknięciem dnia! Sprawdź status na terminalu",
                             title: "Zamknięcie dnia",
-                            cancelText: "Tak", submitText: "Nie",
+                            cancelText: "Nie", submitText: "Tak",
                             additionalText: "Czy chcesz wydrukować zamknięcie dnia?");
                         
                     }
@@ -208,6 +208,7 @@ namespace Lorvomex.Detal.Common.UI.Pages.SubPages
             }
             catch (Exception)
             {
+                await DialogMessageService.Error("Problem z zamknięciem dnia! Sprawdź status na terminalu", "Zamknięcie dnia");
                 return;
             }
             finally
