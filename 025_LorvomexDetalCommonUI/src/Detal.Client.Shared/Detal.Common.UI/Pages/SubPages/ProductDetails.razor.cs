@@ -130,8 +130,8 @@ namespace Lorvomex.Detal.Common.UI.Pages.SubPages
 					ProductDetailsViewModel productDetail = ProductDetail;
 					productDetail.ProductGroup = ((productGroups != null) ? productGroups.FirstOrDefault((ProductGroup x) => x.ErpId == productResult.Data.GroupId)?.Name : null) ?? string.Empty;
 					ProductDetail.EANCode = cnvUnit?.Barcodes?.FirstOrDefault((string x) => !string.IsNullOrEmpty(x));
-					ProductDetail.Price = Price.Value;
-					ProductDetail.VatRateCode = VatRate.Code;
+					ProductDetail.Price = Price != null ? Price.Value : default;
+					ProductDetail.VatRateCode = VatRate != null ? VatRate.Code : default;
 					ProductDetail.DefaultUnitMeasure = cnvUnit?.Value;
 					ProductDetail.Note = productResult.Data.Note;
 					ProductDetail.KindName = productsKinds?.FirstOrDefault((ProductKind x) => x.Id == productResult.Data.KindId)?.Name;
