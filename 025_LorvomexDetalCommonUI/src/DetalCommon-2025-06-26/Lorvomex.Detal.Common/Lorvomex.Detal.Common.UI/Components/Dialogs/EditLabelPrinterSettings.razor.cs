@@ -71,6 +71,7 @@ namespace Lorvomex.Detal.Common.UI.Components.Dialogs
 			catch (Exception e)
 			{
 				Logger.LogError(e, "Wystąpił błąd podczas otwierania ustawień drukarki etykiet");
+				Model = new LabelPrinterSettingsModel();
 			}
 			finally
 			{
