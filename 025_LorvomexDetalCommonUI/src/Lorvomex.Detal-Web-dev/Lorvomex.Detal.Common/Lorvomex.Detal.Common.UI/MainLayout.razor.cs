@@ -159,7 +159,11 @@ public class MainLayout : LayoutComponentBase
         showDecimals = pattern != null && (pattern.Contains(',') || pattern.Contains('.'));
 
 
-        if (openNumericKeyboard == true) return;
+        if (openNumericKeyboard == true)
+        {
+            StateHasChanged();
+            return;
+        }
 
         openNumericKeyboard = true;
         openKeyboard = false;
