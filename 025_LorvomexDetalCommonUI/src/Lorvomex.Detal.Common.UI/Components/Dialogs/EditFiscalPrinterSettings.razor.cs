@@ -118,7 +118,15 @@ public partial class EditFiscalPrinterSettings
             {
                 LocalIpError = null;
             }
-            if (!(string.IsNullOrEmpty(EncodingError) && string.IsNullOrEmpty(IpError) && string.IsNullOrEmpty(PortError) && string.IsNullOrEmpty(LocalIpError)))
+            if (SelectedProtocol == null)
+            {
+                ProtocolError = "Protokół jest wymagany";
+            }
+            else
+            {
+                ProtocolError = null;
+            }
+            if (!(string.IsNullOrEmpty(EncodingError) && string.IsNullOrEmpty(IpError) && string.IsNullOrEmpty(PortError) && string.IsNullOrEmpty(LocalIpError) && string.IsNullOrEmpty(ProtocolError)))
             {
                 return;
             }
