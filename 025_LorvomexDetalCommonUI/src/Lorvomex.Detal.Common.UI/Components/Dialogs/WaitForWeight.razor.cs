@@ -11,7 +11,7 @@ using Lorvomex.Detal.Common.Application.Interfaces;
 
 namespace Lorvomex.Detal.Common.UI.Components.Dialogs;
 
-public class WaitForWeight : ComponentBase
+public class WaitForWeight : ComponentBase, IDisposable
 {
 	[Parameter]
 	public CancellationTokenSource CancellationTokenSource { get; set; } = null!;
@@ -107,6 +107,11 @@ public class WaitForWeight : ComponentBase
 	{
 		CancellationTokenSource.Cancel(); // Dodajemy anulowanie tokenu
 		MudDialog.Cancel();
+	}
+
+	public void Dispose()
+	{
+		ScaleService.WeightRecived -= ScaleService_WeightRecived;
 	}
 
 	protected override void BuildRenderTree(RenderTreeBuilder builder)
