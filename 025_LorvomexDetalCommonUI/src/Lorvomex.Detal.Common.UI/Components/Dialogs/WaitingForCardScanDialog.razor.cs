@@ -93,6 +93,7 @@ public class WaitingForCardScanDialog : ComponentBase, IDisposable
 		if (disposing)
 		{
 			BarcodeScanner.NewBarcodeScanned -= BarcodeScanned;
+			ApplicationState.CanAddProductFromScannedBarCode = previousState;
 		}
 
 		isDisposed = true;
