@@ -101,6 +101,7 @@ namespace Lorvomex.Detal.Common.UI.Layouts
 				CompaniesList = new List<CompanyDataModel>();
 				var index = 0;
 
+				if (organisation.IsSuccess)
 				foreach (var item in organisation.Data.Companies)
 				{
 					var pom = new CompanyDataModel()
