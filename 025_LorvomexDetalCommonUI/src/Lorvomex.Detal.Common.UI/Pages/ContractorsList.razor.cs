@@ -121,7 +121,13 @@ public class ContractorsList : ComponentBase, IDisposable
 	public async Task RetrieveContractors()
 	{
 		if (isDisposed) return;
-		await RetrieveContractors(liveSearchGate.Begin());
+		var search = liveSearchGate.Begin();
+		await RetrieveContractors(search);
+		if (!isDisposed && search.IsCurrent && isLoading)
+		{
+			isLoading = false;
+			StateHasChanged();
+		}
 	}
 
 	private async Task RetrieveContractors(LatestSearchScope search)
