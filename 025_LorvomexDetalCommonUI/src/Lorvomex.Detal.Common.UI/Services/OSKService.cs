@@ -16,7 +16,7 @@ public class OSKService : IOSKService
 
     public void RaiseKeyboardShown()
     {
-        NumericKeyboardShown?.Invoke();
+        KeyboardShown?.Invoke();
     }
 
     public void RaiseNumericKeyboardShowing(string elementId, KeyboardShowingOptions options)
