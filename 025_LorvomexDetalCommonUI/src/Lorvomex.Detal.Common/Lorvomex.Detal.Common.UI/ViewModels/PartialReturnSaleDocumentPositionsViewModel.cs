@@ -53,7 +53,7 @@ public class PartialReturnSaleDocumentPositionsViewModel
     {
         if (ReturnQuantity < RecordQuantity)
         {
-            ReturnQuantity += quantity;
+            ReturnQuantity = Math.Min(ReturnQuantity + quantity, RecordQuantity);
         }
     }
 }
