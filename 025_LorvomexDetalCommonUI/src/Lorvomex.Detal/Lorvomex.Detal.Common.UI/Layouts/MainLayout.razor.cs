@@ -883,6 +883,7 @@ public partial class MainLayout : ComponentBase, IDisposable
 				}
 				catch (Exception ex)
 				{
+					paymentSucceeded = false;
 					await DialogMessageService.Error(ex.Message);
 				}
 			}
@@ -1465,9 +1466,9 @@ public partial class MainLayout : ComponentBase, IDisposable
 				await FinalizeInvoiceDocument(shouldPrintInvoice);
 			}
 		}
-		catch (Exception)
+		catch (Exception ex)
 		{
-
+			await DialogMessageService.Message($"Wystąpił nieoczekiwany błąd: {ex.Message}");
 		}
 	}
 
