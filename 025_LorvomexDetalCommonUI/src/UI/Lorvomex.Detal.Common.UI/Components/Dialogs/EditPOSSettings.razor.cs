@@ -85,6 +85,8 @@ public class EditPOSSettings : ComponentBase
 	{
 		try
 		{
+			IpError = PortError = TerminalNameError = TerminalKeyNameError = TerminalKeyPasswordError = TerminalKeyVersionError = null;
+
 			if (TerminalModel == POSSettingsModel.TerminalModelType.EService ||
 				TerminalModel == POSSettingsModel.TerminalModelType.PolCard)
 			{
@@ -153,6 +155,12 @@ public class EditPOSSettings : ComponentBase
 				{
 					TerminalKeyVersionError = null;
 				}
+			}
+
+			if (IpError != null || PortError != null || TerminalNameError != null ||
+				TerminalKeyNameError != null || TerminalKeyPasswordError != null || TerminalKeyVersionError != null)
+			{
+				return;
 			}
 
 			Model.LocalInterfaceId = SelectedAddress?.InterfaceID.ToString();
