@@ -200,12 +200,15 @@ public class ReleaseGiftCardCommandHandler : IRequestHandler<ReleaseGiftCardComm
                 {
                     _logger.LogError(
                         $"Wystąpił błąd podczas wystawiania wydania płatności dla wydania karty podarunkowej {request.CardNumber} o wartości {payment.PaymentValue} i typie {payment.PaymentType}.");
+                    throw new InvalidOperationException(
+                        $"Wystąpił błąd podczas wystawiania wydania płatności dla wydania karty podarunkowej {request.CardNumber} o wartości {payment.PaymentValue} i typie {payment.PaymentType}.");
                 }
             }
             catch (Exception e)
             {
                 _logger.LogError(e,
                     $"Wystąpił błąd podczas wystawiania wydania płatności dla wydania karty podarunkowej {request.CardNumber} o wartości {payment.PaymentValue} i typie {payment.PaymentType}.");
+                throw;
             }
         }
     }
