@@ -35,9 +35,9 @@ public class ServerApiTests(ServerApiTests.Server server) : ScreenContext, IClas
         var info = await mediator.Send(new CustomRetrieveSystemInformationQuery(server.Address));
         var login = await mediator.Send(new LoginCommand("admin", "haslo", 1));
 
-        // Błąd serwera (ExceptionResult: komunikat i stos) staje się wynikiem klienta z kodem serwera.
+        // Błąd serwera (ExceptionResult bez szczegółów wyjątku) staje się wynikiem klienta z kodem serwera.
         Assert.Equal((false, 500), (info.IsSuccess, info.ErrorCode));
-        Assert.StartsWith("Nie udało się odświeżyć bufora listy ustawień." + Environment.NewLine, info.Message);
+        Assert.Equal("Unexpected error occured while handling request", info.Message);
         Assert.False(login.IsSuccess);
         Assert.Contains("Lorvomex Detal Api nie zostało skonfigurowane", login.Message);
     }

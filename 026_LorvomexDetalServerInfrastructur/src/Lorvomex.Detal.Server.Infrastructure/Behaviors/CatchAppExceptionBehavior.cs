@@ -31,13 +31,21 @@ public class CatchAppExceptionBehavior<TRequest, TResponse> : IPipelineBehavior<
             {
                 response = failedResultFactory.CreateExceptionResponse<TResponse>(new List<string> { ex.Message });
             }
+            else
+            {
+                throw;
+            }
         }
         catch (Exception exception)
         {
             logger.LogCritical(exception, "Unexpected error occured while handling request {RequestName}", typeof(TRequest).Name);
             if (failedResultFactory.IsSupportedResponse<TResponse>())
             {
-                response = failedResultFactory.CreateExceptionResponse<TResponse>(new List<string> { exception.Message, exception.StackTrace });
+                response = failedResultFactory.CreateExceptionResponse<TResponse>(new List<string> { "Unexpected error occured while handling request" });
+            }
+            else
+            {
+                throw;
             }
         }
 
