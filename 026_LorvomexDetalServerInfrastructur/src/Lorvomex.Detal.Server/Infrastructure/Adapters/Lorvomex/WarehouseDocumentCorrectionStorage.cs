@@ -48,7 +48,8 @@ public class WarehouseDocumentCorrectionStorage : IWarehouseDocumentCorrectionSt
         VerifyWarehouseDocument(warehouseDocument, saleDocumentId);
 
         var correctionPlan = BuildPlan(warehouseDocument, positions);
-        var isFullyReturned = correctionPlan.All(x => x.CorrectedQuantity == 0m);
+        var isFullyReturned = correctionPlan.Count == warehouseDocument.Positions.Count()
+                              && correctionPlan.All(x => x.CorrectedQuantity == 0m);
         var operationDate = DateTime.Now.Date;
 
         var (sourceDocumentType, correctionDocumentType, correctionDocumentSerie) =
