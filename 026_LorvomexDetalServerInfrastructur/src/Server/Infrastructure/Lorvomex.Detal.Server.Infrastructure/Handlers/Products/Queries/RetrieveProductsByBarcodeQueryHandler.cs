@@ -31,7 +31,15 @@ public class RetrieveProductsByBarcodeQueryHandler : IRequestHandler<RetrievePro
     public async Task<IResult<RetrieveProductsQueryResponse>> Handle(RetrieveProductsByBarcodeQuery request, CancellationToken cancellationToken)
     {
         var workstation = currentWorkstation.Workstation();
+        if (workstation is null)
+        {
+            return Result<RetrieveProductsQueryResponse>.Fail("Unable to recognize workstation", 401);
+        }
         var settings = await workstationCache.GetSettings(workstation.Id);
+        if (settings is null)
+        {
+            return Result<RetrieveProductsQueryResponse>.Fail("Settings are not initialized", 30400);
+        }
         List<SqlParameter> parameters = new List<SqlParameter>()
             .AddParameter(new SqlParameter("@Barcode", SqlDbType.NVarChar) { Value = request.Barcode })
             .AddParameter(new SqlParameter("@WarehouseId", SqlDbType.Int) { Value = settings.WarehouseId });
