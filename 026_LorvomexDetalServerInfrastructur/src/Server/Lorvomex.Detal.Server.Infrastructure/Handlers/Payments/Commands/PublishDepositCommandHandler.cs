@@ -38,7 +38,7 @@ public class PublishDepositCommandHandler : IRequestHandler<PublishDepositComman
             return Result.Fail("Unable to recognize workstation", 401);
         }
 
-        var scope = await this.dapperRepository.BeginScope();
+        using var scope = await this.dapperRepository.BeginScope();
         var issueStatus = await this.paymentStorage.IssueDeposit(
             user.Id, workstation.Id, request.AdditionalPaymentMethodId, request.Value,
             request.Description, request.PaymentType);
