@@ -801,7 +801,10 @@ public class FiscalPrinterService : IFiscalPrinterService, IDisposable
 		PTU ptu;
 
 		if (position.VatRateCode == "ZW" || (currentCompanyService.VatNpSettings == NonVatPositionSettings.Tn && position.VatRateCode == "NP"))
-			ptu = ptuVatRates.FirstOrDefault(x => x.Value == VatRate.ZW).Key;
+		{
+			if (!ptuVatRates.Any(x => x.Value == VatRate.ZW)) throw new VatRateNotSupportedException($"Drukarka nie obsługuje przesłanej stawki VAT: {position.VatRateCode}");
+			ptu = ptuVatRates.First(x => x.Value == VatRate.ZW).Key;
+		}
 		else if (ptuVatRates.Any(x => x.Value.Value == position.VatRateValue * 100))
 			ptu = ptuVatRates.FirstOrDefault(x => x.Value.Value == position.VatRateValue * 100).Key;
 		else throw new VatRateNotSupportedException($"Drukarka nie obsługuje przesłanej stawki VAT: {position.VatRateValue * 100.0m}%");
