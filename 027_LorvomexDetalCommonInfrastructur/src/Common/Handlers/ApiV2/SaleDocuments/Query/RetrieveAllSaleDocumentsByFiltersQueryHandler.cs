@@ -27,7 +27,7 @@ internal class RetrieveAllSaleDocumentsByFiltersQueryHandler : IRequestHandler<R
             using HttpClient httpClient = httpClientFactory.CreateClient("LorvomexDetal");
 
             var result = await httpClient.ApiResponseAsync<RetrieveAllSaleDocumentsByFiltersQueryResponse>(x =>
-                x.GetAsync($"/api/SaleDocuments/ByFilters?searchingPhrase={Uri.EscapeDataString(request.SearchingPhrase ?? string.Empty)}&sorting={request.Sorting}&minValue={request.MinValue}&maxValue={request.MaxValue}&minDate={request.MinDate:yyyy-MM-dd}&maxDate={request.MaxDate:yyyy-MM-dd}",
+                x.GetAsync(FormattableString.Invariant($"/api/SaleDocuments/ByFilters?searchingPhrase={Uri.EscapeDataString(request.SearchingPhrase ?? string.Empty)}&sorting={request.Sorting}&minValue={request.MinValue}&maxValue={request.MaxValue}&minDate={request.MinDate:yyyy-MM-dd}&maxDate={request.MaxDate:yyyy-MM-dd}"),
                     cancellationToken));
 
             if (result.IsSuccess)
