@@ -497,6 +497,8 @@ namespace Lorvomex.Detal.Common.Infrastructure.Services
                     throw new ConnectionException("Błąd połączenia z terminalem. Nie można przyjąć płatności.");
 
                 msg?.Report(new PaymentStatusMessage { Message = "Trwa realizacja płatności" });
+                msg ??= new Progress<PaymentStatusMessage>();
+                IsSignVerified = false;
 
                 var progress = new Progress<TransactionIntermediateStatusMessage>();
                 progress.ProgressChanged += (sender, e) =>
@@ -515,7 +517,7 @@ namespace Lorvomex.Detal.Common.Infrastructure.Services
 
                         if (TerminalModel == POSSettingsModel.TerminalModelType.EService)
                         {
-                            if (!string.IsNullOrEmpty(newTerminalData.CardBrandName))
+                            if (!string.IsNullOrEmpty(newTerminalData?.CardBrandName))
                             {
                                 if (IsTerminalWithPrinter.HasValue && IsTerminalWithPrinter!.Value == false && !IsSignVerified)
                                 {
@@ -703,6 +705,8 @@ namespace Lorvomex.Detal.Common.Infrastructure.Services
                     throw new ConnectionException("Błąd połączenia z terminalem. Nie można przyjąć zwrotu.");
 
                 msg?.Report(new PaymentStatusMessage { Message = "Trwa realizacja zwrotu" });
+                msg ??= new Progress<PaymentStatusMessage>();
+                IsSignVerified = false;
 
                 var progress = new Progress<TransactionIntermediateStatusMessage>();
                 progress.ProgressChanged += (sender, e) =>
@@ -721,7 +725,7 @@ namespace Lorvomex.Detal.Common.Infrastructure.Services
 
                         if (TerminalModel == POSSettingsModel.TerminalModelType.EService)
                         {
-                            if (!string.IsNullOrEmpty(newTerminalData.CardBrandName))
+                            if (!string.IsNullOrEmpty(newTerminalData?.CardBrandName))
                             {
                                 if (IsTerminalWithPrinter.HasValue && IsTerminalWithPrinter!.Value == false && !IsSignVerified)
                                 {
@@ -939,7 +943,7 @@ namespace Lorvomex.Detal.Common.Infrastructure.Services
                     mappedData = mapper.Map<TerminalDailyRaportData>(dailyReportData);
                 }
 
-                if ((EServiceTerminalData?)result.RawData != null)
+                if (result.RawData is EServiceTerminalData)
                 {
                     if (!IsTerminalWithPrinter.HasValue)
                         IsTerminalWithPrinter = ((EServiceTerminalData)result.RawData!).TransactionData.Details.PrintingIndicator != 0;
