@@ -128,7 +128,7 @@ public class TerminalConfigurationService : ITerminalConfigurationService
             CompanyId = currentCompanyService.CompanyId.Value,
             Guid = WellKnown.ClientSetting.POS_PROTOCOL,
             Code = "POS_PROTOCOL",
-            ValueInt = (int)model.Protocol
+            ValueInt = (int?)model.Protocol
         });
         
         
