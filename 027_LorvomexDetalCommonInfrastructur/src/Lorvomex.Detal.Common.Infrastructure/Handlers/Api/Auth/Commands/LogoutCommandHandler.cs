@@ -27,7 +27,13 @@ public class LogoutCommandHandler : IRequestHandler<LogoutCommand, IResult>
         await mediator.Publish(new LogoutNotification());
 
         using var httpClient = httpClientFactory.CreateClient("LorvomexDetal");
-        await httpClient.PostAsync("/api/Auth/Revoke", new StringContent(string.Empty));
+        try
+        {
+            await httpClient.PostAsync("/api/Auth/Revoke", new StringContent(string.Empty));
+        }
+        catch (Exception)
+        {
+        }
 
         tokenContainer.Remove("accessToken");
         tokenContainer.Remove("refreshToken");
