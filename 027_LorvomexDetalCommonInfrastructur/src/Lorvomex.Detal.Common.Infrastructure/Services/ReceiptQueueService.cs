@@ -264,11 +264,21 @@ namespace Lorvomex.Detal.Common.Infrastructure.Services
                         SaleDocumentSendState.StatusError,
                         null
                     );
-                    var eh = await _mediator.Send(command);
-                    if (!eh.IsSuccess)
+                    try
+                    {
+                        var eh = await _mediator.Send(command);
+                        if (!eh.IsSuccess)
+                            _logger.LogCritical(
+                                $"Nie udało się zapisać statusu {command.NewSendState} dla dokumentu o id {elementToProceed.Id}"
+                            );
+                    }
+                    catch (Exception x)
+                    {
                         _logger.LogCritical(
+                            x,
                             $"Nie udało się zapisać statusu {command.NewSendState} dla dokumentu o id {elementToProceed.Id}"
                         );
+                    }
 
                     return false;
                 }
