@@ -243,15 +243,22 @@ public class CacheService : ICacheService
       return permissions;
     });
 
+    if (customPermissions.Count == 0)
+    {
+      memoryCache.Remove(CURRENT_USER_PERMISSIONS);
+    }
+
     return customPermissions;
   }
 
   public async Task<WorkstationSettings> GetWorkstationSettings()
   {
-    return await memoryCache.GetOrCreateAsync(CURRENT_WORKSTATION_SETTINGS, async cacheEntry =>
+    var loaded = true;
+    var workstationSettings = await memoryCache.GetOrCreateAsync(CURRENT_WORKSTATION_SETTINGS, async cacheEntry =>
     {
       var newSetting = new WorkstationSettings();
       var settings = await RetrieveCurrentWorkstationSettings();
+      loaded = settings is not null;
       if (settings is not null)
       {
         newSetting.WarehouseId = settings.WarehouseId;
@@ -307,6 +314,13 @@ public class CacheService : ICacheService
 
       return newSetting;
     });
+
+    if (!loaded)
+    {
+      memoryCache.Remove(CURRENT_WORKSTATION_SETTINGS);
+    }
+
+    return workstationSettings;
   }
 
   /// <summary>
@@ -375,6 +389,6 @@ public class CacheService : ICacheService
       return result.Data;
     }
 
-    return new RetrieveCurrentWorkStationSettingsQueryResponse();
+    return null;
   }
 }
