@@ -23,6 +23,7 @@ namespace zaltelin.Payments.PolCard
         private readonly ILogger logger;
         private string lastTransactionGuid;
         private string lastTransactionId;
+        private int? incomingPort;
         private readonly TimeSpan helloResponseTimeout;
         private readonly TimeSpan abortResponseTimeout;
 
@@ -111,6 +112,7 @@ namespace zaltelin.Payments.PolCard
                 this.TerminalInterface = terminalInterface;
                 this.TerminalPort = terminalPort.GetValueOrDefault();
                 this.LocalInterface = localInterface;
+                this.incomingPort = inPort;
 
                 var connected = await tcpCommunicationService.InitializeAsync(terminalInterface, terminalPort.Value, localInterface, inPort, progress);
 
@@ -170,7 +172,8 @@ namespace zaltelin.Payments.PolCard
                     tcpConnected = await tcpCommunicationService.InitializeAsync(
                         TerminalInterface,
                         TerminalPort,
-                        LocalInterface
+                        LocalInterface,
+                        incomingPort
                     );
                 }
 
@@ -222,7 +225,7 @@ namespace zaltelin.Payments.PolCard
                 {
                     logger.LogDebug("Odtwarzanie połączenia TCP przed sprawdzeniem terminala.");
                     tcpCommunicationService.Close();
-                    if (!await tcpCommunicationService.InitializeAsync(TerminalInterface, TerminalPort, LocalInterface))
+                    if (!await tcpCommunicationService.InitializeAsync(TerminalInterface, TerminalPort, LocalInterface, incomingPort))
                     {
                         State = ConnectionState.Disconnected;
                         return false;
