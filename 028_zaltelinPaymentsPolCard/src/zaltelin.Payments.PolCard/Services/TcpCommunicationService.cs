@@ -16,6 +16,7 @@ namespace zaltelin.Payments.PolCard.Services
         private NetworkStream stream;
         private TcpClient client;
         private readonly SemaphoreSlim writeLock = new SemaphoreSlim(1, 1);
+        private readonly SemaphoreSlim exchangeLock = new SemaphoreSlim(1, 1);
         private bool isDisposed;
 
         public bool IsConnected => IsClientConnected(client);
@@ -105,14 +106,22 @@ namespace zaltelin.Payments.PolCard.Services
         /// </summary>
         public async Task<string> SendDataAsync(byte[] data, ILogger logger)
         {
-            NetworkStream sendingStream = stream;
-            var isSent = await SendOnlyAsync(data, logger);
-            if (!isSent)
+            await exchangeLock.WaitAsync();
+            try
             {
-                return null;
-            }
+                NetworkStream sendingStream = stream;
+                var isSent = await SendOnlyAsync(data, logger);
+                if (!isSent)
+                {
+                    return null;
+                }
 
-            return await ReceiveMessageAsync(sendingStream, logger);
+                return await ReceiveMessageAsync(sendingStream, logger);
+            }
+            finally
+            {
+                exchangeLock.Release();
+            }
         }
 
         public async Task<bool> SendOnlyAsync(byte[] data, ILogger logger)
