@@ -33,6 +33,8 @@ namespace zaltelin.Payments.Adyen
         private static readonly object _serverLock = new object();
         private Task<AdyenTerminalData> _activePaymentTask;
         private static AdyenNotificationServer _sharedServer;
+        private static int _serverUsers;
+        private bool serverAcquired;
         private readonly IAdyenLocalWrapper adyenLocalWrapper;
         private readonly IAdyenMapper adyenMapper;
         private readonly IAdyenHttpClientFactory httpClientFactory;
@@ -157,7 +159,16 @@ namespace zaltelin.Payments.Adyen
             tokenSource = new CancellationTokenSource();
 
             //tu zestaw inicjujący kodu z załączonego SDK
-            var initialised = await SendInitPackageAsync();
+            bool initialised;
+            try
+            {
+                initialised = await SendInitPackageAsync();
+            }
+            catch
+            {
+                State = ConnectionState.Disconnected;
+                throw;
+            }
             State = initialised ? ConnectionState.Connected : ConnectionState.Disconnected;
             if (State == ConnectionState.Connected)
             {
@@ -279,7 +290,15 @@ namespace zaltelin.Payments.Adyen
             {
                 logger.LogError($"Błąd zamykania połączenia z terminalem {e}");
             }
-            ShutdownServer();
+            lock (_serverLock)
+            {
+                if (serverAcquired)
+                {
+                    serverAcquired = false;
+                    if (--_serverUsers == 0)
+                        ShutdownServer();
+                }
+            }
             State = ConnectionState.Disconnected;
         }
         /// <summary>
@@ -567,6 +586,14 @@ namespace zaltelin.Payments.Adyen
 
         private void InitializeServer()
         {
+            lock (_serverLock)
+            {
+                if (!serverAcquired)
+                {
+                    serverAcquired = true;
+                    _serverUsers++;
+                }
+            }
             // Jeśli serwer jeszcze nie istnieje - zabezpieczamy singleton
             if (_sharedServer == null)
             {
