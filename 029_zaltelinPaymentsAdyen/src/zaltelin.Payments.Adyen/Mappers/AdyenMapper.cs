@@ -154,8 +154,8 @@ namespace zaltelin.Payments.Adyen.Mappers
                         LoyaltyAcquirerID = item.LoyaltyAcquirerData?.LoyaltyAcquirerID,
                         LoyaltyTransactionID = new TerminalTransactionIdentification()
                         {
-                            TransactionID = item.LoyaltyAcquirerData.LoyaltyTransactionID.TransactionID,
-                            TimeStamp = item.LoyaltyAcquirerData.LoyaltyTransactionID.TimeStamp,
+                            TransactionID = item.LoyaltyAcquirerData?.LoyaltyTransactionID?.TransactionID,
+                            TimeStamp = item.LoyaltyAcquirerData?.LoyaltyTransactionID?.TimeStamp ?? default,
                         }
                     },
                     LoyaltyAmount = new PaymentLoyaltyResult.PaymentLoyaltyAmount()
@@ -167,35 +167,41 @@ namespace zaltelin.Payments.Adyen.Mappers
                 };
                 myitem.LoyaltyAccount = new PaymentLoyaltyResult.PaymentLoyaltyAccount();
                 myitem.LoyaltyAccount.LoyaltyAccountID = new PaymentLoyaltyResult.LoyaltyAccountID();
-                myitem.LoyaltyAccount.LoyaltyAccountID.IdentificationType = (AdyenIdentificationType)item.LoyaltyAccount.LoyaltyAccountID.IdentificationType;
-                myitem.LoyaltyAccount.LoyaltyAccountID.IdentificationSupport = (AdyenIdentificationSupportType)item.LoyaltyAccount.LoyaltyAccountID.IdentificationSupport;
-                myitem.LoyaltyAccount.LoyaltyAccountID.IdentificationSupportSpecified = item.LoyaltyAccount.LoyaltyAccountID.IdentificationSupportSpecified;
-                myitem.LoyaltyAccount.LoyaltyAccountID.Value = item.LoyaltyAccount.LoyaltyAccountID.Value;
-                myitem.LoyaltyAccount.LoyaltyAccountID.LoyaltyID = item.LoyaltyAccount.LoyaltyAccountID.LoyaltyID;
-                foreach (var sitem in item.LoyaltyAccount.LoyaltyAccountID.EntryMode)
+                if (item.LoyaltyAccount?.LoyaltyAccountID != null)
                 {
-                    myitem.LoyaltyAccount.LoyaltyAccountID.EntryMode.Add((AdyenEntryModeType)sitem);
+                    myitem.LoyaltyAccount.LoyaltyAccountID.IdentificationType = (AdyenIdentificationType)item.LoyaltyAccount.LoyaltyAccountID.IdentificationType;
+                    myitem.LoyaltyAccount.LoyaltyAccountID.IdentificationSupport = (AdyenIdentificationSupportType)item.LoyaltyAccount.LoyaltyAccountID.IdentificationSupport;
+                    myitem.LoyaltyAccount.LoyaltyAccountID.IdentificationSupportSpecified = item.LoyaltyAccount.LoyaltyAccountID.IdentificationSupportSpecified;
+                    myitem.LoyaltyAccount.LoyaltyAccountID.Value = item.LoyaltyAccount.LoyaltyAccountID.Value;
+                    myitem.LoyaltyAccount.LoyaltyAccountID.LoyaltyID = item.LoyaltyAccount.LoyaltyAccountID.LoyaltyID;
+                    foreach (var sitem in item.LoyaltyAccount.LoyaltyAccountID.EntryMode)
+                    {
+                        myitem.LoyaltyAccount.LoyaltyAccountID.EntryMode.Add((AdyenEntryModeType)sitem);
+                    }
                 }
 
                 myitem.Rebates = new PaymentLoyaltyResult.PaymentRebates();
-                myitem.Rebates.TotalRebate = item.Rebates.TotalRebate;
-                myitem.Rebates.TotalRebateSpecified = item.Rebates.TotalRebateSpecified;
-                myitem.Rebates.RebateLabel = item.Rebates.RebateLabel;
-                foreach (var sitem in item.Rebates.SaleItemRebate)
+                if (item.Rebates != null)
                 {
-                    myitem.Rebates.SaleItemRebates.Add(new PaymentLoyaltyResult.PaymentRebates.PaymentSaleItemRebate()
+                    myitem.Rebates.TotalRebate = item.Rebates.TotalRebate;
+                    myitem.Rebates.TotalRebateSpecified = item.Rebates.TotalRebateSpecified;
+                    myitem.Rebates.RebateLabel = item.Rebates.RebateLabel;
+                    foreach (var sitem in item.Rebates.SaleItemRebate)
                     {
-                        UnitOfMeasure = (AdyenUnitOfMeasureType)sitem.UnitOfMeasure,
-                        UnitOfMeasureSpecified = sitem.UnitOfMeasureSpecified,
-                        Quantity = sitem.Quantity,
-                        QuantitySpecified = sitem.QuantitySpecified,
-                        RebateLabel = sitem.RebateLabel,
-                        ItemID = sitem.ItemID,
-                        ProductCode = sitem.ProductCode,
-                        EanUpc = sitem.EanUpc,
-                        ItemAmount = sitem.ItemAmount,
-                        ItemAmountSpecified = sitem.ItemAmountSpecified
-                    });
+                        myitem.Rebates.SaleItemRebates.Add(new PaymentLoyaltyResult.PaymentRebates.PaymentSaleItemRebate()
+                        {
+                            UnitOfMeasure = (AdyenUnitOfMeasureType)sitem.UnitOfMeasure,
+                            UnitOfMeasureSpecified = sitem.UnitOfMeasureSpecified,
+                            Quantity = sitem.Quantity,
+                            QuantitySpecified = sitem.QuantitySpecified,
+                            RebateLabel = sitem.RebateLabel,
+                            ItemID = sitem.ItemID,
+                            ProductCode = sitem.ProductCode,
+                            EanUpc = sitem.EanUpc,
+                            ItemAmount = sitem.ItemAmount,
+                            ItemAmountSpecified = sitem.ItemAmountSpecified
+                        });
+                    }
                 }
                 myData.LoyaltyResults.Add(myitem);
             }
@@ -252,12 +258,12 @@ namespace zaltelin.Payments.Adyen.Mappers
                     myData.PaymentResult.PaymentInstrumentData.MobileData.MobileCountryCode = paymentResult.PaymentInstrumentData.MobileData.MobileCountryCode;
                     myData.PaymentResult.PaymentInstrumentData.MobileData.Geolocation = new TerminalMobileData.MobileGeolocation();
                     myData.PaymentResult.PaymentInstrumentData.MobileData.Geolocation.GeographicCoordinates = new TerminalMobileData.MobileGeographicCoordinates();
-                    myData.PaymentResult.PaymentInstrumentData.MobileData.Geolocation.GeographicCoordinates.Longitude = paymentResult.PaymentInstrumentData.MobileData.Geolocation.GeographicCoordinates.Longitude;
-                    myData.PaymentResult.PaymentInstrumentData.MobileData.Geolocation.GeographicCoordinates.Latitude = paymentResult.PaymentInstrumentData.MobileData.Geolocation.GeographicCoordinates.Latitude;
+                    myData.PaymentResult.PaymentInstrumentData.MobileData.Geolocation.GeographicCoordinates.Longitude = paymentResult.PaymentInstrumentData.MobileData.Geolocation?.GeographicCoordinates?.Longitude;
+                    myData.PaymentResult.PaymentInstrumentData.MobileData.Geolocation.GeographicCoordinates.Latitude = paymentResult.PaymentInstrumentData.MobileData.Geolocation?.GeographicCoordinates?.Latitude;
                     myData.PaymentResult.PaymentInstrumentData.MobileData.Geolocation.UTMCoordinates = new TerminalMobileData.MobileUTMCoordinates();
-                    myData.PaymentResult.PaymentInstrumentData.MobileData.Geolocation.UTMCoordinates.UTMZone = paymentResult.PaymentInstrumentData.MobileData.Geolocation.UTMCoordinates.UTMZone;
-                    myData.PaymentResult.PaymentInstrumentData.MobileData.Geolocation.UTMCoordinates.UTMEastward = paymentResult.PaymentInstrumentData.MobileData.Geolocation.UTMCoordinates.UTMEastward;
-                    myData.PaymentResult.PaymentInstrumentData.MobileData.Geolocation.UTMCoordinates.UTMNorthward = paymentResult.PaymentInstrumentData.MobileData.Geolocation.UTMCoordinates.UTMNorthward;
+                    myData.PaymentResult.PaymentInstrumentData.MobileData.Geolocation.UTMCoordinates.UTMZone = paymentResult.PaymentInstrumentData.MobileData.Geolocation?.UTMCoordinates?.UTMZone;
+                    myData.PaymentResult.PaymentInstrumentData.MobileData.Geolocation.UTMCoordinates.UTMEastward = paymentResult.PaymentInstrumentData.MobileData.Geolocation?.UTMCoordinates?.UTMEastward;
+                    myData.PaymentResult.PaymentInstrumentData.MobileData.Geolocation.UTMCoordinates.UTMNorthward = paymentResult.PaymentInstrumentData.MobileData.Geolocation?.UTMCoordinates?.UTMNorthward;
                     myData.PaymentResult.PaymentInstrumentData.MobileData.MobileNetworkCode = paymentResult.PaymentInstrumentData.MobileData.MobileNetworkCode;
                     myData.PaymentResult.PaymentInstrumentData.MobileData.MaskedMSISDN = paymentResult.PaymentInstrumentData.MobileData.MaskedMSISDN;
                 }
@@ -339,8 +345,11 @@ namespace zaltelin.Payments.Adyen.Mappers
                 myData.SaleData.SaleTerminalData.TerminalEnvironmentSpecified = saleDataResp.SaleTerminalData.TerminalEnvironmentSpecified;
                 myData.SaleData.SaleTerminalData.TotalsGroupID = saleDataResp.SaleTerminalData.TotalsGroupID;
                 myData.SaleData.SaleTerminalData.SaleProfile = new TerminalSaleData.TerminalSaleProfile();
-                myData.SaleData.SaleTerminalData.SaleProfile.ServiceProfiles = saleDataResp.SaleTerminalData.SaleProfile.ServiceProfiles;
-                myData.SaleData.SaleTerminalData.SaleProfile.GenericProfile = (AdyenGenericProfileType)saleDataResp.SaleTerminalData.SaleProfile.GenericProfile;
+                if (saleDataResp.SaleTerminalData.SaleProfile != null)
+                {
+                    myData.SaleData.SaleTerminalData.SaleProfile.ServiceProfiles = saleDataResp.SaleTerminalData.SaleProfile.ServiceProfiles;
+                    myData.SaleData.SaleTerminalData.SaleProfile.GenericProfile = (AdyenGenericProfileType)saleDataResp.SaleTerminalData.SaleProfile.GenericProfile;
+                }
             }
             if (saleDataResp.SponsoredMerchant != null && saleDataResp.SponsoredMerchant.Count() > 0)
             {
@@ -377,26 +386,26 @@ namespace zaltelin.Payments.Adyen.Mappers
                 myData.SaleData.SaleToAcquirerData.AdditionalData = saleDataResp.SaleToAcquirerData.AdditionalData;
                 myData.SaleData.SaleToAcquirerData.ApplicationInfo = new TerminalSaleData.TerminalApplicationInfo();
                 myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenLibrary = new TerminalSaleData.TerminalApplicationInfo.CommonField();
-                myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenLibrary.Name = saleDataResp.SaleToAcquirerData.ApplicationInfo.AdyenLibrary?.Name;
-                myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenLibrary.Version = saleDataResp.SaleToAcquirerData.ApplicationInfo.AdyenLibrary?.Version;
+                myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenLibrary.Name = saleDataResp.SaleToAcquirerData.ApplicationInfo?.AdyenLibrary?.Name;
+                myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenLibrary.Version = saleDataResp.SaleToAcquirerData.ApplicationInfo?.AdyenLibrary?.Version;
                 myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenPaymentSource = new TerminalSaleData.TerminalApplicationInfo.CommonField();
-                myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenPaymentSource.Name = saleDataResp.SaleToAcquirerData.ApplicationInfo.AdyenPaymentSource?.Name;
-                myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenPaymentSource.Version = saleDataResp.SaleToAcquirerData.ApplicationInfo.AdyenPaymentSource?.Version;
+                myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenPaymentSource.Name = saleDataResp.SaleToAcquirerData.ApplicationInfo?.AdyenPaymentSource?.Name;
+                myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenPaymentSource.Version = saleDataResp.SaleToAcquirerData.ApplicationInfo?.AdyenPaymentSource?.Version;
                 myData.SaleData.SaleToAcquirerData.ApplicationInfo.TerminalExternalPlatform = new TerminalSaleData.TerminalApplicationInfo.ExternalPlatform();
-                myData.SaleData.SaleToAcquirerData.ApplicationInfo.TerminalExternalPlatform.Name = saleDataResp.SaleToAcquirerData.ApplicationInfo.ExternalPlatform?.Name;
-                myData.SaleData.SaleToAcquirerData.ApplicationInfo.TerminalExternalPlatform.Version = saleDataResp.SaleToAcquirerData.ApplicationInfo.ExternalPlatform?.Version;
-                myData.SaleData.SaleToAcquirerData.ApplicationInfo.TerminalExternalPlatform.Integrator = saleDataResp.SaleToAcquirerData.ApplicationInfo.ExternalPlatform?.Integrator;
+                myData.SaleData.SaleToAcquirerData.ApplicationInfo.TerminalExternalPlatform.Name = saleDataResp.SaleToAcquirerData.ApplicationInfo?.ExternalPlatform?.Name;
+                myData.SaleData.SaleToAcquirerData.ApplicationInfo.TerminalExternalPlatform.Version = saleDataResp.SaleToAcquirerData.ApplicationInfo?.ExternalPlatform?.Version;
+                myData.SaleData.SaleToAcquirerData.ApplicationInfo.TerminalExternalPlatform.Integrator = saleDataResp.SaleToAcquirerData.ApplicationInfo?.ExternalPlatform?.Integrator;
                 myData.SaleData.SaleToAcquirerData.ApplicationInfo.MerchantApplication = new TerminalSaleData.TerminalApplicationInfo.CommonField();
-                myData.SaleData.SaleToAcquirerData.ApplicationInfo.MerchantApplication.Name = saleDataResp.SaleToAcquirerData.ApplicationInfo.MerchantApplication?.Name;
-                myData.SaleData.SaleToAcquirerData.ApplicationInfo.MerchantApplication.Version = saleDataResp.SaleToAcquirerData.ApplicationInfo.MerchantApplication?.Version;
+                myData.SaleData.SaleToAcquirerData.ApplicationInfo.MerchantApplication.Name = saleDataResp.SaleToAcquirerData.ApplicationInfo?.MerchantApplication?.Name;
+                myData.SaleData.SaleToAcquirerData.ApplicationInfo.MerchantApplication.Version = saleDataResp.SaleToAcquirerData.ApplicationInfo?.MerchantApplication?.Version;
                 myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenMerchantDevice = new TerminalSaleData.TerminalApplicationInfo.MerchantDevice();
-                myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenMerchantDevice.Os = saleDataResp.SaleToAcquirerData.ApplicationInfo.MerchantDevice?.Os;
-                myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenMerchantDevice.OsVersion = saleDataResp.SaleToAcquirerData.ApplicationInfo.MerchantDevice?.OsVersion;
-                myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenMerchantDevice.Reference = saleDataResp.SaleToAcquirerData.ApplicationInfo.MerchantDevice?.Reference;
+                myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenMerchantDevice.Os = saleDataResp.SaleToAcquirerData.ApplicationInfo?.MerchantDevice?.Os;
+                myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenMerchantDevice.OsVersion = saleDataResp.SaleToAcquirerData.ApplicationInfo?.MerchantDevice?.OsVersion;
+                myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenMerchantDevice.Reference = saleDataResp.SaleToAcquirerData.ApplicationInfo?.MerchantDevice?.Reference;
                 myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenShopperInteractionDevice = new TerminalSaleData.TerminalApplicationInfo.ShopperInteractionDevice();
-                myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenShopperInteractionDevice.Locale = saleDataResp.SaleToAcquirerData.ApplicationInfo.ShopperInteractionDevice?.Locale;
-                myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenShopperInteractionDevice.Os = saleDataResp.SaleToAcquirerData.ApplicationInfo.ShopperInteractionDevice?.Os;
-                myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenShopperInteractionDevice.OsVersion = saleDataResp.SaleToAcquirerData.ApplicationInfo.ShopperInteractionDevice?.OsVersion;
+                myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenShopperInteractionDevice.Locale = saleDataResp.SaleToAcquirerData.ApplicationInfo?.ShopperInteractionDevice?.Locale;
+                myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenShopperInteractionDevice.Os = saleDataResp.SaleToAcquirerData.ApplicationInfo?.ShopperInteractionDevice?.Os;
+                myData.SaleData.SaleToAcquirerData.ApplicationInfo.AdyenShopperInteractionDevice.OsVersion = saleDataResp.SaleToAcquirerData.ApplicationInfo?.ShopperInteractionDevice?.OsVersion;
             }
             if (saleDataResp.SaleToIssuerData != null)
             {
