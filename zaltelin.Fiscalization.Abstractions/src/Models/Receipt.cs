@@ -60,7 +60,7 @@ namespace zaltelin.Fiscalization.Abstractions.Models
         {
             get
             {
-                var value = Math.Round(PriceGross * ProductQuantity, 2);
+                var value = Math.Round(PriceGross * ProductQuantity, 2, MidpointRounding.AwayFromZero);
                 return value + (DiscountMarkup?.Apply(value) ?? 0m);
             }
         }
