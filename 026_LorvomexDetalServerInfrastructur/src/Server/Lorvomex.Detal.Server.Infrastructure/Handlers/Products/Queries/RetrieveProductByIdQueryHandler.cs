@@ -35,6 +35,9 @@ public class RetrieveProductByIdQueryHandler : IRequestHandler<RetrieveProductBy
 	public async Task<IResult<RetrieveProductQueryResponse>> Handle(RetrieveProductByIdQuery request, CancellationToken cancellationToken)
 	{
 		var currentWorkstation = currentWorkstationService.Workstation();
+		if (currentWorkstation is null)
+			return Result<RetrieveProductQueryResponse>.Fail("Unable to recognize workstation", 401);
+
 		var settings = await workstationCache.GetSettings(currentWorkstation.Id);
 
 		int? salePriceTypeId = null;

@@ -40,7 +40,12 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Products.Queries
         public async Task<IResult<RetrieveProductsQueryResponse>> Handle(RetrieveProductsByGroupAndFiltersQuery request, CancellationToken cancellationToken)
         {
             var workstation = currentWorkstation.Workstation();
+            if (workstation is null)
+                return Result<RetrieveProductsQueryResponse>.Fail("Unable to recognize workstation", 401);
+
             var settings = await workstationCache.GetSettings(workstation.Id);
+            if (settings is null)
+                return Result<RetrieveProductsQueryResponse>.Fail("Settings are not initialized", 30400);
 
             var salePricesTypeId = settings.SalePriceTypeId ?? commonCache.GetSettings().Result.GetSalePriceType(LorvomexEnums.SalePriceType.FR);
 
