@@ -186,7 +186,7 @@ namespace zaltelin.Payments.eService
             if (status.TransactionStatus != TransactionStatus.Ready)
                 throw new TerminalIsInInvalidStateException($"Terminal nie jest gotowy na przyjęcie statusu jego status to {status.TransactionStatus} a wymagany jest status 'Ready'");
 
-            var prompt = transactionContentService.LastTransactionData("1", "1");
+            var prompt = transactionContentService.LastTransactionData("1", cashRegisterNumber);
             var msg = transactionContentService.PrepareMessage(prompt);
             string response = await tcpCommunicationService.SendDataAsync(msg, _logger);
             ITerminalData data = messageParseService.Create(response);
@@ -376,7 +376,7 @@ namespace zaltelin.Payments.eService
         {
             try
             {
-                var prompt = transactionContentService.TransactionReportCardsetsTransactions(transactoionIndex, "1");
+                var prompt = transactionContentService.TransactionReportCardsetsTransactions(transactoionIndex, cashRegisterNumber);
                 var msg = transactionContentService.PrepareMessage(prompt);
                 string response = await tcpCommunicationService.SendDataAsync(msg, _logger);
                 var terminaldata = messageParseService.Create(response);
@@ -416,7 +416,7 @@ namespace zaltelin.Payments.eService
         {
             try
             {
-                string prompt = transactionContentService.DataInput(sequencePromptNumber, isSignWeryfied, "1");
+                string prompt = transactionContentService.DataInput(sequencePromptNumber, isSignWeryfied, cashRegisterNumber);
                 var msg = transactionContentService.PrepareMessage(prompt);
                 string response = await tcpCommunicationService.SendDataAsync(msg, _logger);
                 var terminaldata = messageParseService.Create(response);
