@@ -60,6 +60,7 @@ namespace zaltelin.Payments.eService
                 TerminalInterface = terminalInterface;
                 TerminalPort = terminalPort.Value;
                 LocalInterface = localInterface;
+                this.incomingPort = inPort;
                 bool result = await this.tcpCommunicationService.InitializeAsync(terminalInterface, terminalPort.Value, localInterface, inPort, progress);
                 State = result == true ? ConnectionState.Connected : ConnectionState.Idle;
                 if (State == ConnectionState.Connected && tcpCommunicationService.IsConnected)
@@ -89,7 +90,7 @@ namespace zaltelin.Payments.eService
                     return false;
                 }
 
-                bool result = await this.tcpCommunicationService.InitializeAsync(TerminalInterface, TerminalPort, LocalInterface);
+                bool result = await this.tcpCommunicationService.InitializeAsync(TerminalInterface, TerminalPort, LocalInterface, incomingPort);
                 State = result == true ? ConnectionState.Connected : ConnectionState.Idle;
                 if (State == ConnectionState.Connected && tcpCommunicationService.IsConnected)
                 {
@@ -592,6 +593,7 @@ namespace zaltelin.Payments.eService
         }
         #endregion
         private string cashRegisterNumber;
+        private int? incomingPort;
         private TransactionType transactionType;
         #region Status
         private static void EvalProgress(EServiceTerminalData terminalData, IProgress<TransactionIntermediateStatusMessage> progress, bool isWaitSign = false, bool isTrEnd = false)
