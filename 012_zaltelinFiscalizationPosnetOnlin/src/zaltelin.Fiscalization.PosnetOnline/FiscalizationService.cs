@@ -1150,7 +1150,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
         private string ReturnablePackagesLines(ReturnablePackageLine item)
         {
             var price = item.Price.GetPrintValue();
-            var quantity = item.Quantity.ToString();
+            var quantity = item.Quantity.ToString(CultureInfo.InvariantCulture);
             var value = item.Value.GetPrintValue();
             var frame = Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(new List<byte>() { }, CRC16CCITT.GetBytes("trpack")).AddTab(), CRC16CCITT.GetBytes("pr")).AddBytes(CRC16CCITT.GetBytes(price)).AddTab(), CRC16CCITT.GetBytes("il")).AddBytes(CRC16CCITT.GetBytes(quantity)).AddTab(), CRC16CCITT.GetBytes("wa")).AddBytes(CRC16CCITT.GetBytes(value)).AddTab(), CRC16CCITT.GetBytes("de")).AddBytes(CRC16CCITT.GetBytes(item.PackageName)).AddTab();
 

@@ -1546,7 +1546,7 @@ namespace zaltelin.Fiscalization.NovitusOnline
             // Package quantities
             foreach (var pkg in packages)
             {
-                sb.Append($"{pkg.Quantity}\r");
+                sb.Append($"{pkg.Quantity.ToString(CultureInfo.InvariantCulture)}\r");
             }
 
             // Total amount payable (T1)
