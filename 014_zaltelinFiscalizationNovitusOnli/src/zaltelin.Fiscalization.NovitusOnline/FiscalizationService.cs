@@ -441,7 +441,7 @@ namespace zaltelin.Fiscalization.NovitusOnline
             }
 
             var status = this.GetExtendedStatus();
-            return new FiscalizationResult<CountersStatus>(null, new CountersStatus { IdentificationNumber = this.uniqueNumber, LastReceiptNumber = status.LastPrintNumber });
+            return new FiscalizationResult<CountersStatus>(null, new CountersStatus { IdentificationNumber = this.uniqueNumber, LastReceiptNumber = status?.LastPrintNumber ?? 0 });
 
             FiscalizationResult<CountersStatus> CancelAndReturn(SendMessageStatus s)
             {
