@@ -358,7 +358,7 @@ namespace zaltelin.Fiscalization.ElzabSTX
         private void SendLine(ReceiptLine line)
         {
             var d = line.DiscountMarkup;
-            Command(StxCommand.ReceiptLine, line.ProductName, line.ProductQuantity, line.VatRate.ToString(), line.PriceGross, Math.Round(line.PriceGross * line.ProductQuantity, 2),
+            Command(StxCommand.ReceiptLine, line.ProductName, line.ProductQuantity, line.VatRate.ToString(), line.PriceGross, Math.Round(line.PriceGross * line.ProductQuantity, 2, MidpointRounding.AwayFromZero),
                 line.Storno.HasValue ? true : null, d == null ? null : d.Type == DiscountType.Markup, d?.PercentAmount, d?.ValueAmount, line.UnitOfMeasure, line.ProductDescription);
         }
 
