@@ -100,6 +100,11 @@ public class SaleDocumentsCardIndex : ComponentBase, IDisposable
 
 	    var search = liveSearchGate.Begin();
 	    await RetrieveSaleDocuments(search);
+	    if (!isDisposed && search.IsCurrent && isLoading)
+	    {
+		    isLoading = false;
+		    StateHasChanged();
+	    }
     }
 
 	private async Task RetrieveSaleDocuments(LatestSearchScope search)
