@@ -70,6 +70,10 @@ public partial class EditFiscalPrinterSettings
         catch (Exception ex)
         {
             Logger.LogError(ex, "Wystąpił błąd podczas otwierania ustawień drukarki fiskalnej");
+            Model ??= new FiscalPrinterSettingsModel();
+            LocalIpAddresses ??= new();
+            PageCodings ??= new();
+            AvailableProtocols ??= new();
         }
         finally
         {
