@@ -912,6 +912,7 @@ namespace Lorvomex.Detal.Common.Infrastructure.Services
                 }
 
                 msg?.Report(new PaymentStatusMessage { Message = "Drukowanie raportu dobowego" });
+                msg ??= new Progress<PaymentStatusMessage>();
 
                 var progress = new Progress<TransactionIntermediateStatusMessage>();
                 progress.ProgressChanged += (sender, e) =>
