@@ -60,4 +60,57 @@ public class EServiceTests
         Assert.Contains($"21{FS}1{FS}1{FS}1234", requests);
         Assert.True(lrcOk);
     }
+
+    [Fact]
+    public async Task Reply_split_over_two_tcp_segments_is_read_whole()
+    {
+        Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        using var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var reply = Stx($"20{FS}0{FS}1{FS}0{FS}16,1,1,0,Zbliz karte");
+        var peer = Task.Run(async () =>
+        {
+            using var client = await listener.AcceptTcpClientAsync();
+            var stream = client.GetStream();
+            await ReadStx(stream);
+            await stream.WriteAsync(reply.AsMemory(0, 10));
+            await Task.Delay(100);
+            await stream.WriteAsync(reply.AsMemory(10));
+            stream.ReadByte();
+        });
+        var tcp = new TcpCommunicationService();
+
+        Assert.True(await tcp.InitializeAsync(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port, IPAddress.Loopback));
+        var response = await tcp.SendDataAsync(Stx($"20{FS}1"), null);
+        tcp.Close();
+        await peer;
+
+        Assert.Equal(Encoding.ASCII.GetString(reply), response);
+    }
+
+    [Fact]
+    public async Task Daily_report_ends_when_the_terminal_drops_the_connection_while_its_transactions_are_read()
+    {
+        using var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var peer = Task.Run(async () =>
+        {
+            using var client = await listener.AcceptTcpClientAsync();
+            var stream = client.GetStream();
+            while (await ReadStx(stream) is { } frame)
+            {
+                var job = Encoding.ASCII.GetString(frame, 1, 2);
+                if (job == "33") return;
+                await stream.WriteAsync(Stx(job == "20" ? $"20{FS}0{FS}0" : $"{job}{FS}0{FS}000001,000002"));
+            }
+        });
+        var connection = new EServiceTerminalConnection(new EServiceTransactionContentService(), null, new EServiceMessageParseService(), new NullTerminalLogger());
+
+        Assert.True(await connection.InitializeAsync(IPAddress.Loopback, IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port));
+        var report = await connection.RetrieveDaylyReport().WaitAsync(TimeSpan.FromSeconds(10));
+        await connection.CloseAsync();
+        await peer;
+
+        Assert.Null(report);
+    }
 }

@@ -38,4 +38,16 @@ public class PepTests
         frame[^1] ^= 1;
         Assert.False(new PepMessageParseService().Create(frame).IsValid);
     }
+
+    [Fact]
+    public void Additional_data_with_a_tag_it_does_not_know_is_parsed_up_to_that_tag()
+    {
+        var frame = Stx($"UP0154{FS}1{FS}9A032512129F3303E0F8C8");
+
+        var parsing = Task.Run(() => new PepMessageParseService().Create(frame));
+
+        Assert.True(parsing.Wait(TimeSpan.FromSeconds(5)));
+        Assert.Equal(TransactionPhase.WaitingForAdditionalData, parsing.Result.TransactionPhase);
+        Assert.Equal(new DateTime(2025, 12, 12), parsing.Result.AdditionalData.TransactionDate);
+    }
 }
