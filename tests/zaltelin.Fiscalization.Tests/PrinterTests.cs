@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -77,6 +78,43 @@ public class PrinterTests
 
         Assert.True(printer.DailyReport(new DateTime(2024, 5, 31)).Succeded);
         Assert.Equal("dailyrep\tda2024-05-31\t", peer.Frames.Single()[1..^6]);
+    }
+
+    [Fact]
+    public async Task Posnet_fractional_quantity_goes_with_a_dot_and_a_half_grosz_line_is_rounded_up()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("pl-PL");
+        try
+        {
+            using var peer = PosnetPeer();
+            using var printer = await PosnetAsync(peer);
+            var receipt = new Receipt();
+            receipt.Lines.Add(new ReceiptLine("Ser", 0.5m, 1.01m, PTU.A));
+            receipt.Payments.Add(new ReceiptPaymentMethod(PaymentMethod.Cash, 1m));
+
+            Assert.True(printer.PrintReceipt(receipt).Succeded);
+            var frames = peer.Frames.Select(x => x[1..x.IndexOf('#')]).ToList();
+            Assert.Contains("trline\tnaSer\tvt0\tpr101\til0.5\t", frames);
+            Assert.Contains("trend\tto51\top0\tfp100\tre49\t", frames);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
+    public async Task Posnet_form_line_error_becomes_the_drivers_error_and_closes_the_form()
+    {
+        using var peer = PosnetPeer(cmd => cmd == "formline" ? "formline\t?10\t" : null);
+        using var printer = await PosnetAsync(peer);
+
+        var result = printer.PrintGiftCard(new GiftCard { CardNumber = "123456", Value = 50m });
+
+        Assert.False(result.Succeded);
+        Assert.Equal(10, result.Error.Number);
+        Assert.StartsWith("formend\t", peer.Frames[^1][1..]);
     }
 
     // ---------- Novitus: ESC P params cmd texts XOR(0xFF) ESC \ ----------
