@@ -1,3 +1,4 @@
+using System.IdentityModel.Tokens.Jwt;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -7,7 +8,9 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Lorvomex.Detal.Client.Auth;
+using Lorvomex.Detal.Client.Auth.Providers;
 using Lorvomex.Detal.Client.Tests.Core;
+using Lorvomex.Detal.Common.Application.Features.Auth.Commands;
 using Lorvomex.Detal.Common.Application.Features.Companies.Commands;
 using Lorvomex.Detal.Common.Application.Features.Companies.Queries;
 using Lorvomex.Detal.Common.Application.Features.Settings.Queries;
@@ -68,6 +71,26 @@ public class InfrastructureTests : IDisposable
         var missing = await mediator.Send(new RetrieveCompanyByIdQuery { Id = added.Data.Id });
         Assert.Equal(404, missing.ErrorCode);
         Assert.False((await mediator.Send(new EditCompanyCommand { Id = added.Data.Id, Name = "X" })).IsSuccess);
+    }
+
+    [Fact]
+    public async Task Logout_while_the_server_is_unreachable_still_logs_out_locally()
+    {
+        var closed = new TcpListener(IPAddress.Loopback, 0);
+        closed.Start();
+        company.APIUri = new Uri($"http://127.0.0.1:{((IPEndPoint)closed.LocalEndpoint).Port}/");
+        closed.Stop();
+        using var client = Client();
+        using var scope = client.CreateScope();
+        var tokens = scope.ServiceProvider.GetRequiredService<ITokenContainer>();
+        tokens.AddOrUpdate("accessToken", new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(expires: DateTime.UtcNow.AddHours(1))));
+        tokens.AddOrUpdate("refreshToken", "refresh");
+
+        var result = await scope.ServiceProvider.GetRequiredService<IMediator>().Send(new LogoutCommand());
+
+        Assert.True(result.IsSuccess);
+        Assert.Null(tokens.Get("accessToken"));
+        Assert.Null(tokens.Get("refreshToken"));
     }
 
     [Fact]
