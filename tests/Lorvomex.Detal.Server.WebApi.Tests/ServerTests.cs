@@ -28,6 +28,7 @@ public class ServerTests(WebApplicationFactory<Program> factory) : IClassFixture
     {
         var response = await Client().GetAsync("/api/Products");
         Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+        Assert.Equal(HttpStatusCode.Unauthorized, (await Client().GetAsync("/api/Workstations/1")).StatusCode);
     }
 
     [Fact]
@@ -62,6 +63,8 @@ public class ServerTests(WebApplicationFactory<Program> factory) : IClassFixture
 
         var setup = await client.GetAsync("/Setup/23500");
         Assert.Equal(HttpStatusCode.OK, setup.StatusCode);
+        // Wejście wprost, bez komunikatów w sesji.
+        Assert.Equal(HttpStatusCode.OK, (await Client().GetAsync("/Setup/23500")).StatusCode);
     }
 
     [Fact]
