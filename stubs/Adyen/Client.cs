@@ -1,5 +1,5 @@
 // STAND-IN for the Adyen .NET library (Adyen on nuget.org is not served here). Only the types and members that
-// zaltelin.Payments.Adyen (029) and the client (027) call. Plain: TerminalApiLocalService sends the serialised
+// zaltelin.Payments.Adyen and the client (Lorvomex.Detal.Common.Infrastructure) call. Plain: TerminalApiLocalService sends the serialised
 // nexo request UNENCRYPTED over the HttpClient it is given to Config.LocalTerminalApiEndpoint and reads the reply.
 // A real terminal expects an encrypted (SaleToPOIRequest.NexoBlob) message, so this does not talk to real hardware.
 using System.Net;

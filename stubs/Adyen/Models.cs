@@ -1,5 +1,5 @@
-// STAND-IN for the Adyen .NET library: the nexo Terminal API models that 029 builds and reads (see Client.cs).
-// Enum members follow the library (and 029's mirror enums, which are cast from these by value).
+// STAND-IN for the Adyen .NET library: the nexo Terminal API models that zaltelin.Payments.Adyen builds and reads (see Client.cs).
+// Enum members follow the library (and zaltelin.Payments.Adyen's mirror enums, which are cast from these by value).
 namespace Adyen.Model.ApplicationInformation
 {
     public class CommonField { public string Name { get; set; } public string Version { get; set; } }

@@ -1,6 +1,6 @@
-// Stand-in for the Windows client's window (023 Program.cs + FormMain with its WinForms BlazorWebView), which can't run
+// Stand-in for the Windows client's window (Lorvomex.Detal.Windows.Client Program.cs + FormMain with its WinForms BlazorWebView), which can't run
 // on Linux: an ASP.NET Core Blazor Server app on 127.0.0.1 that registers the same services, runs the same start-up calls,
-// serves FormMain's host page (023 wwwroot/index.html) with the Blazor Server script and renders Common.UI.App into #app.
+// serves FormMain's host page (Lorvomex.Detal.Windows.Client wwwroot/index.html) with the Blazor Server script and renders Common.UI.App into #app.
 // Start: dotnet run --project stubs/Lorvomex.Detal.Windows.Client.Host (http://127.0.0.1:5080; another: -- --urls http://127.0.0.1:PORT)
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.Infrastructure.Interfaces;

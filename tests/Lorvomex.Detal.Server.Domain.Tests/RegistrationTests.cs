@@ -39,6 +39,6 @@ public class RegistrationTests
                      typeof(IWarehouseDocumentRepository), typeof(IWarehouseDocumentCorrectionRepository), typeof(ICorrectionRequestFactory),
                      typeof(IMetadataWarehouseDocumentFactory) })
             Assert.NotNull(provider.GetRequiredService(type));
-        Assert.Contains(services, d => d.ServiceType == typeof(IMetadataSaleDocumentFactory)); // potrzebuje portów z 026
+        Assert.Contains(services, d => d.ServiceType == typeof(IMetadataSaleDocumentFactory)); // potrzebuje portów z Lorvomex.Detal.Server.Infrastructure
     }
 }

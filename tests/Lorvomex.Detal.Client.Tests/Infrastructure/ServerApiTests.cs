@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Lorvomex.Detal.Client.Tests.Infrastructure;
 
-// Handlery API klienta (przez jego MediatR) wobec programu serwera 017 na 127.0.0.1, bez bazy (placeholder {pos:...}).
+// Handlery API klienta (przez jego MediatR) wobec programu serwera (Lorvomex.Detal.Server.WebApi) na 127.0.0.1, bez bazy (placeholder {pos:...}).
 public class ServerApiTests(ServerApiTests.Server server) : ScreenContext, IClassFixture<ServerApiTests.Server>
 {
     // Prawdziwy Kestrel: RetrieveSystemInformationHandler tworzy własny HttpClient; adres z testu zamiast ListenAnyIP(5001) z appsettings.

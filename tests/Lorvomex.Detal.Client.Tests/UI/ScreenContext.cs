@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Lorvomex.Detal.Client.Tests.UI;
 
-// Wspólne dla testów ekranów 025: usługi zarejestrowane jak w Program klienta, dostawcy Mud i serwer firmy na 127.0.0.1.
+// Wspólne dla testów ekranów Lorvomex.Detal.Common.UI: usługi zarejestrowane jak w Program klienta, dostawcy Mud i serwer firmy na 127.0.0.1.
 public abstract class ScreenContext : IAsyncLifetime
 {
     protected readonly BunitContext ctx = new();

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Lorvomex.Detal.Client.Tests.UI;
 
-// Ekrany 025 w bUnit, z usługami zarejestrowanymi jak w Program klienta; serwer firmy na 127.0.0.1.
+// Ekrany Lorvomex.Detal.Common.UI w bUnit, z usługami zarejestrowanymi jak w Program klienta; serwer firmy na 127.0.0.1.
 public class ScreenTests : ScreenContext
 {
     private static Task<WebApplication> Server(List<string> tokenRequests) => Peer(server =>
