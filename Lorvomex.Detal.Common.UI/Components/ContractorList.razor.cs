@@ -9,6 +9,7 @@ using Lorvomex.Detal.Common.UI.Services;
 using Lorvomex.Detal.Common.UI.ViewModels;
 using Lorvomex.Detal.Server.Application.Features.Contractors.Commands;
 using Lorvomex.Detal.Server.Shared.WellKnown;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Common.UI.Components
 {
@@ -58,7 +59,7 @@ namespace Lorvomex.Detal.Common.UI.Components
                 model.CardNumber = cardNumber;
                 StateHasChanged();
             }
-            else if (result.ErrorCode == 110409)
+            else if (result.ErrorCode == ErrorCode.CLIENT_CARD_ALREADY_IN_USE)
             {
                 await DialogMessageService.Message("Zeskanowana karta została już przypisana do innego kontrahenta",
                     "Przypisz kartę");

@@ -46,6 +46,7 @@ using System.ComponentModel;
 using static Lorvomex.Detal.Common.Application.Models.POSSettingsModel;
 using static Lorvomex.Detal.Server.Shared.WellKnown.AppEnums;
 using static Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
+using Lorvomex.Detal.Server.Application.Features;
 using ChangeToInvoiceAnswer = Lorvomex.Detal.Common.Application.WellKnown.ChangeToInvoiceQuestion;
 
 namespace Lorvomex.Detal.Common.UI.Layouts;
@@ -367,7 +368,7 @@ public partial class MainLayout : ComponentBase, IDisposable
 		}
 		else
 		{
-			if (result.ErrorCode == 60404)
+			if (result.ErrorCode == ErrorCode.CONTRACTOR_OBJECT_NOT_FOUND)
 			{
 				ViewModel.AddClientCard(cardNumber);
 
@@ -750,7 +751,7 @@ public partial class MainLayout : ComponentBase, IDisposable
 				string errorMessage = requestResult2.ErrorCode switch
 				{
 					404 => $"Nie odnaleziono wydania zeskanowanej karty podarunkowej o numerze {cardNumber}",
-					101404 =>
+					ErrorCode.GIFT_CARD_INSUFFICIENT_BALANCE =>
 						$"[API] Kwota na karcie {requestResult.Data.CardBalance:n2} PLN nie pozwala na zapłatę w wysokości {ViewModel.ValueGross:n2} PLN",
 					_ => $"Wystąpił nieoczekiwany błąd podczas płatności kartą podarunkową.",
 				};
@@ -869,7 +870,7 @@ public partial class MainLayout : ComponentBase, IDisposable
 						string errorMessage = requestResult.ErrorCode switch
 						{
 							404 => $"Nie odnaleziono wydania zeskanowanej karty podarunkowej o id {combinedPayment.GiftCardReleaseId}",
-							101404 =>
+							ErrorCode.GIFT_CARD_INSUFFICIENT_BALANCE =>
 								$"[API] Kwota na karcie nie pozwala na zapłatę w wysokości {combinedPayment.PaymentValue:n2} PLN",
 							_ => $"Wystąpił nieoczekiwany błąd podczas płatności kartą podarunkową."
 						};

@@ -15,6 +15,7 @@ using Lorvomex.Detal.Server.Application.Features.GiftCards.Queries;
 using Lorvomex.Detal.Server.Application.Features.Products.Queries;
 using Lorvomex.Detal.Server.Application.Features.Products.Responses;
 using Lorvomex.Detal.Server.Shared.WellKnown;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Common.UI.Pages;
 
@@ -266,11 +267,11 @@ public partial class GiftCards : ComponentBase, IDisposable
             var message = result.ErrorCode switch
             {
                 401 => "Nie odnaleziono stacji roboczej.",
-                30400 => "Niepoprawna konfiguracja ustawień kart podarunkowych.",
+                ErrorCode.SETTINGS_NOT_INIT => "Niepoprawna konfiguracja ustawień kart podarunkowych.",
                 404 => "Nie odnaleziono konfiguracji karty podarunkowej.",
-                100404 => "Ta karta została już wydana, nie można wydać jej ponownie.",
-                92404 => "Nie odnaleziono towaru w bazie danych Symfonii przyporządkowanego do karty.",
-                94409 => "Brak wystarczającego stanu towaru. Karta podarunkowa nie może zostać wydana.",
+                ErrorCode.GIFT_CARD_ALREADY_RELEASED => "Ta karta została już wydana, nie można wydać jej ponownie.",
+                ErrorCode.WAREHOUSE_DOCUMENT_PRODUCT_NOT_FOUND => "Nie odnaleziono towaru w bazie danych Symfonii przyporządkowanego do karty.",
+                ErrorCode.WAREHOUSE_DOCUMENT_INSUFFICIENT_STOCK => "Brak wystarczającego stanu towaru. Karta podarunkowa nie może zostać wydana.",
                 _ => "Wystąpił nieoczekiwany błąd podczas wydawania karty podarunkowej.",
             };
             await DialogMessageService.Error(message);

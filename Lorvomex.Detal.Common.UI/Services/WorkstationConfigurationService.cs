@@ -2,6 +2,7 @@ using MediatR;
 using Lorvomex.Detal.Common.Application.Interfaces;
 using Lorvomex.Detal.Common.UI.Interfaces;
 using Lorvomex.Detal.Server.Application.Features.Common.Queries;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Common.UI.Services;
 
@@ -26,9 +27,9 @@ internal class WorkstationConfigurationService : IWorkstationConfigurationServic
         var question = verificationResult.ErrorCode switch
         {
             401 => "Nie odnaleziono stacji roboczej.",
-            70409 => "Konfiguracja dodatkowej metody płatności została wyłączona.",
-            70404 => "Konfiguracja dodatkowej metody płatności nie została odnaleziona.",
-            71404 => "Nie skonfigurowano ustawień dodatkowej metody płatności dla zalogowanej stacji roboczej. Operacja niemożliwa.",
+            ErrorCode.ADDITIONAL_PAYMENT_CONFIGURATION_DISABLED => "Konfiguracja dodatkowej metody płatności została wyłączona.",
+            ErrorCode.ADDITIONAL_PAYMENT_CONFIGURATION_NOT_FOUND => "Konfiguracja dodatkowej metody płatności nie została odnaleziona.",
+            ErrorCode.ADDITIONAL_PAYMENT_CONFIGURATION_SETTINGS_NOT_FOUND => "Nie skonfigurowano ustawień dodatkowej metody płatności dla zalogowanej stacji roboczej. Operacja niemożliwa.",
             _ => "Wystąpił nieoczekiwany błąd podczas pobierania konfiguracji dodatkowej metody płatności.",
         };
         await dialogMessageService.Message(question);
@@ -45,9 +46,9 @@ internal class WorkstationConfigurationService : IWorkstationConfigurationServic
         var question = verificationResult.ErrorCode switch
         {
             401 => "Nie odnaleziono stacji roboczej.",
-            72409 => "Konfiguracja kart podarunkowych została wyłączona.",
-            72404 => "Konfiguracja karty podarunkowej nie została odnaleziona.",
-            73404 => "Nie skonfigurowano ustawień karty podarunkowej dla zalogowanej stacji roboczej. Operacja niemożliwa.",
+            ErrorCode.GIFT_CARD_CONFIGURATION_DISABLED => "Konfiguracja kart podarunkowych została wyłączona.",
+            ErrorCode.GIFT_CARD_CONFIGURATION_NOT_FOUND => "Konfiguracja karty podarunkowej nie została odnaleziona.",
+            ErrorCode.GIFT_CARD_CONFIGURATION_SETTINGS_NOT_FOUND => "Nie skonfigurowano ustawień karty podarunkowej dla zalogowanej stacji roboczej. Operacja niemożliwa.",
             _ => "Wystąpił nieoczekiwany błąd podczas pobierania konfiguracji karty podarunkowej.",
         };
         await dialogMessageService.Message(question);

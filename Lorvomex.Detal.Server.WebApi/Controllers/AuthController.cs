@@ -7,6 +7,7 @@ using Lorvomex.Detal.Server.Infrastructure.Handlers.Auth.Queries;
 using Lorvomex.Detal.Server.Shared.WellKnown;
 using Lorvomex.Detal.Server.WebApi.Extensions;
 using Asp.Versioning;
+using Lorvomex.Detal.Server.Application.Features;
 
 
 namespace Lorvomex.Detal.Server.WebApi.Controllers;
@@ -33,9 +34,9 @@ public class AuthController : ControllerBase
 
         return this.ResolveResult(result, Ok, (data, err) => err switch
         {
-            401 or 21402 => Unauthorized(data),
+            401 or ErrorCode.AUTH_USER_INACTIVE => Unauthorized(data),
             403 => this.Forbidden(data),
-            402 or 22402 => this.PaymentRequired(data),
+            402 or ErrorCode.AUTH_SESSION_LIMIT_EXCEEDED => this.PaymentRequired(data),
             503 => this.ServiceUnavailable(data),
             _ => BadRequest(data)
         });
@@ -50,9 +51,9 @@ public class AuthController : ControllerBase
 
         return this.ResolveResult(result, Ok, (data, err) => err switch
         {
-            401 or 21402 => Unauthorized(data),
+            401 or ErrorCode.AUTH_USER_INACTIVE => Unauthorized(data),
             403 => this.Forbidden(data),
-            402 or 22402 => this.PaymentRequired(data),
+            402 or ErrorCode.AUTH_SESSION_LIMIT_EXCEEDED => this.PaymentRequired(data),
             503 => this.ServiceUnavailable(data),
             _ => BadRequest(data)
         });
@@ -66,7 +67,7 @@ public class AuthController : ControllerBase
 
         return this.ResolveResult(result, Ok, (data, err) => err switch
         {
-            401 or 21402 => Unauthorized(data),
+            401 or ErrorCode.AUTH_USER_INACTIVE => Unauthorized(data),
             403 => this.Forbidden(data),
             402 => this.PaymentRequired(data),
             503 => this.ServiceUnavailable(data),
@@ -106,7 +107,7 @@ public class AuthController : ControllerBase
 
         return this.ResolveResult(result, Ok, (data, err) => err switch
         {
-            401 or 21402 => Unauthorized(data),
+            401 or ErrorCode.AUTH_USER_INACTIVE => Unauthorized(data),
             403 => this.Forbidden(data),
             _ => BadRequest(data)
         });
@@ -120,7 +121,7 @@ public class AuthController : ControllerBase
 
         return this.ResolveResult(result, Ok, (data, err) => err switch
         {
-            401 or 21402 => Unauthorized(data),
+            401 or ErrorCode.AUTH_USER_INACTIVE => Unauthorized(data),
             403 => this.Forbidden(data),
             _ => BadRequest(data)
         });
@@ -135,8 +136,8 @@ public class AuthController : ControllerBase
 
         return this.ResolveResult(result, Ok, (data, err) => err switch
         {
-            401 or 21402 => Unauthorized(data),
-            22403 => this.Forbidden(data),
+            401 or ErrorCode.AUTH_USER_INACTIVE => Unauthorized(data),
+            ErrorCode.AUTH_INSUFFICIENT_PERMISSION => this.Forbidden(data),
             _ => BadRequest(data)
         });
     }
@@ -150,8 +151,8 @@ public class AuthController : ControllerBase
 
         return this.ResolveResult(result, Ok, (data, err) => err switch
         {
-            401 or 21402 => Unauthorized(data),
-            22403 => this.Forbidden(data),
+            401 or ErrorCode.AUTH_USER_INACTIVE => Unauthorized(data),
+            ErrorCode.AUTH_INSUFFICIENT_PERMISSION => this.Forbidden(data),
             _ => BadRequest(data)
         });
     }

@@ -5,6 +5,7 @@ using Lorvomex.Detal.Server.Application.Features.Sales.Queries;
 using Lorvomex.Detal.Server.Application.Features.Sales.Responses;
 using Lorvomex.Detal.Server.Auth.Attributes;
 using Lorvomex.Detal.Server.WebApi.Extensions;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.WebApi.Controllers
 {
@@ -36,8 +37,8 @@ namespace Lorvomex.Detal.Server.WebApi.Controllers
                 (data, err) => err switch
                 {
                     401 => Unauthorized(data),
-                    50400 or 51400 => UnprocessableEntity(data),
-                    50404 => this.Gone(data),
+                    ErrorCode.INVOICE_NEW_EMPTY_FAILED or ErrorCode.INVOICE_ADD_BUFFER_FAILED => UnprocessableEntity(data),
+                    ErrorCode.INVOICE_OBJECT_NOT_FOUND => this.Gone(data),
                     _ => BadRequest(data)
                 }
             );
@@ -52,7 +53,7 @@ namespace Lorvomex.Detal.Server.WebApi.Controllers
                     return err switch
                     {
                         404 => NotFound(data),
-                        52400 => BadRequest(data),
+                        ErrorCode.INVOICE_ALREADY_FISCALIZED => BadRequest(data),
                         _ => BadRequest(data)
                     };
                 }

@@ -4,6 +4,7 @@ using Lorvomex.Detal.Server.Application.Features.Payments.Commands;
 using Lorvomex.Detal.Server.Application.Features.Payments.Queries;
 using Lorvomex.Detal.Server.Auth.Attributes;
 using Lorvomex.Detal.Server.WebApi.Extensions;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.WebApi.Controllers
 {
@@ -23,7 +24,7 @@ namespace Lorvomex.Detal.Server.WebApi.Controllers
                 (data, err) => err switch
                 {
                     401 => Unauthorized(data),
-                    40409 or 40419 => Conflict(data),
+                    ErrorCode.WITHDRAWAL_IN_MINUS or ErrorCode.WITHDRAWAL_EXCEED_LIMIT => Conflict(data),
                     _ => BadRequest(data)
                 }
             );

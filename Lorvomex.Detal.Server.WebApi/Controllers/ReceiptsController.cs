@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Mvc;
 using Lorvomex.Detal.Server.Application.Features.Sales.Commands;
 using Lorvomex.Detal.Server.Auth.Attributes;
 using Lorvomex.Detal.Server.WebApi.Extensions;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.WebApi.Controllers
 {
@@ -25,9 +26,9 @@ namespace Lorvomex.Detal.Server.WebApi.Controllers
                 (data) => Accepted(data),
                 (data, err) => err switch
                 {
-                    80404 => this.Gone(data),
+                    ErrorCode.RECEIPT_OBJECT_NOT_FOUND => this.Gone(data),
                     401 => Unauthorized(data),
-                    80400 or 81400 => UnprocessableEntity(data),
+                    ErrorCode.RECEIPT_NEW_EMPTY_FAILED or ErrorCode.RECEIPT_ADD_BUFFER_FAILED => UnprocessableEntity(data),
                     _ => BadRequest(data)
                 });
         }

@@ -4,6 +4,7 @@ using Lorvomex.Detal.Server.Application.Features.Sales.Commands;
 using Lorvomex.Detal.Server.Application.Features.Sales.Queries;
 using Lorvomex.Detal.Server.Auth.Attributes;
 using Lorvomex.Detal.Server.WebApi.Extensions;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.WebApi.Controllers;
 
@@ -86,7 +87,7 @@ public class SaleDocumentsController : ControllerBase
         return this.ResolveResult(data, () => Ok(), (error, statusCode) => statusCode switch
         {
             401 => Unauthorized(error),
-            40409 or 40419 => Conflict(error),
+            ErrorCode.WITHDRAWAL_IN_MINUS or ErrorCode.WITHDRAWAL_EXCEED_LIMIT => Conflict(error),
             _ => BadRequest(error)
         });
     }

@@ -5,6 +5,7 @@ using Lorvomex.Detal.Server.Auth.Attributes;
 using Lorvomex.Detal.Server.Shared.Extensions;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using Lorvomex.Detal.Server.WebApi.Extensions;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.WebApi.Controllers;
 
@@ -64,9 +65,9 @@ public class WarehouseDocumentsController(IMediator mediator) : ControllerBase
                 {
                     400 => BadRequest(data),
                     401 => Unauthorized(data),
-                    var exceptionCode when exceptionCode == 94409 || exceptionCode == 95409 => Conflict(data),
-                    var exceptionCode when exceptionCode == 97403 => StatusCode(403, data),
-                    var exceptionCode when exceptionCode == 96422 => UnprocessableEntity(data),
+                    var exceptionCode when exceptionCode == ErrorCode.WAREHOUSE_DOCUMENT_INSUFFICIENT_STOCK || exceptionCode == ErrorCode.WAREHOUSE_DOCUMENT_ISSUE_FAILED => Conflict(data),
+                    var exceptionCode when exceptionCode == ErrorCode.WAREHOUSE_DOCUMENT_DISABLED => StatusCode(403, data),
+                    var exceptionCode when exceptionCode == ErrorCode.WAREHOUSE_DOCUMENT_CONFIGURATION_INVALID => UnprocessableEntity(data),
                     _ => BadRequest(data)
                 };
             }

@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Mvc;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using Lorvomex.Detal.Server.Auth.Attributes;
 using Lorvomex.Detal.Server.WebApi.Extensions;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.WebApi.Controllers;
 
@@ -160,8 +161,8 @@ public class WorkstationsController(IMediator mediator) : ControllerBase
                 {
                     400 => BadRequest(data),
                     401 => Unauthorized(data),
-                    70404 => NotFound(data),
-                    70409 => Conflict(data),
+                    ErrorCode.ADDITIONAL_PAYMENT_CONFIGURATION_NOT_FOUND => NotFound(data),
+                    ErrorCode.ADDITIONAL_PAYMENT_CONFIGURATION_DISABLED => Conflict(data),
                     _ => BadRequest(data)
                 };
             }
@@ -191,9 +192,9 @@ public class WorkstationsController(IMediator mediator) : ControllerBase
                 {
                     400 => BadRequest(data),
                     401 => Unauthorized(data),
-                    72404 => NotFound(data),
-                    73404 => NotFound(data),
-                    72409 => Conflict(data),
+                    ErrorCode.GIFT_CARD_CONFIGURATION_NOT_FOUND => NotFound(data),
+                    ErrorCode.GIFT_CARD_CONFIGURATION_SETTINGS_NOT_FOUND => NotFound(data),
+                    ErrorCode.GIFT_CARD_CONFIGURATION_DISABLED => Conflict(data),
                     _ => BadRequest(data)
                 };
             }

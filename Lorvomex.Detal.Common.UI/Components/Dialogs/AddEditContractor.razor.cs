@@ -12,6 +12,7 @@ using Lorvomex.Detal.Server.Application.Features.Contractors.Responses;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using Lorvomex.Detal.Server.Shared.Utilty;
 using static Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Common.UI.Components.Dialogs
 {
@@ -224,7 +225,7 @@ namespace Lorvomex.Detal.Common.UI.Components.Dialogs
 
                     if (!result.IsSuccess)
                     {
-                        if (result.ErrorCode == 60409)
+                        if (result.ErrorCode == ErrorCode.CONTRACTOR_CODE_DUPLICATE)
                         {
                             await DialogMessageService.Message("Wystąpił błąd podczas zapisywania kontrahenta", "Nowy kontrahent", "Istnieje już kontrahent o podanym kodzie");
                             return;

@@ -10,6 +10,7 @@ using Lorvomex.Detal.Server.Infrastructure.Handlers.Auth.Queries;
 using Lorvomex.Detal.Server.Shared.Attributes;
 using Lorvomex.Detal.Server.Shared.Utilty;
 using Lorvomex.Detal.Server.Shared.WellKnown;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Common.UI.Components.Dialogs;
 
@@ -123,8 +124,8 @@ public partial class UpgradeUserDialog : ComponentBase, IDisposable
 			ErrorText = result.ErrorCode switch
 			{
 				401 => "Nieprawidłowy login lub hasło",
-				21402 => "Użytkownik nieaktywny",
-				22403 => "Użytkownik nie posiada wymaganych uprawnień",
+				ErrorCode.AUTH_USER_INACTIVE => "Użytkownik nieaktywny",
+				ErrorCode.AUTH_INSUFFICIENT_PERMISSION => "Użytkownik nie posiada wymaganych uprawnień",
 				_ => "Błąd komunikacji z serwerem"
 			};
 		}
@@ -166,9 +167,9 @@ public partial class UpgradeUserDialog : ComponentBase, IDisposable
 			HasError = true;
 			ErrorText = result.ErrorCode switch
 			{
-				21402 => "Użytkownik nieaktywny",
-				22403 => "Użytkownik nie posiada wymaganych uprawnień",
-				401 or 21405 => " Zeskanowa karta nie należy do obecnie zalogowanego użytkownika",
+				ErrorCode.AUTH_USER_INACTIVE => "Użytkownik nieaktywny",
+				ErrorCode.AUTH_INSUFFICIENT_PERMISSION => "Użytkownik nie posiada wymaganych uprawnień",
+				401 or ErrorCode.AUTH_WRONG_USER_CARD_SCANNED => " Zeskanowa karta nie należy do obecnie zalogowanego użytkownika",
 				_ => "Błąd komunikacji z serwerem"
 			};
 

@@ -26,6 +26,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Lorvomex.Detal.Common.UI.Icons;
 using Lorvomex.Detal.Common.UI.ViewModels;
+using Lorvomex.Detal.Server.Application.Features;
 using RefundType = Lorvomex.Detal.Server.Shared.WellKnown.AppEnums.RefundType;
 
 namespace Lorvomex.Detal.Common.UI.Pages.SubPages
@@ -180,10 +181,10 @@ namespace Lorvomex.Detal.Common.UI.Pages.SubPages
 				{
 					switch (validateDocumentResposne.ErrorCode)
 					{
-						case 40409:
+						case ErrorCode.WITHDRAWAL_IN_MINUS:
 							await DialogMessageService.Message(Message: "Brak wystarczającej ilości gotówki w kasie. Nie można dokonać zwrotu.");
 							return;
-						case 40419:
+						case ErrorCode.WITHDRAWAL_EXCEED_LIMIT:
 							await DialogMessageService.Message(Message: "Wystawienie korekty spowodowałoby przekroczenie limitu kredytu rejestru");
 							return;
 						default:
@@ -206,10 +207,10 @@ namespace Lorvomex.Detal.Common.UI.Pages.SubPages
 				{
 					switch (response.ErrorCode)
 					{
-						case 40409:
+						case ErrorCode.WITHDRAWAL_IN_MINUS:
 							await DialogMessageService.Message(Message: "Brak wystarczającej ilości gotówki w kasie. Nie można dokonać zwrotu.");
 							return;
-						case 40419:
+						case ErrorCode.WITHDRAWAL_EXCEED_LIMIT:
 							await DialogMessageService.Message(Message: "Wystawienie korekty spowodowałoby przekroczenie limitu kredytu rejestru");
 							return;
 						default:

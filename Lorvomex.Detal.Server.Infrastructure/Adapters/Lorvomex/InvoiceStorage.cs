@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Threading.Tasks;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Adapters.Lorvomex;
 
@@ -24,7 +25,7 @@ public class InvoiceStorage(ILogger<InvoiceStorage> logger, IMetadataSaleDocumen
     public async Task<IssuedInvoice> IssueInvoice(Invoice invoice)
     {
         var emptyInvoice = await this.saleDocumentFactory.New(invoice);
-        var emptyInvoiceXml = await this.saleDocumentRepository.AddDocumentToBufferAsync(emptyInvoice) ?? throw new CannotCreateSaleDocumentException("Could not create empty invoice", 50400);
+        var emptyInvoiceXml = await this.saleDocumentRepository.AddDocumentToBufferAsync(emptyInvoice) ?? throw new CannotCreateSaleDocumentException("Could not create empty invoice", ErrorCode.INVOICE_NEW_EMPTY_FAILED);
         var issuedInvoice = new IssuedInvoice(invoice, DocumentNumber.CreateFromXml(emptyInvoiceXml));
 
         this.logger.LogInformation("Poprawnie utworzono nową fakturę o id {idDk}", issuedInvoice.Number.Id);
@@ -33,7 +34,7 @@ public class InvoiceStorage(ILogger<InvoiceStorage> logger, IMetadataSaleDocumen
 
         if (publishedInvoice == null)
         {
-            throw new CannotCreateSaleDocumentException("Could not add invoice to buffer", 51400);
+            throw new CannotCreateSaleDocumentException("Could not add invoice to buffer", ErrorCode.INVOICE_ADD_BUFFER_FAILED);
         }
 
         this.logger.LogInformation("Poprawnie zapisano do bufora fakturę o id {idDk}", issuedInvoice.Number.Id);
@@ -49,7 +50,7 @@ public class InvoiceStorage(ILogger<InvoiceStorage> logger, IMetadataSaleDocumen
     public async Task<IssuedInvoiceCorrection> IssueInvoiceCorrection(InvoiceCorrection invoiceCorrection)
     {
         var emptyInvoice = await this.saleDocumentFactory.New(invoiceCorrection);
-        var emptyInvoiceXml = await this.saleDocumentRepository.AddDocumentToBufferAsync(emptyInvoice) ?? throw new CannotCreateSaleDocumentException("Could not create empty sale document correction", 120400);
+        var emptyInvoiceXml = await this.saleDocumentRepository.AddDocumentToBufferAsync(emptyInvoice) ?? throw new CannotCreateSaleDocumentException("Could not create empty sale document correction", ErrorCode.SALE_DOCUMENT_CORRECTION_NEW_EMPTY_FAILED);
         var issuedDocumentCorrection = new IssuedInvoiceCorrection(invoiceCorrection, DocumentNumber.CreateFromXml(emptyInvoiceXml));
 
         this.logger.LogInformation("Poprawnie utworzono nową korektę dokumentu sprzedaży o id {idDk}", issuedDocumentCorrection.Number.Id);

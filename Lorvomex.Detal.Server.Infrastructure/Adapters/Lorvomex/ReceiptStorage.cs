@@ -8,6 +8,7 @@ using Lorvomex.Detal.Server.Domain.Sales.Repository;
 using Microsoft.Extensions.Logging;
 using System.Data;
 using System.Data.SqlClient;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Adapters.Lorvomex;
 public class ReceiptStorage : IReceiptStorage
@@ -30,7 +31,7 @@ public class ReceiptStorage : IReceiptStorage
     public async Task<IssuedReceipt> IssueReceipt(Receipt receipt)
     {
         var meta = await saleDocumentFactory.New(receipt);
-        var responseXml = await saleDocumentRepository.AddDocumentToBufferAsync(meta) ?? throw new CannotCreateSaleDocumentException("Could not create empty receipt", 80400);
+        var responseXml = await saleDocumentRepository.AddDocumentToBufferAsync(meta) ?? throw new CannotCreateSaleDocumentException("Could not create empty receipt", ErrorCode.RECEIPT_NEW_EMPTY_FAILED);
         var issuedReceipt = new IssuedReceipt(receipt, DocumentNumber.CreateFromXml(responseXml));
 
         logger.LogInformation("Poprawnie utworzono nowy paragon o id {idDk}", issuedReceipt.Number.Id);
@@ -38,7 +39,7 @@ public class ReceiptStorage : IReceiptStorage
         var publication = await saleDocumentFactory.Publish(issuedReceipt);
 
         if (await saleDocumentRepository.AddDocumentToBufferAsync(publication) == null)
-            throw new CannotCreateSaleDocumentException("Could not add receipt to buffer", 81400);
+            throw new CannotCreateSaleDocumentException("Could not add receipt to buffer", ErrorCode.RECEIPT_ADD_BUFFER_FAILED);
 
         logger.LogInformation("Poprawnie zapisano do bufora paragon o id {idDk}", issuedReceipt.Number.Id);
 
@@ -54,7 +55,7 @@ public class ReceiptStorage : IReceiptStorage
     public async Task<IssuedReceiptCorrection> IssueReceiptCorrection(ReceiptCorrection receiptCorrection)
     {
         var meta = await saleDocumentFactory.New(receiptCorrection);
-        var responseXml = await saleDocumentRepository.AddDocumentToBufferAsync(meta) ?? throw new CannotCreateSaleDocumentException("Could not create empty sale document correction", 120400);
+        var responseXml = await saleDocumentRepository.AddDocumentToBufferAsync(meta) ?? throw new CannotCreateSaleDocumentException("Could not create empty sale document correction", ErrorCode.SALE_DOCUMENT_CORRECTION_NEW_EMPTY_FAILED);
         var issuedDocumentCorrection = new IssuedReceiptCorrection(receiptCorrection, DocumentNumber.CreateFromXml(responseXml));
 
         logger.LogInformation("Poprawnie utworzono nową korektę dokumentu sprzedaży o id {idDk}", issuedDocumentCorrection.Number.Id);

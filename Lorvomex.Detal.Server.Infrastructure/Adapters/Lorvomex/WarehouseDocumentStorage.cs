@@ -19,6 +19,7 @@ using Lorvomex.Detal.Server.Domain.Warehouse.Data;
 using Lorvomex.Detal.Server.Infrastructure.Exceptions;
 using Lorvomex.Detal.Server.Shared.CacheEntities;
 using Lorvomex.Detal.Server.Shared.Extensions;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Adapters.Lorvomex;
 
@@ -128,7 +129,7 @@ public class WarehouseDocumentStorage : IWarehouseDocumentStorage
         var metadata = metadataWarehouseDocumentFactory.New(originDocument);
         var inserted = await warehouseDocumentRepository.UpdateWarehouseDocumentXml(metadata);
         if (inserted == null)
-            throw new Domain.Warehouse.Exceptions.CannotCreateWarehouseDocumentException("Could not create empty warehouseDocument", 90400);
+            throw new Domain.Warehouse.Exceptions.CannotCreateWarehouseDocumentException("Could not create empty warehouseDocument", ErrorCode.WAREHOUSE_DOCUMENT_NEW_EMPTY_FAILED);
 
         var filledOriginDocument = new FilledOriginDocument(originDocument, DocumentNumber.CreateFromXml(inserted));
         logger.LogInformation("Poprawnie utworzono pusty nowy dokument magazynowy o id {idMg}", filledOriginDocument.Number.Id);
@@ -138,7 +139,7 @@ public class WarehouseDocumentStorage : IWarehouseDocumentStorage
 
         if (insertedCompleted == null)
         {
-            throw new Domain.Warehouse.Exceptions.CannotCreateWarehouseDocumentException("Could not add warehouse document to buffer", 91400);
+            throw new Domain.Warehouse.Exceptions.CannotCreateWarehouseDocumentException("Could not add warehouse document to buffer", ErrorCode.WAREHOUSE_DOCUMENT_ADD_BUFFER_FAILED);
         }
         logger.LogInformation("Poprawnie zapisano do bufora dokument magazynowy o id {idMg}", filledOriginDocument.Number.Id);
 
@@ -156,7 +157,7 @@ public class WarehouseDocumentStorage : IWarehouseDocumentStorage
 
             var productName = product.Select(x => x.ProductCode).FirstOrDefault(x => !string.IsNullOrWhiteSpace(x)) ??
                               product.Key.ToString();
-            throw new Domain.Warehouse.Exceptions.CannotCreateWarehouseDocumentException($"Niewystarczający stan towaru {productName}.", 94409);
+            throw new Domain.Warehouse.Exceptions.CannotCreateWarehouseDocumentException($"Niewystarczający stan towaru {productName}.", ErrorCode.WAREHOUSE_DOCUMENT_INSUFFICIENT_STOCK);
         }
     }
 
@@ -171,7 +172,7 @@ public class WarehouseDocumentStorage : IWarehouseDocumentStorage
         var issuedDocument = await warehouseDocumentRepository.RetrieveWarehouseDocumentByIdMgAsync(buffered.Number.Id, originDocument.UserId);
         if (!issuedDocument.IsIssued || string.IsNullOrWhiteSpace(issuedDocument.DocumentNumber))
         {
-            throw new Domain.Warehouse.Exceptions.CannotCreateWarehouseDocumentException("Nie udało się wystawić WZ.", 95409);
+            throw new Domain.Warehouse.Exceptions.CannotCreateWarehouseDocumentException("Nie udało się wystawić WZ.", ErrorCode.WAREHOUSE_DOCUMENT_ISSUE_FAILED);
         }
 
         return new FilledOriginDocument(originDocument, new DocumentNumber(issuedDocument.Id, issuedDocument.DocumentNumber, issuedDocument.NumberInSerie, issuedDocument.Period));

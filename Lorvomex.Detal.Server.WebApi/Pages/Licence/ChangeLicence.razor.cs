@@ -11,6 +11,7 @@ using MudBlazor;
 
 using Lorvomex.Detal.Server.Application.Features.Auth.Commands;
 using Lorvomex.Detal.Server.WebApi.BlazorServices;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.WebApi.Pages.Licence;
 
@@ -41,7 +42,7 @@ public class ChangeLicence : ComponentBase
 	var result = await Mediator.Send(new UpdateLicenceCommand(LicenceKey, Nip));
 	if (!result.IsSuccess)
 	{
-	    if (result.ErrorCode == 22400)
+	    if (result.ErrorCode == ErrorCode.AUTH_INVALID_LICENCE)
 	    {
 		textField.Error = true;
 		textField.ErrorText = result.Messages.First();

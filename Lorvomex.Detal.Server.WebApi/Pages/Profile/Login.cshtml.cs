@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Primitives;
 using System.Text.Json;
 using MediatR;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.WebApi.Pages.Profile;
 
@@ -30,7 +31,7 @@ public class LoginModel : PageModel
 
         if (!result.IsSuccess)
         {
-            if (result.ErrorCode == 23427)
+            if (result.ErrorCode == ErrorCode.AUTH_ADMIN_NOT_INITIALIZED)
             {
                 return Redirect("/Setup/Admin");
             }
@@ -69,7 +70,7 @@ public class LoginModel : PageModel
         {
             await HttpContext.SignOutAsync(CookieAuthenticationDefaults.AuthenticationScheme);
 
-            if (result.ErrorCode == 21402)
+            if (result.ErrorCode == ErrorCode.AUTH_USER_INACTIVE)
             {
                 ViewData["InactiveUser"] = true;
             }

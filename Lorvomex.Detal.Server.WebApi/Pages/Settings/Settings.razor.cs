@@ -24,6 +24,7 @@ using Lorvomex.Detal.Server.WebApi.Pages.Settings.Validators;
 using Lorvomex.Detal.Server.WebApi.Utilty;
 using static Lorvomex.Detal.Server.Shared.WellKnown.Setting;
 using static Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.WebApi.Pages.Settings;
 
@@ -95,7 +96,7 @@ public class Settings : ComponentBase
 		{
 			Snackbar.Add("Pomyślnie zapisano ustawienia", Severity.Success);
 		}
-		else if (result.ErrorCode == 102404)
+		else if (result.ErrorCode == ErrorCode.GIFT_CARD_DELETION_ALREADY_IN_USE)
 		{
 			Snackbar.Add("Nie można usunąć karty, która została już wydana.", Severity.Error);
 		}

@@ -6,6 +6,7 @@ using Lorvomex.Detal.Server.Shared.Extensions;
 using Lorvomex.Detal.Server.WebApi.Pages.Initialize;
 using Lorvomex.Detal.Server.WebApi.Pages.Initialize.Validators;
 using Lorvomex.Detal.Server.WebApi.Pages.Setup.Models;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.WebApi.Pages.Setup
 {
@@ -25,7 +26,7 @@ namespace Lorvomex.Detal.Server.WebApi.Pages.Setup
 		{
 			// jak strona logowania: konfiguracja administratora tylko gdy nie ma jeszcze użytkowników aplikacji (23427)
 			var result = await Mediator.Send(new HasAnyUsersQuery());
-			if (result.ErrorCode != 23427)
+			if (result.ErrorCode != ErrorCode.AUTH_ADMIN_NOT_INITIALIZED)
 				NavigationManager.NavigateTo("/Profile/Login", true);
 		}
 

@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 using Lorvomex.Detal.Server.WebApi.BlazorServices;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.WebApi.Pages.Setup;
 
@@ -24,8 +25,8 @@ public class SetupError : ComponentBase
 
     protected string Message => Error switch
     {
-        23426 => "Usługa Lorvomex Detal Api nie została poprawnie zainicjonowana. Zweryfikuj dane dostępowe i przeprowadź aktualizację bazy danych.",
-        23500 => "Błąd połączenia z bazą danych. Zweryfikuj dane dostępowe i przeprowadź aktualizację bazy danych.",
+        ErrorCode.AUTH_SERVER_NOT_INITIALIZED => "Usługa Lorvomex Detal Api nie została poprawnie zainicjonowana. Zweryfikuj dane dostępowe i przeprowadź aktualizację bazy danych.",
+        ErrorCode.AUTH_SQL_NOT_RESPONDING => "Błąd połączenia z bazą danych. Zweryfikuj dane dostępowe i przeprowadź aktualizację bazy danych.",
         _ => "Nieznany błąd"
     };
 

@@ -15,6 +15,7 @@ using Lorvomex.Detal.Server.WebApi.Pages.Shared;
 using Lorvomex.Detal.Server.WebApi.BlazorServices;
 using Lorvomex.Detal.Server.Auth.Attributes;
 using Lorvomex.Detal.Server.Shared.WellKnown;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.WebApi.Pages.Users;
 
@@ -67,7 +68,7 @@ public class ChangeCard : ComponentBase
                 return;
             }
 
-            if (response.ErrorCode == 21403)
+            if (response.ErrorCode == ErrorCode.AUTH_CARD_NUMBER_ALREADY_USED)
             {
                 // Fix for duplicate Card Number
                 textField.Error = true;

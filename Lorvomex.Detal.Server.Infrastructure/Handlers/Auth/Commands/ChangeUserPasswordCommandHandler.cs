@@ -8,6 +8,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Net;
 using Lorvomex.Detal.Server.Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Auth.Commands;
 
@@ -47,7 +48,7 @@ public class ChangeUserPasswordCommandHandler : IRequestHandler<ChangeUserPasswo
         
         if (!HashPassword.Validate(request.CurrentPassword, user.PasswordHash))
         {
-            return Result.Fail(20400);
+            return Result.Fail(ErrorCode.AUTH_INVALID_PASSWORD);
         }
 
         user.ModifiedBy = currentUser.Id;

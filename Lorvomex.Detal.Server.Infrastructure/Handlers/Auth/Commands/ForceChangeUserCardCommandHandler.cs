@@ -9,6 +9,7 @@ using Lorvomex.Detal.Server.Auth.Services;
 using System.Data;
 using System.Data.SqlClient;
 using Lorvomex.Detal.Server.Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Auth.Commands;
 
@@ -37,7 +38,7 @@ public class ForceChangeUserCardCommandHandler : IRequestHandler<ForceChangeUser
             if (users.Where(user => user.UserId != request.UserId && !string.IsNullOrEmpty(user.CardNumberHash))
                 .Any(user => HashPassword.Validate(request.NewCardNumber, user.CardNumberHash)))
             {
-                return Result.Fail(21403);
+                return Result.Fail(ErrorCode.AUTH_CARD_NUMBER_ALREADY_USED);
             }
         }
         

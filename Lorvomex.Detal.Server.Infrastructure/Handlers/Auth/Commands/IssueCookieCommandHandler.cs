@@ -5,6 +5,7 @@ using Lorvomex.Detal.Server.Auth.Abstractions;
 using Lorvomex.Detal.Server.Auth.Utilty;
 using Lorvomex.Detal.Server.Infrastructure.Handlers.Auth.Queues;
 using Lorvomex.Detal.Server.Shared.WellKnown;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Auth.Commands
 {
@@ -28,15 +29,15 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Auth.Commands
             var user = await userManager.FindByNameAsync(request.UserName);
             if (user is null)
             {
-                return Result<IssueCookieCommandResponse>.Fail("Unable to authenticate user", 401);
+                return Result<IssueCookieCommandResponse>.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
             }
             else if (!HashPassword.Validate(request.Password, user.PasswordHash))
             {
-                return Result<IssueCookieCommandResponse>.Fail("Unable to authenticate user", 401);
+                return Result<IssueCookieCommandResponse>.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
             }
             else if (!user.IsAvailable || !user.IsActive)
             {
-                return Result<IssueCookieCommandResponse>.Fail(21402);
+                return Result<IssueCookieCommandResponse>.Fail(ErrorCode.AUTH_USER_INACTIVE);
             }
 
             await queueTask.EnqueueAsync(new LoggedInUserCommand(user.Id, AppEnums.LogInType.Cookie));

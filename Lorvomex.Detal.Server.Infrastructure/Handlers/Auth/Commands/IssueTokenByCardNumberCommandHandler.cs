@@ -11,6 +11,7 @@ using Lorvomex.Detal.Server.Infrastructure.Handlers.Auth.Queues;
 using Lorvomex.Detal.Server.Infrastructure.Services;
 using Lorvomex.Detal.Server.Shared.WellKnown;
 using System.Data.SqlClient;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Auth.Commands
 {
@@ -64,41 +65,41 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Auth.Commands
             if (!Version.TryParse(request.Version, out var version) || appVersion.Version != version)
             {
                 return Result<IssueTokenCommandResponse>
-                    .Fail(new List<string> { $"Invalid client version. Excpected version is {appVersion.Version}", appVersion.Version.ToString() }, 412);
+                    .Fail(new List<string> { $"Invalid client version. Excpected version is {appVersion.Version}", appVersion.Version.ToString() }, ErrorCode.INVALID_VERSION);
             }
 
             if (!licenceService.IsValid())
             {
-                return Result<IssueTokenCommandResponse>.Fail("Invalid licence", 402);
+                return Result<IssueTokenCommandResponse>.Fail("Invalid licence", ErrorCode.INVALID_LICENCE);
             }
 
             var userName = await GetUserNameByCardNumber(request.CardNumber);
             if (string.IsNullOrWhiteSpace(userName))
             {
-                return Result<IssueTokenCommandResponse>.Fail("Unable to authenticate user", 401);
+                return Result<IssueTokenCommandResponse>.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
             }
 
             var user = await userManager.FindByNameAsync(userName);
 
             if (user is null)
             {
-                return Result<IssueTokenCommandResponse>.Fail("Unable to authenticate user", 401);
+                return Result<IssueTokenCommandResponse>.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
             }
             else if (!user.IsAvailable || !user.IsActive)
             {
                 return Result<IssueTokenCommandResponse>
-                    .Fail("User is inactive. Please contact system administrator to activate user", 21402);
+                    .Fail("User is inactive. Please contact system administrator to activate user", ErrorCode.AUTH_USER_INACTIVE);
             }
 
             var workstation = await workstationStore.FindById(request.WorkstationId);
             if (workstation is null)
             {
-                return Result<IssueTokenCommandResponse>.Fail("Workstation not found", 403);
+                return Result<IssueTokenCommandResponse>.Fail("Workstation not found", ErrorCode.FORBIDDEN);
             }
 
             if (await sessionLimitGuard.IsLimitExceededAsync())
             {
-                return Result<IssueTokenCommandResponse>.Fail("Concurrent logged in users limit exceeded", 22402);
+                return Result<IssueTokenCommandResponse>.Fail("Concurrent logged in users limit exceeded", ErrorCode.AUTH_SESSION_LIMIT_EXCEEDED);
             }
 
             var claimsPrincipal = await claimsFactory.CreateAsync(user);
@@ -109,12 +110,12 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Auth.Commands
 
             if (!await jwtTokenStore.SaveRefreshTokenAsync(user.Id, refreshToken.Token, tokenId, refreshToken.ExpireDateUtc, refreshToken.GenerateDateUtc))
             {
-                return Result<IssueTokenCommandResponse>.Fail("An error has occurred during refresh token generation. Refresh token could not be stored", 20500);
+                return Result<IssueTokenCommandResponse>.Fail("An error has occurred during refresh token generation. Refresh token could not be stored", ErrorCode.AUTH_FAILED_REFRESH_TOKEN_GENERATION);
             }
 
             if (!await sessionStore.RefreshSessionAsync(user.Id, tokenId))
             {
-                return Result<IssueTokenCommandResponse>.Fail("An error has occurred during saving user session. User session could not be stored", 20501);
+                return Result<IssueTokenCommandResponse>.Fail("An error has occurred during saving user session. User session could not be stored", ErrorCode.AUTH_FAILED_SESSION_SAVING);
             }
 
             await queueTask.EnqueueAsync(new LoggedInUserCommand(user.Id, AppEnums.LogInType.Bearer));

@@ -10,6 +10,7 @@ using Lorvomex.Detal.Server.Infrastructure.Services;
 using Lorvomex.Detal.Server.Shared.WellKnown;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using MediatR;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Auth.Commands;
 
@@ -38,27 +39,27 @@ public class IssueTokenByPasswordCommandHandler(
                 412);
 
         if (!licenceService.IsValid())
-            return Result<IssueTokenCommandResponse>.Fail("Invalid licence", 402);
+            return Result<IssueTokenCommandResponse>.Fail("Invalid licence", ErrorCode.INVALID_LICENCE);
 
 
         var user = await userManager.FindByNameAsync(request.UserName);
         if (user is null)
-            return Result<IssueTokenCommandResponse>.Fail($"Unable to authenticate user", 401);
+            return Result<IssueTokenCommandResponse>.Fail($"Unable to authenticate user", ErrorCode.UNAUTHORIZED);
 
         if (!Lorvomex.Detal.Server.Auth.Utilty.HashPassword.Validate(request.Password, user.PasswordHash))
-            return Result<IssueTokenCommandResponse>.Fail($"Unable to authenticate user", 401);
+            return Result<IssueTokenCommandResponse>.Fail($"Unable to authenticate user", ErrorCode.UNAUTHORIZED);
 
         if (!user.IsAvailable || !user.IsActive)
             return Result<IssueTokenCommandResponse>.Fail(
-                $"User is inactive. Please contact system administrator to activate user", 21402);
+                $"User is inactive. Please contact system administrator to activate user", ErrorCode.AUTH_USER_INACTIVE);
 
         var workstation = await workstationStore.FindById(request.WorkstationId);
 
         if (workstation is null)
-            return Result<IssueTokenCommandResponse>.Fail("Workstation not found", 403);
+            return Result<IssueTokenCommandResponse>.Fail("Workstation not found", ErrorCode.FORBIDDEN);
 
         if (await sessionLimitGuard.IsLimitExceededAsync())
-            return Result<IssueTokenCommandResponse>.Fail("Concurrent logged in users limit exceeded", 22402);
+            return Result<IssueTokenCommandResponse>.Fail("Concurrent logged in users limit exceeded", ErrorCode.AUTH_SESSION_LIMIT_EXCEEDED);
 
         var principal = await claimsFactory.CreateAsync(user);
         var token = jwtTokenService.GenerateToken(principal, workstation,out var sid);
@@ -69,13 +70,13 @@ public class IssueTokenByPasswordCommandHandler(
 
         if (!saveSuccess)
             return Result<IssueTokenCommandResponse>.Fail(
-                $"An error has occurred during refresh token generation. Refresh token could not be stored", 20500);
+                $"An error has occurred during refresh token generation. Refresh token could not be stored", ErrorCode.AUTH_FAILED_REFRESH_TOKEN_GENERATION);
 
         var loginSuccess = await sessionStore.RefreshSessionAsync(user.Id, sid);
 
         if (!loginSuccess)
             return Result<IssueTokenCommandResponse>.Fail(
-                $"An error has occurred during saving user session. User session could not be stored", 20501);
+                $"An error has occurred during saving user session. User session could not be stored", ErrorCode.AUTH_FAILED_SESSION_SAVING);
 
         await queueTask.EnqueueAsync(new LoggedInUserCommand(user.Id, AppEnums.LogInType.Login));
         

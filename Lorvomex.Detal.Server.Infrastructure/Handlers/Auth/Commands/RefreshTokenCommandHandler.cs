@@ -12,6 +12,7 @@ using Lorvomex.Detal.Server.Shared.Utilty;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using System.Security.Claims;
 using MediatR;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Auth.Commands;
 
@@ -32,32 +33,32 @@ public class RefreshTokenCommandHandler(
         detalApiGuard.ThrowIfApiNotAvailable();
 
         if (!licenceService.IsValid())
-            return Result<RefreshTokenCommandResponse>.Fail("Invalid licence", 402);
+            return Result<RefreshTokenCommandResponse>.Fail("Invalid licence", ErrorCode.INVALID_LICENCE);
 
         var expired = jwtTokenService.GetPrincipalFromExpiredToken(request.Token);
 
         if (expired is null)
-            return Result<RefreshTokenCommandResponse>.Fail($"Unable to authenticate user", 401);
+            return Result<RefreshTokenCommandResponse>.Fail($"Unable to authenticate user", ErrorCode.UNAUTHORIZED);
 
         var user = await userManager.FindByNameAsync(expired.Identity.Name);
 
         if (user is null)
-            return Result<RefreshTokenCommandResponse>.Fail($"Unable to authenticate user", 401);
+            return Result<RefreshTokenCommandResponse>.Fail($"Unable to authenticate user", ErrorCode.UNAUTHORIZED);
 
         var validSid =  Guid.TryParse(expired.FindFirstValue(ClaimTypes.Sid),out var expiredSid);
 
         if (!validSid || !await VerifyRefreshToken(user.Id, request.RefreshToken, expiredSid))
-            return Result<RefreshTokenCommandResponse>.Fail("Refresh token is expired or invalid", 20401);
+            return Result<RefreshTokenCommandResponse>.Fail("Refresh token is expired or invalid", ErrorCode.AUTH_INVALID_TOKEN);
 
         var workstationId = int.TryParse(expired.FindFirstValue("wri"), out var wid) ? wid : 0;
         var workstation = await workstationStore.FindById(workstationId);
 
         if (workstation is null)
-            return Result<RefreshTokenCommandResponse>.Fail("Workstation not found", 403);
+            return Result<RefreshTokenCommandResponse>.Fail("Workstation not found", ErrorCode.FORBIDDEN);
 
         if (!user.IsAvailable || !user.IsActive)
             return Result<RefreshTokenCommandResponse>.Fail(
-                $"User is inactive. Please contact system administrator to activate user", 21402);
+                $"User is inactive. Please contact system administrator to activate user", ErrorCode.AUTH_USER_INACTIVE);
 
         var principal = await claimsFactory.CreateAsync(user);
         var token = jwtTokenService.GenerateToken(principal, workstation, expiredSid);
@@ -68,7 +69,7 @@ public class RefreshTokenCommandHandler(
 
         if (!saveSuccess)
             return Result<RefreshTokenCommandResponse>.Fail(
-                $"An error has occurred during refresh token generation. Refresh token could not be stored", 20500);
+                $"An error has occurred during refresh token generation. Refresh token could not be stored", ErrorCode.AUTH_FAILED_REFRESH_TOKEN_GENERATION);
 
         return Result<RefreshTokenCommandResponse>.Success(new RefreshTokenCommandResponse
         {

@@ -3,6 +3,7 @@ using Lorvomex.Detal.Server.Infrastructure.Exceptions;
 using Lorvomex.Detal.Server.Infrastructure.Services;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using MediatR;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Auth.Commands;
 
@@ -17,11 +18,11 @@ public class UpdateLicenceCommandHandler(ILicenceService licenceService) : IRequ
         }
         catch (LicenceIsInvalidException e)
         {
-            return Result.FailAsync(e.Message, 22400);
+            return Result.FailAsync(e.Message, ErrorCode.AUTH_INVALID_LICENCE);
         }
         catch (LicenceVerificationException e)
         {
-            return Result.FailAsync(e.Message, 22500);
+            return Result.FailAsync(e.Message, ErrorCode.AUTH_LICENCE_VERIFICATION_EXCEPTION);
         }
     }
 }

@@ -9,6 +9,7 @@ using Lorvomex.Detal.Server.Auth.Utilty;
 using Lorvomex.Detal.Server.Infrastructure.Services;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using System.Data.SqlClient;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Auth.Commands;
 
@@ -26,24 +27,24 @@ public class ValidateUserByCardNumberCommandHandler(UserManager<AppUserIdentity>
 
         if (string.IsNullOrWhiteSpace(userNameFromCardNumber))
         {
-            return Result<IssueTokenCommandResponse>.Fail("Unable to authenticate user", 401);
+            return Result<IssueTokenCommandResponse>.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
         }
 
         var user = await userManager.FindByNameAsync(userNameFromCardNumber);
 
         if (user is null)
         {
-            return Result<IssueTokenCommandResponse>.Fail("Unable to authenticate user", 401);
+            return Result<IssueTokenCommandResponse>.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
         }
 
         if (!string.Equals(userNameFromCardNumber, request.UserName, StringComparison.InvariantCultureIgnoreCase))
         {
-            return Result<IssueTokenCommandResponse>.Fail("Wrong card scanned. Please scan card of a logged user", 21405);
+            return Result<IssueTokenCommandResponse>.Fail("Wrong card scanned. Please scan card of a logged user", ErrorCode.AUTH_WRONG_USER_CARD_SCANNED);
         }
 
         if (!user.IsAvailable || !user.IsActive)
         {
-            return Result<IssueTokenCommandResponse>.Fail("User is inactive. Please contact system administrator to activate user", 21402);
+            return Result<IssueTokenCommandResponse>.Fail("User is inactive. Please contact system administrator to activate user", ErrorCode.AUTH_USER_INACTIVE);
         }
 
         return Result<IssueTokenCommandResponse>.Success();

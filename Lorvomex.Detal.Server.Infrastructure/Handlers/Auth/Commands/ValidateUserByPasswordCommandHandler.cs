@@ -6,6 +6,7 @@ using Lorvomex.Detal.Server.Auth.Abstractions;
 using Lorvomex.Detal.Server.Auth.Utilty;
 using Lorvomex.Detal.Server.Infrastructure.Services;
 using Lorvomex.Detal.Server.Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Auth.Commands;
 
@@ -22,17 +23,17 @@ public class ValidateUserByPasswordCommandHandler(UserManager<AppUserIdentity> u
 
         if (user is null)
         {
-            return Result<IssueTokenCommandResponse>.Fail("Unable to authenticate user", 401);
+            return Result<IssueTokenCommandResponse>.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
         }
 
         if (!HashPassword.Validate(request.Password, user.PasswordHash!))
         {
-            return Result<IssueTokenCommandResponse>.Fail("Unable to authenticate user password", 401);
+            return Result<IssueTokenCommandResponse>.Fail("Unable to authenticate user password", ErrorCode.UNAUTHORIZED);
         }
 
         if (!user.IsAvailable || !user.IsActive)
         {
-            return Result<IssueTokenCommandResponse>.Fail("User is inactive. Please contact system administrator to activate user", 21402);
+            return Result<IssueTokenCommandResponse>.Fail("User is inactive. Please contact system administrator to activate user", ErrorCode.AUTH_USER_INACTIVE);
         }
 
         return Result<IssueTokenCommandResponse>.Success();

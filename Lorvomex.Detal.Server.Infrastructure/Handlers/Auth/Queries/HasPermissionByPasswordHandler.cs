@@ -5,6 +5,7 @@ using Lorvomex.Detal.Server.Auth.Abstractions;
 using Lorvomex.Detal.Server.Auth.Permissions;
 using Lorvomex.Detal.Server.Auth.Utilty;
 using Lorvomex.Detal.Server.Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Auth.Queries;
 
@@ -39,7 +40,7 @@ public class HasPermissionByPasswordHandler : IRequestHandler<HasPermissionByPas
         {
             return Result<HasPermissionByPasswordQuery>.Fail(
                 "User is inactive. Please contact system administrator to activate user",
-                21402);
+                ErrorCode.AUTH_USER_INACTIVE);
         }
 
         var permissions = await appUserPermissionManager.RetrieveAsync(user.Id);
@@ -49,6 +50,6 @@ public class HasPermissionByPasswordHandler : IRequestHandler<HasPermissionByPas
         }
 
         return Result<HasPermissionByPasswordQuery>.Fail("User does not have access to selected permission",
-            22403);
+            ErrorCode.AUTH_INSUFFICIENT_PERMISSION);
     }
 }

@@ -7,6 +7,7 @@ using Lorvomex.Detal.Server.Auth.Data;
 using Lorvomex.Detal.Server.Auth.Permissions;
 using Lorvomex.Detal.Server.Auth.Utilty;
 using Lorvomex.Detal.Server.Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Auth.Queries;
 
@@ -32,20 +33,20 @@ public class HasPermissionByCardNumberHandler : IRequestHandler<HasPermissionByC
         if (string.IsNullOrWhiteSpace(userName))
         {
             return Result<Application.Features.Auth.Responses.IssueTokenCommandResponse>
-                .Fail("Unable to authenticate user", 401);
+                .Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
         }
 
         var user = await userManager.FindByNameAsync(userName);
         if (user == null)
         {
             return Result<Application.Features.Auth.Responses.IssueTokenCommandResponse>
-                .Fail("Unable to authenticate user", 401);
+                .Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
         }
 
         if (!user.IsAvailable || !user.IsActive)
         {
             return Result<Application.Features.Auth.Responses.IssueTokenCommandResponse>
-                .Fail("User is inactive. Please contact system administrator to activate user", 21402);
+                .Fail("User is inactive. Please contact system administrator to activate user", ErrorCode.AUTH_USER_INACTIVE);
         }
 
         var permissions = await appUserPermissionManager.RetrieveAsync(user.Id);
@@ -56,7 +57,7 @@ public class HasPermissionByCardNumberHandler : IRequestHandler<HasPermissionByC
         }
 
         return Result<HasPermissionByCardNumberQuery>.Fail(
-            "User does not have access to selected permission", 22403);
+            "User does not have access to selected permission", ErrorCode.AUTH_INSUFFICIENT_PERMISSION);
     }
 
     private async Task<string?> FindUserNameByCardNumber(string cardNumber)

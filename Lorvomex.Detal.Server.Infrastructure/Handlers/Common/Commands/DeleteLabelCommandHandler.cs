@@ -11,6 +11,7 @@ using System;
 using System.Data.SqlClient;
 using System.Threading;
 using System.Threading.Tasks;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Common.Commands  
 {
@@ -35,7 +36,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Common.Commands
             {
                 if (CurrentPrincipalService.User() is null)
                 {
-                    return Result.Fail("Unable to authenticate user", 401);
+                    return Result.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
                 }
 
                    await dapperRepository.DeleteAsync<Label>(request.Id);

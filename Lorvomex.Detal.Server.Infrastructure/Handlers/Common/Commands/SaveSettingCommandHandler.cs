@@ -10,6 +10,7 @@ using Lorvomex.Detal.Server.Infrastructure.Cache;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using System.Data;
 using System.Data.SqlClient;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Common.Commands
 {
@@ -92,7 +93,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Common.Commands
                             }
                             catch (SqlException ex) when (ex.Number == 547)
                             {
-                                return Result.Fail("Gift gard already in use", 102404);
+                                return Result.Fail("Gift gard already in use", ErrorCode.GIFT_CARD_DELETION_ALREADY_IN_USE);
                             }
                         }
 

@@ -9,6 +9,7 @@ using Lorvomex.Detal.Server.Shared.WellKnown;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Linq;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Common.Queries
 {
@@ -36,14 +37,14 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Common.Queries
 
 			if (currentWorkstation is null)
 			{
-				return await Result.FailAsync("Unable to recognize workstation", 401);
+				return await Result.FailAsync("Unable to recognize workstation", ErrorCode.UNAUTHORIZED);
 			}
 
 			var settings = await this.commonCache.GetSettings();
 
 			if (settings.Get(Setting.ADDITIONAL_PAYMENT_METHOD_ENABLE)?.ValueBool == false)
 			{
-				return await Result.FailAsync("Voucher configuration is disabled", 70409);
+				return await Result.FailAsync("Voucher configuration is disabled", ErrorCode.ADDITIONAL_PAYMENT_CONFIGURATION_DISABLED);
 			}
 
 			var workstationSettings = await this.workstationCache.GetSettings(currentWorkstation.Id);
@@ -53,7 +54,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Common.Queries
 			// Voucher configuration not found.
 			if (additionalPayment is null)
 			{
-				return await Result.FailAsync("Voucher configuration not found", 70404);
+				return await Result.FailAsync("Voucher configuration not found", ErrorCode.ADDITIONAL_PAYMENT_CONFIGURATION_NOT_FOUND);
 			}
 
 			// Voucher configuration settings not found.
@@ -63,7 +64,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Common.Queries
 				|| additionalPayment.WithdrawalDocumentSerieId is null
 				|| additionalPayment.WithdrawalDocumentTypeId is null)
 			{
-				return await Result.FailAsync("Voucher configuration settings not found", 71404);
+				return await Result.FailAsync("Voucher configuration settings not found", ErrorCode.ADDITIONAL_PAYMENT_CONFIGURATION_SETTINGS_NOT_FOUND);
 			}
 
 			return await Result.SuccessAsync();

@@ -8,6 +8,7 @@ using Lorvomex.Detal.Server.Shared.WellKnown;
 
 using System.Threading;
 using System.Threading.Tasks;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Common.Queries
 {
@@ -35,14 +36,14 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Common.Queries
 
 			if (currentWorkstation is null)
 			{
-				return await Result.FailAsync("Unable to recognize workstation", 401);
+				return await Result.FailAsync("Unable to recognize workstation", ErrorCode.UNAUTHORIZED);
 			}
 
 			var settings = await this.commonCache.GetSettings();
 
 			if (settings.Get(Setting.GIFT_CARD_ENABLE)?.ValueBool == false)
 			{
-				return await Result.FailAsync("Gift card configuration is disabled", 72409);
+				return await Result.FailAsync("Gift card configuration is disabled", ErrorCode.GIFT_CARD_CONFIGURATION_DISABLED);
 			}
 
 			var workstationSettings = await this.workstationCache.GetSettings(currentWorkstation.Id);
@@ -50,7 +51,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Common.Queries
 			// Workstation configuration not found.
 			if (workstationSettings is null)
 			{
-				return await Result.FailAsync("Workstation configuration not found", 72404);
+				return await Result.FailAsync("Workstation configuration not found", ErrorCode.GIFT_CARD_CONFIGURATION_NOT_FOUND);
 			}
 
 			// Gift card configuration settings not found.

@@ -8,6 +8,7 @@ using Lorvomex.Detal.Server.Shared.Wrappers;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Common.Queries
 {
@@ -30,14 +31,14 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Common.Queries
 
 			if (currentUser is null)
 			{
-				return Result<PongResponse>.Fail("Unable to authenticate user", 401);
+				return Result<PongResponse>.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
 			}
 
 			bool res = await this.sessionStore.RefreshSessionAsync(currentUser.Id, currentUser.Sid);
 
 			if (!res)
 			{
-				return Result<PongResponse>.Fail("An error has occurred during saving user session. User session could not be stored", 20501);
+				return Result<PongResponse>.Fail("An error has occurred during saving user session. User session could not be stored", ErrorCode.AUTH_FAILED_SESSION_SAVING);
 			}
 
 			return Result<PongResponse>.Success(new PongResponse(DateTime.Now));

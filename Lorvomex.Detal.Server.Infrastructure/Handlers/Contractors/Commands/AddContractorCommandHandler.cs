@@ -14,6 +14,7 @@ using Lorvomex.Detal.Server.Shared.Wrappers;
 using Lorvomex.Detal.Server.Application.Features.Contractors.Responses;
 using Lorvomex.Detal.Server.Application.Features.Contractors.Queries;
 using Lorvomex.Detal.Server.Auth.Services;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Contractors.Commands
 {
@@ -42,14 +43,14 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Contractors.Commands
 
             if (user == null)
             {
-                return Result<ContractorResponse>.Fail("Unable to authenticate user", 401);
+                return Result<ContractorResponse>.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
             }
 
             var settings = await commonCache.GetSettings();
 
             if(settings == null)
             {
-                return Result<ContractorResponse>.Fail("Settings are not initialized", 30400);
+                return Result<ContractorResponse>.Fail("Settings are not initialized", ErrorCode.SETTINGS_NOT_INIT);
             }
 
 
@@ -70,7 +71,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Contractors.Commands
 
             if (!getContractorResponse.IsSuccess)
             {
-                return Result<ContractorResponse>.Fail("Could not find created contractor", 60404);
+                return Result<ContractorResponse>.Fail("Could not find created contractor", ErrorCode.CONTRACTOR_OBJECT_NOT_FOUND);
             }
 
             return getContractorResponse;

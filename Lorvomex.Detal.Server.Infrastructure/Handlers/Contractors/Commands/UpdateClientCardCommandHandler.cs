@@ -10,6 +10,7 @@ using Lorvomex.Detal.Server.Auth.Services;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using System.Data;
 using System.Data.SqlClient;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Contractors.Commands
 {
@@ -29,7 +30,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Contractors.Commands
 
 			if (currentAppUserService.User() == null)
 			{
-				return Result<ContractorResponse>.Fail("Unable to authenticate user", 401);
+				return Result<ContractorResponse>.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
 			}
 
 
@@ -38,7 +39,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Contractors.Commands
 			int result = dapperRepository.ExecuteProcedure<int>("pos.ClientCards_IsAssignToContractor", parameters);
 
 			if (result == 1)
-				return Result.Fail("Card is alredy assign to contractor", 110409);
+				return Result.Fail("Card is alredy assign to contractor", ErrorCode.CLIENT_CARD_ALREADY_IN_USE);
 
 
 			parameters = new List<SqlParameter>()

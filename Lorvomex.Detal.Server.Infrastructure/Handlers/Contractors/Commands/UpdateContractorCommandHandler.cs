@@ -10,6 +10,7 @@ using Lorvomex.Detal.Server.Infrastructure.Cache;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using Lorvomex.Detal.Server.Shared.WellKnown;
 using System.Xml.Linq;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Contractors.Commands
 {
@@ -39,21 +40,21 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Contractors.Commands
 
             if (theUser == null)
 			{
-				return Result<ContractorResponse>.Fail("Unable to authenticate user", 401);
+				return Result<ContractorResponse>.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
 			}
 
 			XDocument xOldContractor = await contractorRepository.RetrieveContractorAsync(request.Id, theUser.Id);
 
 			if (!await contractorRepository.IsExist(request.Id))
 			{
-				return Result<ContractorResponse>.Fail($"Could not find contractor with Id {request.Id}", 404);
+				return Result<ContractorResponse>.Fail($"Could not find contractor with Id {request.Id}", ErrorCode.NOT_FOUND);
 			}
 
 			var settings = await commonCache.GetSettings();
 
 			if (settings == null)
 			{
-				return Result<ContractorResponse>.Fail("Settings are not initialized", 30400);
+				return Result<ContractorResponse>.Fail("Settings are not initialized", ErrorCode.SETTINGS_NOT_INIT);
 			}
 
 			var contractorBusiness = new Contractor(request.ContractorKindType, request.FirstName, request.Surname, request.Name, request.Regon, request.Pesel, request.Nip);
@@ -73,7 +74,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Contractors.Commands
 
 			if (!getContractorResponse.IsSuccess)
 			{
-				return Result<ContractorResponse>.Fail("Could not find created contractor", 60404);
+				return Result<ContractorResponse>.Fail("Could not find created contractor", ErrorCode.CONTRACTOR_OBJECT_NOT_FOUND);
 			}
 
 			return getContractorResponse;

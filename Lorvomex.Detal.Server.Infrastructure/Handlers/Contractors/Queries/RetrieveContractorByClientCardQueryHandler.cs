@@ -8,6 +8,7 @@ using Lorvomex.Detal.DataAccess.Repositories;
 using MediatR;
 using System.Data;
 using System.Data.SqlClient;
+using Lorvomex.Detal.Server.Application.Features;
 
 #endregion
 
@@ -31,7 +32,7 @@ public class RetrieveContractorByClientCardQueryHandler : IRequestHandler<Retrie
 
         if(result is null)
         {
-            return Result<ContractorResponse>.Fail(60404);
+            return Result<ContractorResponse>.Fail(ErrorCode.CONTRACTOR_OBJECT_NOT_FOUND);
         }
 
         return Result<ContractorResponse>.Success(result);       

@@ -9,6 +9,7 @@ using MediatR;
 using Microsoft.Extensions.Logging;
 using System.Data;
 using System.Data.SqlClient;
+using Lorvomex.Detal.Server.Application.Features;
 
 #endregion
 
@@ -33,7 +34,7 @@ public class RetrieveContractorByIdQueryHandler : IRequestHandler<RetrieveContra
 
         if (contractor is null)
         {
-            return Result<ContractorResponse>.Fail($"Could not find contractor with Id {request.Id}",404);
+            return Result<ContractorResponse>.Fail($"Could not find contractor with Id {request.Id}",ErrorCode.NOT_FOUND);
 
         }
         return Result<ContractorResponse>.Success(contractor);

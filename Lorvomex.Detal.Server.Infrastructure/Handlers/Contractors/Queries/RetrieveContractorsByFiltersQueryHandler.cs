@@ -6,6 +6,7 @@ using Lorvomex.Detal.Server.Application.Features.Contractors.Responses;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using System.Data;
 using System.Data.SqlClient;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Contractors.Queries
 {
@@ -39,7 +40,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Contractors.Queries
 
 			if (result == null)
 			{
-				return Result<List<ContractorResponse>>.Fail("Could not find any contractors", 404);
+				return Result<List<ContractorResponse>>.Fail("Could not find any contractors", ErrorCode.NOT_FOUND);
 			}
 
 			return Result<List<ContractorResponse>>.Success(result);

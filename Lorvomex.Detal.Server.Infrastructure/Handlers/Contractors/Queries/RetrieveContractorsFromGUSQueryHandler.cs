@@ -6,6 +6,7 @@ using Lorvomex.Detal.Server.Shared.Wrappers;
 using zaltelin.LorvomexGUS.Const;
 using zaltelin.LorvomexGUS.Interfaces;
 using zaltelin.LorvomexGUS.Models;
+using Lorvomex.Detal.Server.Application.Features;
 
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Contractors.Queries
@@ -37,7 +38,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Contractors.Queries
             List<Business> response = await gusService.RetrieveData(SearchTypeEnum.Nip, request.Nip);
             if (response == null || response.Count == 0)
             {
-                return Result<RetrieveContractorsFromGUSQueryResponse>.Fail($"Could not find contractors with NIP {request.Nip}", 404);
+                return Result<RetrieveContractorsFromGUSQueryResponse>.Fail($"Could not find contractors with NIP {request.Nip}", ErrorCode.NOT_FOUND);
             }
 
             var destination = new List<RetrieveContractorsFromGUSQueryResponse.Contractor>();

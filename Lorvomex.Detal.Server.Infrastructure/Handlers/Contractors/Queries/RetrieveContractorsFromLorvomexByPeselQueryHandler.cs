@@ -7,6 +7,7 @@ using Lorvomex.Detal.Server.Infrastructure.Handlers.Contractors.Queries;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using System.Data;
 using System.Data.SqlClient;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Contractors.Queries
 {
@@ -39,7 +40,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Contractors.Queries
 
             if (result == null || result.Count == 0)
             {
-                return Result<RetrieveContractorsFromLorvomexQueryResponse>.Fail($"Could not find contractors with PESEL {request.Pesel}", 404);
+                return Result<RetrieveContractorsFromLorvomexQueryResponse>.Fail($"Could not find contractors with PESEL {request.Pesel}", ErrorCode.NOT_FOUND);
             }
 
             return Result<RetrieveContractorsFromLorvomexQueryResponse>.Success(new RetrieveContractorsFromLorvomexQueryResponse(result));

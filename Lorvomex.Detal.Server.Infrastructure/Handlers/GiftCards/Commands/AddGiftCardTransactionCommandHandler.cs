@@ -6,6 +6,7 @@ using Lorvomex.Detal.Server.Auth.Services;
 using Lorvomex.Detal.Server.Domain.Common.Entities;
 using Lorvomex.Detal.Server.Domain.Common.Repositories;
 using Lorvomex.Detal.Server.Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.GiftCards.Commands;
@@ -68,7 +69,7 @@ public class AddGiftCardTransactionCommandHandler : IRequestHandler<AddGiftCardT
         {
             return Result<AddGiftCardTransactionCommand.Response>.Fail(
                 $"The balance of the gift card {giftCardBalance.CardBalance:n2} is insufficient to complete the payment {request.TransactionValue:n2}",
-                101404);
+                ErrorCode.GIFT_CARD_INSUFFICIENT_BALANCE);
         }
 
 

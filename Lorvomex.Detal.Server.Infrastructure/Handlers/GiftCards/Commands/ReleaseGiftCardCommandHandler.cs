@@ -22,6 +22,7 @@ using Microsoft.Extensions.Logging;
 using System.Data;
 using System.Data.SqlClient;
 using Lorvomex.Detal.Server.Shared.WellKnown;
+using Lorvomex.Detal.Server.Application.Features;
 
 #endregion
 
@@ -67,19 +68,19 @@ public class ReleaseGiftCardCommandHandler : IRequestHandler<ReleaseGiftCardComm
         var currentUser = _currentPrincipalService.User();
         if (currentUser is null)
         {
-            return Result.Fail("Unable to authenticate user", 401);
+            return Result.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
         }
 
         var currentWorkstation = _currentWorkstationService.Workstation();
         if (currentWorkstation is null)
         {
-            return Result.Fail("Unable to recognize workstation", 401);
+            return Result.Fail("Unable to recognize workstation", ErrorCode.UNAUTHORIZED);
         }
 
         var giftCard = await _dapperRepository.RetrieveAsync<GiftCard>(request.GiftCardId);
         if (giftCard is null)
         {
-            return Result.Fail($"Unable to find gift card with id {request.GiftCardId}", 404);
+            return Result.Fail($"Unable to find gift card with id {request.GiftCardId}", ErrorCode.NOT_FOUND);
         }
 
         var release = await _dapperRepository.RetrieveAsync<GiftCardRelease>(
@@ -90,7 +91,7 @@ public class ReleaseGiftCardCommandHandler : IRequestHandler<ReleaseGiftCardComm
         if (release is not null)
         {
             return Result.Fail(
-                $"Gift card with number {request.CardNumber} already released.", 100404);
+                $"Gift card with number {request.CardNumber} already released.", ErrorCode.GIFT_CARD_ALREADY_RELEASED);
         }
 
         WarehouseDocumentCharacteristics warehouseDocumentCharacteristics;
@@ -103,7 +104,7 @@ public class ReleaseGiftCardCommandHandler : IRequestHandler<ReleaseGiftCardComm
 
             if (productStock is null)
             {
-                return Result.Fail($"Product with id {giftCard.ProductId} was not found", 92404);
+                return Result.Fail($"Product with id {giftCard.ProductId} was not found", ErrorCode.WAREHOUSE_DOCUMENT_PRODUCT_NOT_FOUND);
             }
         }
         catch (SaleCharacteristicException e)

@@ -4,6 +4,7 @@ using System;
 using System.Threading.Tasks;
 using Lorvomex.Detal.Server.Domain.Common.Repositories;
 using Lorvomex.Detal.Server.Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.GiftCards.Queries;
 
@@ -22,7 +23,7 @@ public class GetGiftCardBalanceQueryHandler : IRequestHandler<RetrieveGiftCardBa
 
         if (result == null)
         {
-            return Result<RetrieveGiftCardBalanceQuery.Response>.Fail(404);
+            return Result<RetrieveGiftCardBalanceQuery.Response>.Fail(ErrorCode.NOT_FOUND);
         }
 
         return Result<RetrieveGiftCardBalanceQuery.Response>.Success(new(result.GiftCardRelease, result.CardBalance));

@@ -5,6 +5,7 @@ using Lorvomex.Detal.Server.Auth.Services;
 using Lorvomex.Detal.Server.Domain.Payments.Ports;
 using Lorvomex.Detal.Server.Shared.WellKnown;
 using Lorvomex.Detal.Server.Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Payments.Commands;
 
@@ -29,13 +30,13 @@ public class PublishDepositCommandHandler : IRequestHandler<PublishDepositComman
         var user = this.currentAppUserService.User();
         if (user == null)
         {
-            return Result.Fail("Unable to authenticate user", 401);
+            return Result.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
         }
 
         var workstation = this.currentWorkstationService.Workstation();
         if (workstation == null)
         {
-            return Result.Fail("Unable to recognize workstation", 401);
+            return Result.Fail("Unable to recognize workstation", ErrorCode.UNAUTHORIZED);
         }
 
         using var scope = await this.dapperRepository.BeginScope();
@@ -46,6 +47,6 @@ public class PublishDepositCommandHandler : IRequestHandler<PublishDepositComman
 
         return issueStatus == AppEnums.PaymentStatus.Issued
             ? Result.Success()
-            : Result.Fail(40501);
+            : Result.Fail(ErrorCode.DEPOSIT_FAILED_ISSUE);
     }
 }

@@ -12,6 +12,7 @@ using Lorvomex.Detal.Server.Domain.Payments.Business.Values;
 using Lorvomex.Detal.Server.Domain.Payments.Entities;
 using Lorvomex.Detal.Server.Infrastructure.Cache;
 using Lorvomex.Detal.Server.Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 using PaymentStatus = Lorvomex.Detal.Server.Shared.WellKnown.AppEnums.PaymentStatus;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Payments.Commands;
@@ -42,11 +43,11 @@ public class PublishWithdrawalCommandHandler : IRequestHandler<PublishWithdrawal
     {
         var user = _currentAppUserService.User();
         if (user == null)
-            return Result.Fail("Unable to authenticate user", 401);
+            return Result.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
 
         var workstation = _currentWorkstationService.Workstation();
         if (workstation == null)
-            return Result.Fail("Unable to recognize workstation", 401);
+            return Result.Fail("Unable to recognize workstation", ErrorCode.UNAUTHORIZED);
 
         var withdrawal = new Payment(user.Id, DateTime.Now, request.PaymentType);
 
@@ -111,9 +112,9 @@ public class PublishWithdrawalCommandHandler : IRequestHandler<PublishWithdrawal
         return status switch
         {
             PaymentStatus.Success => Result.Success(),
-            PaymentStatus.InsufficientFunds => Result.Fail("Issuing a withdrawal would create a negative register balance", 40409),
-            PaymentStatus.CreditLimitExceeded => Result.Fail("Issuing a withdrawal would exceed a register credit limit", 40419),
-            _ => Result.Fail(40500)
+            PaymentStatus.InsufficientFunds => Result.Fail("Issuing a withdrawal would create a negative register balance", ErrorCode.WITHDRAWAL_IN_MINUS),
+            PaymentStatus.CreditLimitExceeded => Result.Fail("Issuing a withdrawal would exceed a register credit limit", ErrorCode.WITHDRAWAL_EXCEED_LIMIT),
+            _ => Result.Fail(ErrorCode.WITHDRAWAL_FAILED_ISSUE)
         };
     }
 

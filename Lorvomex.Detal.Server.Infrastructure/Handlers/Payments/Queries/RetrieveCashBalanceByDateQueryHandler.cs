@@ -7,6 +7,7 @@ using Lorvomex.Detal.Server.Auth.Services;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using System.Data;
 using System.Data.SqlClient;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Payments.Queries;
 
@@ -26,7 +27,7 @@ public class RetrieveCashBalanceByDateQueryHandler : IRequestHandler<RetrieveCas
         var workstation = this.currentWorkstationService.Workstation();
         if (workstation == null)
         {
-            return Result<RetrieveCashBalanceByDateQueryResponse>.Fail("Unable to recognize workstation", 401);
+            return Result<RetrieveCashBalanceByDateQueryResponse>.Fail("Unable to recognize workstation", ErrorCode.UNAUTHORIZED);
         }
 
         var parameters = new List<SqlParameter>()

@@ -7,6 +7,7 @@ using Lorvomex.Detal.Server.Domain.Products.Entities;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using System.Data;
 using System.Data.SqlClient;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Products.Commands;
 
@@ -27,7 +28,7 @@ public class SaveUnitOfMeasurementCommandHandler : IRequestHandler<SaveUnitOfMea
 
         if (user == null)
         {
-            return Result.Fail("Unable to authenticate user", 401);
+            return Result.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
         }
 
         var unitOfMeasurement = await this.dapperRepository.RetrieveAsync<UnitOfMeasure>("pos.UnitsOfMeasure_RetrieveByElementId", new List<SqlParameter>()

@@ -7,6 +7,7 @@ using Lorvomex.Detal.Server.Shared.WellKnown;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using System.Data;
 using System.Data.SqlClient;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Products.Commands;
 
@@ -23,7 +24,7 @@ public class UpdateProductGroupOrderCommandHandler : IRequestHandler<UpdateProdu
 
     public async Task<IResult> Handle(UpdateProductGroupOrderCommand request, CancellationToken cancellationToken)
     {
-        if (this.currentAppUserService.User() == null) { return Result.Fail("Unable to authenticate user", 401); }
+        if (this.currentAppUserService.User() == null) { return Result.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED); }
         await this.dapperRepository.ExecuteProcedureAsync("pos.Dictionaries_UpdateDictionaryElementAttribute",
             new List<SqlParameter>()
                 .AddParameter("@StringValue", SqlDbType.NVarChar, request.Order.ToString())

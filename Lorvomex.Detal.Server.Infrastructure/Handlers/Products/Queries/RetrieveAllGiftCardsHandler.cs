@@ -5,6 +5,7 @@ using Lorvomex.Detal.Server.Auth.Services;
 using Lorvomex.Detal.Server.Infrastructure.Cache;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using Lorvomex.Detal.Server.Shared.WellKnown;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Products.Queries;
 
@@ -27,7 +28,7 @@ public class RetrieveAllGiftCardsQueryHandler : IRequestHandler<RetrieveAllGiftC
     {
         var workstation = this.currentWorkstationService.Workstation();if (workstation == null)
         {
-            return Result<RetrieveAllGiftCardsQueryResponse>.Fail("Unable to recognize workstation", 401);
+            return Result<RetrieveAllGiftCardsQueryResponse>.Fail("Unable to recognize workstation", ErrorCode.UNAUTHORIZED);
         }
 
         var settings = await this.workstationCache.GetSettings(workstation.Id);

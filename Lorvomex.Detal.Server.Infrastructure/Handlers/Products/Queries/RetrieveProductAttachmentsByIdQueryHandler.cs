@@ -8,6 +8,7 @@ using Lorvomex.Detal.Server.Application.Features.Products.Queries;
 using Lorvomex.Detal.Server.Application.Features.Products.Responses;
 using Lorvomex.Detal.Server.Domain.Products.Data;
 using Lorvomex.Detal.Server.Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Products.Queries;
 
@@ -32,7 +33,7 @@ public class RetrieveProductAttachmentsByIdQueryHandler : IRequestHandler<Retrie
 
 		if (resultRows is null)
 		{
-			return Result<RetrieveProductAttachmentsByIdQueryResponse>.Fail($"Could not find attachment with id {request.AttachmentId} for product with id {request.ProductId}", 404);
+			return Result<RetrieveProductAttachmentsByIdQueryResponse>.Fail($"Could not find attachment with id {request.AttachmentId} for product with id {request.ProductId}", ErrorCode.NOT_FOUND);
 		}
 
 		return Result<RetrieveProductAttachmentsByIdQueryResponse>.Success(mapper.Map<RetrieveProductAttachmentsByIdQueryResponse>(resultRows));

@@ -10,6 +10,7 @@ using Lorvomex.Detal.Server.Auth.Services;
 using Lorvomex.Detal.Server.Domain.Products.Data;
 using Lorvomex.Detal.Server.Infrastructure.Cache;
 using Lorvomex.Detal.Server.Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Products.Queries;
 
@@ -36,7 +37,7 @@ public class RetrieveProductByIdQueryHandler : IRequestHandler<RetrieveProductBy
 	{
 		var currentWorkstation = currentWorkstationService.Workstation();
 		if (currentWorkstation is null)
-			return Result<RetrieveProductQueryResponse>.Fail("Unable to recognize workstation", 401);
+			return Result<RetrieveProductQueryResponse>.Fail("Unable to recognize workstation", ErrorCode.UNAUTHORIZED);
 
 		var settings = await workstationCache.GetSettings(currentWorkstation.Id);
 
@@ -53,7 +54,7 @@ public class RetrieveProductByIdQueryHandler : IRequestHandler<RetrieveProductBy
 		var productRow = product.FirstOrDefault(x => x.Id > 0);
 
 		if (productRow is null)
-			return Result<RetrieveProductQueryResponse>.Fail($"Could not find product with id {request.Id}", 404);
+			return Result<RetrieveProductQueryResponse>.Fail($"Could not find product with id {request.Id}", ErrorCode.NOT_FOUND);
 
 		return Result<RetrieveProductQueryResponse>.Success(mapper.Map<RetrieveProductQueryDto, RetrieveProductQueryResponse>(productRow, new RetrieveProductQueryResponse
 		{

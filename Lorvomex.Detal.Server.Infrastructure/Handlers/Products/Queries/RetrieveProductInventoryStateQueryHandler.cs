@@ -10,6 +10,7 @@ using Lorvomex.Detal.Server.Domain.Products.Data;
 using Lorvomex.Detal.Server.Infrastructure.Cache;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using System.Data;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Products.Queries;
 
@@ -33,20 +34,20 @@ public class RetrieveProductInventoryStateQueryHandler : IRequestHandler<Retriev
         var ws = currentWorkstationService.Workstation();
         if (ws == null) 
         {
-            return Result<RetrieveProductInventoryStateQueryResponse>.Fail("Unable to recognize workstation", 401);
+            return Result<RetrieveProductInventoryStateQueryResponse>.Fail("Unable to recognize workstation", ErrorCode.UNAUTHORIZED);
         }
         var products = await dapperRepository.RetrieveListAsync<RetrieveProductInventoryStateQueryDto>(
             "pos.RetrieveProductInventoryState",
             new List<SqlParameter>().AddParameter(new SqlParameter("@ProductId", SqlDbType.Int) { Value = request.ProductId }));
         if (!products.Any())
         {
-            return Result<RetrieveProductInventoryStateQueryResponse>.Fail($"Could not find product with id {request.ProductId}", 404);
+            return Result<RetrieveProductInventoryStateQueryResponse>.Fail($"Could not find product with id {request.ProductId}", ErrorCode.NOT_FOUND);
         }
 
         var settings = await workstationCache.GetSettings(ws.Id);
         if (settings?.WarehouseId == null)
         {
-            return Result<RetrieveProductInventoryStateQueryResponse>.Fail("Settings are not initialized", 30400);
+            return Result<RetrieveProductInventoryStateQueryResponse>.Fail("Settings are not initialized", ErrorCode.SETTINGS_NOT_INIT);
         }
 
         return Result<RetrieveProductInventoryStateQueryResponse>.Success(

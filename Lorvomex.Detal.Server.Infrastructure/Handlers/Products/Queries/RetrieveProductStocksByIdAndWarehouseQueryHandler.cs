@@ -7,6 +7,7 @@ using Lorvomex.Detal.Server.Shared.Wrappers;
 using Lorvomex.Detal.DataAccess.Repositories;
 using Lorvomex.Detal.DataAccess.Extensions;
 using MediatR;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Products.Queries;
 
@@ -32,9 +33,9 @@ public class RetrieveProductStocksByIdAndWarehouseQueryHandler
         CancellationToken cancellationToken)
     {
         CurrentWorkstation currentWorkstation = currentWorkstationService.Workstation();
-        if (currentWorkstation is null) return Result<RetrieveProductStocksByIdAndWarehouseQueryResponse>.Fail("Unable to recognize workstation", 401);
+        if (currentWorkstation is null) return Result<RetrieveProductStocksByIdAndWarehouseQueryResponse>.Fail("Unable to recognize workstation", ErrorCode.UNAUTHORIZED);
         var settings = await workstationCache.GetSettings(currentWorkstation.Id);
-        if (settings is null || settings.WarehouseId == null) return Result<RetrieveProductStocksByIdAndWarehouseQueryResponse>.Fail("Settings are not initialized", 30400);
+        if (settings is null || settings.WarehouseId == null) return Result<RetrieveProductStocksByIdAndWarehouseQueryResponse>.Fail("Settings are not initialized", ErrorCode.SETTINGS_NOT_INIT);
         
         
         string jsonIds = string.Join(",",request.ProductIds);

@@ -10,6 +10,7 @@ using Lorvomex.Detal.Server.Domain.Products.Data;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using Lorvomex.Detal.Server.Auth.Services;
 using Lorvomex.Detal.Server.Infrastructure.Cache;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Products.Queries;
 
@@ -33,12 +34,12 @@ public class RetrieveProductsByBarcodeQueryHandler : IRequestHandler<RetrievePro
         var workstation = currentWorkstation.Workstation();
         if (workstation is null)
         {
-            return Result<RetrieveProductsQueryResponse>.Fail("Unable to recognize workstation", 401);
+            return Result<RetrieveProductsQueryResponse>.Fail("Unable to recognize workstation", ErrorCode.UNAUTHORIZED);
         }
         var settings = await workstationCache.GetSettings(workstation.Id);
         if (settings is null)
         {
-            return Result<RetrieveProductsQueryResponse>.Fail("Settings are not initialized", 30400);
+            return Result<RetrieveProductsQueryResponse>.Fail("Settings are not initialized", ErrorCode.SETTINGS_NOT_INIT);
         }
         List<SqlParameter> parameters = new List<SqlParameter>()
             .AddParameter(new SqlParameter("@Barcode", SqlDbType.NVarChar) { Value = request.Barcode })
@@ -47,7 +48,7 @@ public class RetrieveProductsByBarcodeQueryHandler : IRequestHandler<RetrievePro
         var productIds = _products.Select(x => x.Id).Distinct().ToList();
         if (productIds == null || productIds.Count <= 0) 
         {
-            return Result<RetrieveProductsQueryResponse>.Fail($"Could not find product with barcode {request.Barcode}", 404);
+            return Result<RetrieveProductsQueryResponse>.Fail($"Could not find product with barcode {request.Barcode}", ErrorCode.NOT_FOUND);
         }
             
         

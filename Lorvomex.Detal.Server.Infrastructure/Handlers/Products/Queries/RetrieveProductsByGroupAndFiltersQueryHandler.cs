@@ -17,6 +17,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Products.Queries
 {
@@ -41,11 +42,11 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Products.Queries
         {
             var workstation = currentWorkstation.Workstation();
             if (workstation is null)
-                return Result<RetrieveProductsQueryResponse>.Fail("Unable to recognize workstation", 401);
+                return Result<RetrieveProductsQueryResponse>.Fail("Unable to recognize workstation", ErrorCode.UNAUTHORIZED);
 
             var settings = await workstationCache.GetSettings(workstation.Id);
             if (settings is null)
-                return Result<RetrieveProductsQueryResponse>.Fail("Settings are not initialized", 30400);
+                return Result<RetrieveProductsQueryResponse>.Fail("Settings are not initialized", ErrorCode.SETTINGS_NOT_INIT);
 
             var salePricesTypeId = settings.SalePriceTypeId ?? commonCache.GetSettings().Result.GetSalePriceType(LorvomexEnums.SalePriceType.FR);
 

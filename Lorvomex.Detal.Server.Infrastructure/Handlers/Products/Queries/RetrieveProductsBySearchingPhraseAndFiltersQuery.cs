@@ -10,6 +10,7 @@ using MediatR;
 using System.Data;
 using System.Data.SqlClient;
 using static Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Products.Queries;
 
@@ -32,7 +33,7 @@ public class RetrieveProductsBySearchingPhraseAndFiltersHandler : IRequestHandle
     {
         var workstation = currentWorkstationService.Workstation();
         if (workstation == null)
-            return Result<RetrieveProductsBySearchingPhraseAndFiltersQueryResponse>.Fail("Unable to recognize workstation", 401);
+            return Result<RetrieveProductsBySearchingPhraseAndFiltersQueryResponse>.Fail("Unable to recognize workstation", ErrorCode.UNAUTHORIZED);
 
         var setting = await workstationCache.GetSettings(workstation.Id);
 

@@ -10,6 +10,7 @@ using System.Data;
 using System.Data.SqlClient;
 using static Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
 using Lorvomex.Detal.Server.Auth.Services;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Products.Queries;
 public class RetrieveProductsBySearchingPhraseHandler : IRequestHandler<RetrieveProductsBySearchingPhraseQuery, IResult<RetrieveProductsBySearchingPhraseQueryResponse>>
@@ -31,7 +32,7 @@ public class RetrieveProductsBySearchingPhraseHandler : IRequestHandler<Retrieve
     {
         var workstation = currentWorkstationService.Workstation();
         if (workstation == null)
-            return Result<RetrieveProductsBySearchingPhraseQueryResponse>.Fail("Unable to recognize workstation", 401);
+            return Result<RetrieveProductsBySearchingPhraseQueryResponse>.Fail("Unable to recognize workstation", ErrorCode.UNAUTHORIZED);
 
         var setting = await workstationCache.GetSettings(workstation.Id);
 

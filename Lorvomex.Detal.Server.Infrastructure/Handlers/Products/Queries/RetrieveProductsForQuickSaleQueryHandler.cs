@@ -11,6 +11,7 @@ using static Lorvomex.Detal.Server.Application.Features.Products.Responses.Retri
 using System.Data;
 using System.Data.SqlClient;
 using static Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Products.Queries;
 
@@ -37,7 +38,7 @@ public class RetrieveProductsForQucikSaleQueryHandler : IRequestHandler<Retrieve
     {
         var workstation = currentWorkstationService.Workstation();
         if (workstation == null)
-            return Result<RetrieveProductsForQucikSaleQueryResponse>.Fail("Unable to recognize workstation", 401);
+            return Result<RetrieveProductsForQucikSaleQueryResponse>.Fail("Unable to recognize workstation", ErrorCode.UNAUTHORIZED);
 
         var setting = await workstationCache.GetSettings(workstation.Id);
 

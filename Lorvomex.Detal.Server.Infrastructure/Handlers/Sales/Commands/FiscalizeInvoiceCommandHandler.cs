@@ -7,6 +7,7 @@ using Domain.Sales.Business;
 using Domain.Sales.Services;
 using MediatR;
 using Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 
 public class FiscalizeInvoiceCommandHandler : IRequestHandler<FiscalizeInvoiceCommand, IResult>
 {
@@ -34,11 +35,11 @@ public class FiscalizeInvoiceCommandHandler : IRequestHandler<FiscalizeInvoiceCo
         }
         catch (InvoiceNotFoundException ex)
         {
-            return Result.Fail(ex.Message, 404);
+            return Result.Fail(ex.Message, ErrorCode.NOT_FOUND);
         }
         catch (InvoiceAlreadyFiscalizedException ex)
         {
-            return Result.Fail(ex.Message, 52400);
+            return Result.Fail(ex.Message, ErrorCode.INVOICE_ALREADY_FISCALIZED);
         }
     }
 }

@@ -25,6 +25,7 @@ using MediatR;
 using Microsoft.Extensions.Logging;
 using Lorvomex.Detal.Server.Auth.Abstractions;
 using Lorvomex.Detal.Server.Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 
 public class IssueInvoiceCommandHandler (
     ILogger<IssueInvoiceCommandHandler> logger,
@@ -43,13 +44,13 @@ public class IssueInvoiceCommandHandler (
         CurrentAppUser? user = currentPrincipalService.User();
         if (user is null)
         {
-            return Result<IssueInvoiceCommandResponse>.Fail("Unable to authenticate user", 401);
+            return Result<IssueInvoiceCommandResponse>.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
         }
 
         CurrentWorkstation? workstation = currentWorkstationService.Workstation();
         if (workstation is null)
         {
-            return Result<IssueInvoiceCommandResponse>.Fail("Unable to recognize workstation", 401);
+            return Result<IssueInvoiceCommandResponse>.Fail("Unable to recognize workstation", ErrorCode.UNAUTHORIZED);
         }
 
         logger.LogInformation("Rozpoczęto przetwarzanie faktury {Guid}", request.Guid);
@@ -125,11 +126,11 @@ public class IssueInvoiceCommandHandler (
 
             scope.Rollback();
 
-            return Result<IssueInvoiceCommandResponse>.Fail("Could not find created invoice", 50404);
+            return Result<IssueInvoiceCommandResponse>.Fail("Could not find created invoice", ErrorCode.INVOICE_OBJECT_NOT_FOUND);
         }
         catch (WorkStationNotRecognizableException ex)
         {
-            return Result<IssueInvoiceCommandResponse>.Fail(ex.Message, 401);
+            return Result<IssueInvoiceCommandResponse>.Fail(ex.Message, ErrorCode.UNAUTHORIZED);
         }
         catch (SaleCharacteristicException ex)
         {

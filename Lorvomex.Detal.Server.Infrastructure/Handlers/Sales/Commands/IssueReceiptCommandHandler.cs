@@ -21,6 +21,7 @@ using Lorvomex.Detal.Server.Infrastructure.Cache;
 using Lorvomex.Detal.Server.Infrastructure.Exceptions;
 using Lorvomex.Detal.Server.Shared.Exceptions;
 using Lorvomex.Detal.Server.Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Sales.Commands;
 
@@ -75,13 +76,13 @@ public class IssueReceiptCommandHandler : IRequestHandler<IssueReceiptCommand, I
         var user = _currentPrincipalService.User();
         if (user == null)
         {
-            return Result<IssueReceiptCommandResponse>.Fail("Unable to authenticate user", 401);
+            return Result<IssueReceiptCommandResponse>.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
         }
 
         var workstation = _currentWorkstationService.Workstation();
         if (workstation == null)
         {
-            return Result<IssueReceiptCommandResponse>.Fail("Unable to recognize workstation", 401);
+            return Result<IssueReceiptCommandResponse>.Fail("Unable to recognize workstation", ErrorCode.UNAUTHORIZED);
         }
 
         _logger.LogInformation("Rozpoczęto przetwarzanie paragonu {FiscalNumber} z kasy {FiscalPrinterNumber}",
@@ -168,13 +169,13 @@ public class IssueReceiptCommandHandler : IRequestHandler<IssueReceiptCommand, I
                 else
                 {
                     work.Rollback();
-                    return Result<IssueReceiptCommandResponse>.Fail("Could not find created receipt", 80404);
+                    return Result<IssueReceiptCommandResponse>.Fail("Could not find created receipt", ErrorCode.RECEIPT_OBJECT_NOT_FOUND);
                 }
             }
         }
         catch (WorkStationNotRecognizableException e)
         {
-            return Result<IssueReceiptCommandResponse>.Fail(e.Message, 401);
+            return Result<IssueReceiptCommandResponse>.Fail(e.Message, ErrorCode.UNAUTHORIZED);
         }
         catch (SaleCharacteristicException e)
         {

@@ -22,6 +22,7 @@ using Lorvomex.Detal.Server.Shared.Wrappers;
 using Lorvomex.Detal.Server.Shared.WellKnown;
 using System.Data;
 using System.Data.SqlClient;
+using Lorvomex.Detal.Server.Application.Features;
 
 using DocumentCharacter = Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums.DocumentCharacter;
 
@@ -84,7 +85,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Sales.Commands
                     if (currentPrincipal == null)
                     {
                         return Result<IssueSaleDocumentCorrectionCommandResponse>
-                            .Fail("Unable to authenticate user", 401);
+                            .Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
                     }
 
                     var currentWorkstation = currentWorkstationService.Workstation();
@@ -92,7 +93,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Sales.Commands
                     if (currentWorkstation == null)
                     {
                         return Result<IssueSaleDocumentCorrectionCommandResponse>
-                            .Fail("Unable to recognize workstation", 401);
+                            .Fail("Unable to recognize workstation", ErrorCode.UNAUTHORIZED);
                     }
 
                     (int correctionDocumentId, decimal refundValue) = await CreateCorrection(request, currentPrincipal.Id, currentPrincipal.UserName, currentWorkstation.Id, cancellationToken);
@@ -104,39 +105,39 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Sales.Commands
             }
             catch (WorkStationNotRecognizableException ex)
             {
-                return Result<IssueSaleDocumentCorrectionCommandResponse>.Fail(ex.Message, 401);
+                return Result<IssueSaleDocumentCorrectionCommandResponse>.Fail(ex.Message, ErrorCode.UNAUTHORIZED);
             }
             catch (SaleDocumentNotFoundException ex)
             {
-                return Result<IssueSaleDocumentCorrectionCommandResponse>.Fail(ex.Message, 404);
+                return Result<IssueSaleDocumentCorrectionCommandResponse>.Fail(ex.Message, ErrorCode.NOT_FOUND);
             }
             catch (SaleDocumentNotIssuedException ex)
             {
-                return Result<IssueSaleDocumentCorrectionCommandResponse>.Fail(ex.Message, 121400);
+                return Result<IssueSaleDocumentCorrectionCommandResponse>.Fail(ex.Message, ErrorCode.SALE_DOCUMENT_NOT_ISSUED);
             }
             catch (WarehouseDocumentNotIssuedException ex)
             {
-                return Result<IssueSaleDocumentCorrectionCommandResponse>.Fail(ex.Message, 122400);
+                return Result<IssueSaleDocumentCorrectionCommandResponse>.Fail(ex.Message, ErrorCode.WAREHOUSE_DOCUMENT_NOT_ISSUED);
             }
             catch (WarehouseDocumentAlreadyCorrectedException ex)
             {
-                return Result<IssueSaleDocumentCorrectionCommandResponse>.Fail(ex.Message, 123400);
+                return Result<IssueSaleDocumentCorrectionCommandResponse>.Fail(ex.Message, ErrorCode.SALE_DOCUMENT_ALREADY_CORRECTED);
             }
             catch (InvalidOperationException ex)
             {
-                return Result<IssueSaleDocumentCorrectionCommandResponse>.Fail(ex.Message, 400);
+                return Result<IssueSaleDocumentCorrectionCommandResponse>.Fail(ex.Message, ErrorCode.FAILED_VALIDATION);
             }
             catch (ErrorInMinusBalanceException ex)
             {
-                return Result<IssueSaleDocumentCorrectionCommandResponse>.Fail(ex.Message, 40409);
+                return Result<IssueSaleDocumentCorrectionCommandResponse>.Fail(ex.Message, ErrorCode.WITHDRAWAL_IN_MINUS);
             }
             catch (ErrorWithdrawalExceededLimitException ex)
             {
-                return Result<IssueSaleDocumentCorrectionCommandResponse>.Fail(ex.Message, 40419);
+                return Result<IssueSaleDocumentCorrectionCommandResponse>.Fail(ex.Message, ErrorCode.WITHDRAWAL_EXCEED_LIMIT);
             }
             catch (Exception ex)
             {
-                return Result<IssueSaleDocumentCorrectionCommandResponse>.Fail(ex.Message, 500);
+                return Result<IssueSaleDocumentCorrectionCommandResponse>.Fail(ex.Message, ErrorCode.INTERAL_ERROR);
             }
         }
 

@@ -10,6 +10,7 @@ using DataAccess.Repositories;
 using Domain.Sales.Data;
 using MediatR;
 using Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 
 public class RetrieveSaleByIdQueryHandler : IRequestHandler<RetrieveSaleByIdQuery, IResult<RetrieveSaleByIdQueryResponse>>
 {
@@ -32,7 +33,7 @@ public class RetrieveSaleByIdQueryHandler : IRequestHandler<RetrieveSaleByIdQuer
         var document = await this.dapperRepository.RetrieveAsync<RetrieveSaleDocumentDto>("pos.RetrieveSaleDocument", parameters);
         if (document is null)
         {
-            return Result<RetrieveSaleByIdQueryResponse>.Fail($"Could not find document with id {request.Id}", 404);
+            return Result<RetrieveSaleByIdQueryResponse>.Fail($"Could not find document with id {request.Id}", ErrorCode.NOT_FOUND);
         }
 
         var positionParameters = new List<SqlParameter>().AddParameter(new SqlParameter("@DocumentId", SqlDbType.Int)

@@ -9,6 +9,7 @@ using DataAccess.Repositories;
 using Domain.Payments.Ports;
 using MediatR;
 using Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 
 public class VerifySaleDocumentCorrectionWithdrawalQueryHandler : IRequestHandler<VerifySaleDocumentCorrectionWithdrawalQuery, IResult>
 {
@@ -34,13 +35,13 @@ public class VerifySaleDocumentCorrectionWithdrawalQueryHandler : IRequestHandle
         var appUser = this.currentAppUserService.User();
         if (appUser is null)
         {
-            return Result.Fail("Unable to authenticate user", 401);
+            return Result.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
         }
 
         var workstation = this.currentWorkstationService.Workstation();
         if (workstation is null)
         {
-            return Result.Fail("Unable to recognize workstation", 401);
+            return Result.Fail("Unable to recognize workstation", ErrorCode.UNAUTHORIZED);
         }
 
         var refundType = request.RefundType == Shared.WellKnown.AppEnums.RefundType.Card
@@ -63,9 +64,9 @@ public class VerifySaleDocumentCorrectionWithdrawalQueryHandler : IRequestHandle
         return status switch
         {
             Shared.WellKnown.AppEnums.PaymentStatus.Ok => Result.Success(),
-            Shared.WellKnown.AppEnums.PaymentStatus.CritInMinus => Result.Fail("Wystawienie korekty dokumentu sprzedaży spowodowałoby utworzenie minusowego stanu rejestru", 40409),
-            Shared.WellKnown.AppEnums.PaymentStatus.CritLimitExc => Result.Fail("Wystawienie korekty dokumentu sprzedaży spowodowałoby przekroczenie limitu kredytu rejestru", 40419),
-            _ => Result.Fail("Nie udało się zweryfikować możliwości wypłaty dla korekty", 400),
+            Shared.WellKnown.AppEnums.PaymentStatus.CritInMinus => Result.Fail("Wystawienie korekty dokumentu sprzedaży spowodowałoby utworzenie minusowego stanu rejestru", ErrorCode.WITHDRAWAL_IN_MINUS),
+            Shared.WellKnown.AppEnums.PaymentStatus.CritLimitExc => Result.Fail("Wystawienie korekty dokumentu sprzedaży spowodowałoby przekroczenie limitu kredytu rejestru", ErrorCode.WITHDRAWAL_EXCEED_LIMIT),
+            _ => Result.Fail("Nie udało się zweryfikować możliwości wypłaty dla korekty", ErrorCode.FAILED_VALIDATION),
         };
     }
 

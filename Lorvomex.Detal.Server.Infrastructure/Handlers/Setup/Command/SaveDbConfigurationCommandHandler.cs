@@ -9,6 +9,7 @@ using System.Data.SqlClient;
 using Microsoft.Extensions.Options;
 using Lorvomex.Detal.Server.Shared.WellKnown;
 using Awesome.Net.WritableOptions;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Setup.Command
 {
@@ -29,7 +30,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Setup.Command
             if (string.IsNullOrEmpty(defaultConnectionString))
             {
                 logger.LogCritical("Default connection string is empty. App settings file is broken");
-                return Result.FailAsync(11000);
+                return Result.FailAsync(ErrorCode.SETUP_EMPTY_CONNECTION_STRING);
             }
 
             SqlConnectionStringBuilder? builder = null;
@@ -56,7 +57,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Setup.Command
             catch (Exception e)
             {
                 logger.LogCritical(e, "Unexpected exception occured while saving database connection configuration");
-                return Result.FailAsync(11999);
+                return Result.FailAsync(ErrorCode.SETUP_UNEXCPECT_ERROR);
             }
         }
     }

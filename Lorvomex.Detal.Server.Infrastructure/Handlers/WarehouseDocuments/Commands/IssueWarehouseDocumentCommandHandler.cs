@@ -14,6 +14,7 @@ using Lorvomex.Detal.Server.Shared.WellKnown;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using System.Data;
 using System.Text.RegularExpressions;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.WarehouseDocuments.Commands;
 
@@ -51,14 +52,14 @@ public class IssueWarehouseDocumentCommandHandler : IRequestHandler<IssueWarehou
     {
         var user = currentUserService.User();
         if (user is null || currentWorkstationService.Workstation() is null)
-            return Result<IssueWarehouseDocumentCommandResponse>.Fail("Nie rozpoznano użytkownika lub stacji roboczej.", 401);
+            return Result<IssueWarehouseDocumentCommandResponse>.Fail("Nie rozpoznano użytkownika lub stacji roboczej.", ErrorCode.UNAUTHORIZED);
 
         var isIssuingWithoutSale = (await commonCache.GetSettings())
             .Get(Setting.ALLOW_ISSUING_WAREHOUSE_DOCUMENT_WITHOUT_SALE_DOCUMENT);
 
         if (isIssuingWithoutSale is null || isIssuingWithoutSale.ValueBool != true)
         {
-            return Result<IssueWarehouseDocumentCommandResponse>.Fail("Samodzielne wystawianie WZ jest wyłączone.", 97403);
+            return Result<IssueWarehouseDocumentCommandResponse>.Fail("Samodzielne wystawianie WZ jest wyłączone.", ErrorCode.WAREHOUSE_DOCUMENT_DISABLED);
         }
 
         try
@@ -91,7 +92,7 @@ public class IssueWarehouseDocumentCommandHandler : IRequestHandler<IssueWarehou
         }
         catch (Domain.Sales.Exceptions.SaleCharacteristicException)
         {
-            return Result<IssueWarehouseDocumentCommandResponse>.Fail("Błędna konfiguracja dokumentów WZ w ustawieniach stacji roboczej", 96422);
+            return Result<IssueWarehouseDocumentCommandResponse>.Fail("Błędna konfiguracja dokumentów WZ w ustawieniach stacji roboczej", ErrorCode.WAREHOUSE_DOCUMENT_CONFIGURATION_INVALID);
         }
         catch (CannotCreateWarehouseDocumentException invalidDocumentException)
         {
@@ -99,7 +100,7 @@ public class IssueWarehouseDocumentCommandHandler : IRequestHandler<IssueWarehou
         }
         catch (InvalidOperationException ex)
         {
-            return Result<IssueWarehouseDocumentCommandResponse>.Fail(ex.Message, 96422);
+            return Result<IssueWarehouseDocumentCommandResponse>.Fail(ex.Message, ErrorCode.WAREHOUSE_DOCUMENT_CONFIGURATION_INVALID);
         }
     }
 }

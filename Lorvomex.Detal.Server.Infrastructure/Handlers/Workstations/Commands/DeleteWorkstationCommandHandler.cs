@@ -11,6 +11,7 @@ using Lorvomex.Detal.Server.Auth.Abstractions;
 using Lorvomex.Detal.Server.Auth.Services;
 using Lorvomex.Detal.Server.Shared.Utilty;
 using Lorvomex.Detal.Server.Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Workstations.Commands;
 
@@ -33,14 +34,14 @@ public class DeleteWorkstationCommandHandler : IRequestHandler<DeleteWorkstation
             CurrentAppUser currentAppUser = this.currentAppUserService.User();
             if (currentAppUser == null)
             {
-                return Result.Fail("Nie można uwierzytelnić użytkownika.", 401);
+                return Result.Fail("Nie można uwierzytelnić użytkownika.", ErrorCode.UNAUTHORIZED);
             }
 
             Guid permissionGuid =
                 Shared.WellKnown.Permission.WorkstationsModule_WorkstationsSettingsDelete.GetAttribute<Shared.Attributes.PermissionDescriptionAttribute>().Guid;
             if (!currentAppUser.Permissions.Any(x => x == permissionGuid))
             {
-                return Result.Fail("Użytkownik nie ma uprawnień do wykonania operacji.", 504);
+                return Result.Fail("Użytkownik nie ma uprawnień do wykonania operacji.", ErrorCode.UNSUFFICIENT_PERMISSION);
             }
 
 

@@ -8,6 +8,7 @@ using Lorvomex.Detal.Server.Infrastructure.Cache;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using System.Data;
 using System.Data.SqlClient;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Workstations.Commands;
 
@@ -25,11 +26,11 @@ public class SaveWorkstationSettingsCommandHandler(
         {
             var user = currentPrincipalService.User();
             if (user is null)
-                return Result.Fail("Unable to authenticate user", 401);
+                return Result.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
 
             var workstation = await dapperRepository.RetrieveAsync<Workstation>(request.WorkstationId);
             if (workstation is null)
-                return Result.Fail(404);
+                return Result.Fail(ErrorCode.NOT_FOUND);
 
             // Workstation Settings
             var settings = await dapperRepository.RetrieveAsync<WorkstationSettings>(

@@ -5,6 +5,7 @@ using Lorvomex.Detal.DataAccess.Repositories;
 using Lorvomex.Detal.Server.Application.Features.Workstations.Queries;
 using Lorvomex.Detal.Server.Domain.Common.Entities;
 using Lorvomex.Detal.Server.Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Workstations.Queries
 {
@@ -24,7 +25,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Workstations.Queries
 
 			var result = await dapperRepository.RetrieveAsync<Workstation>("pos.Workstations_RetrieveByMachineName", parameters);
 
-			return result != null ? Result.Success() : Result.Fail(404);
+			return result != null ? Result.Success() : Result.Fail(ErrorCode.NOT_FOUND);
 		}
 	}
 }

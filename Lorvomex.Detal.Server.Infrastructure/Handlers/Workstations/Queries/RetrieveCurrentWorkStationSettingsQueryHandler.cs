@@ -5,6 +5,7 @@ using Lorvomex.Detal.Server.Application.Features.Workstations.Responses;
 using Lorvomex.Detal.Server.Auth.Services;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using Lorvomex.Detal.Server.Infrastructure.Cache;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Workstations.Queries
 {
@@ -30,7 +31,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Workstations.Queries
 
 			if (currentWorkstation == null)
 			{
-				return Result<RetrieveCurrentWorkStationSettingsQueryResponse>.Fail("Unable to authenticate user", 401);
+				return Result<RetrieveCurrentWorkStationSettingsQueryResponse>.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
 			}
 
 			var result = await workstationCache.GetSettings(currentWorkstation.Id);

@@ -4,6 +4,7 @@ using Lorvomex.Detal.DataAccess.Repositories;
 using Lorvomex.Detal.Server.Domain.Common.Entities;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using Lorvomex.Detal.Server.Application.Features.Workstations.Responses;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Workstations.Queries
 {
@@ -21,7 +22,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Workstations.Queries
 			var result = await dapperRepository.RetrieveAsync<Workstation>(request.Id);
 			if (result == null)
 			{
-				return Result<RetrieveWorkstationByIdQueryResponse>.Fail(404);
+				return Result<RetrieveWorkstationByIdQueryResponse>.Fail(ErrorCode.NOT_FOUND);
 			}
 
 			return Result<RetrieveWorkstationByIdQueryResponse>.Success(

@@ -5,6 +5,7 @@ using Lorvomex.Detal.Server.Domain.Common.Entities;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using Lorvomex.Detal.Server.Application.Features.Workstations.Responses;
 using System.Data.SqlClient;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Workstations.Queries
 {
@@ -22,7 +23,7 @@ namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Workstations.Queries
 			var checkResult = await dapperRepository.RetrieveAsync<Workstation>(request.Id);
 			if (checkResult == null)
 			{
-				return Result<RetrieveWorkstationSettingsByIdQuery.Response>.Fail(404);
+				return Result<RetrieveWorkstationSettingsByIdQuery.Response>.Fail(ErrorCode.NOT_FOUND);
 			}
 
 			var result = await dapperRepository.RetrieveAsync<WorkstationSettings>("pos.WorkstationSettings_RetrieveByWorkstationId",

@@ -4,6 +4,7 @@ using Lorvomex.Detal.Server.Shared.Extensions;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using System.Net.Http;
 using System.Net.Http.Json;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Common.Infrastructure.Handlers.Api.Auth.Commands
 {
@@ -30,7 +31,7 @@ namespace Lorvomex.Detal.Common.Infrastructure.Handlers.Api.Auth.Commands
                 string errorMessage = result.FailedResponse?.ErrorCode switch
                 {
                     401 => "Błąd autoryzacji użytkownika. Nieprawidłowe dane logowania.",
-                    21402 => "Błąd autoryzacji użytkownika. Użytkownik jest niekatywny, skontaktuj się z administratorem systemu w celu aktywacji użytkownika.",
+                    ErrorCode.AUTH_USER_INACTIVE => "Błąd autoryzacji użytkownika. Użytkownik jest niekatywny, skontaktuj się z administratorem systemu w celu aktywacji użytkownika.",
                     403 => "Błąd logowania. Brak ustawień stacji roboczej.",
                     _ => "Błąd komunikacji z serwerem.",
                 };
