@@ -1026,7 +1026,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
                 FormFormattedLine(FormatedLine("&Kurs:", "", model.CurrencyRateString + "&b", 24));
             }
 
-            FormFormattedLine(FormatedLine("&bKwota:", "", (model.ValuePLN / (decimal)100).ToString("N2", new CultureInfo("pl-PL")) + " " + model.TransactionCurrency + "&b", 24));
+            FormFormattedLine(FormatedLine("&bKwota:", "", (model.ValuePLN / 100).ToString("N2", new CultureInfo("pl-PL")) + " " + model.TransactionCurrency + "&b", 24));
             FormFormattedLine("&b&c &c&b");
         }
 
@@ -1089,9 +1089,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
         {
             byte[] frame = Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(new List<byte>() { }, CRC16CCITT.GetBytes(@"trinit")).AddTab(), CRC16CCITT.GetBytes(@"bm")).AddByte(type == TransactionType.SuspenedTransaction ? (byte)'1' : (byte)'0').AddTab().ToArray();
 
-            string respose = Send(CRC16CCITT.PrepareMessage(frame));
-
-            return respose;
+            return Send(CRC16CCITT.PrepareMessage(frame));
         }
 
         private string TransactionLine(ReceiptLine model)
@@ -1142,9 +1140,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
             }
 
             var bytes = frame.ToArray();
-            string respose = Send(CRC16CCITT.PrepareMessage(bytes));
-
-            return respose;
+            return Send(CRC16CCITT.PrepareMessage(bytes));
         }
 
         private string ReturnablePackagesLines(ReturnablePackageLine item)
@@ -1155,9 +1151,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
             var frame = Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(new List<byte>() { }, CRC16CCITT.GetBytes("trpack")).AddTab(), CRC16CCITT.GetBytes("pr")).AddBytes(CRC16CCITT.GetBytes(price)).AddTab(), CRC16CCITT.GetBytes("il")).AddBytes(CRC16CCITT.GetBytes(quantity)).AddTab(), CRC16CCITT.GetBytes("wa")).AddBytes(CRC16CCITT.GetBytes(value)).AddTab(), CRC16CCITT.GetBytes("de")).AddBytes(CRC16CCITT.GetBytes(item.PackageName)).AddTab();
 
             var bytes = frame.ToArray();
-            string respose = Send(CRC16CCITT.PrepareMessage(bytes));
-
-            return respose;
+            return Send(CRC16CCITT.PrepareMessage(bytes));
         }
 
         private string TransactionPayment(ReceiptPaymentMethod model, bool isRest = false)
@@ -1175,9 +1169,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
             }
 
             var bytes = frame.ToArray();
-            string respose = Send(CRC16CCITT.PrepareMessage(bytes));
-
-            return respose;
+            return Send(CRC16CCITT.PrepareMessage(bytes));
         }
 
         private string BillDiscount(ReceiptDiscountMarkup model)
@@ -1201,9 +1193,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
             }
 
             var bytes = frame.ToArray();
-            string respose = Send(CRC16CCITT.PrepareMessage(bytes));
-
-            return respose;
+            return Send(CRC16CCITT.PrepareMessage(bytes));
         }
 
         private string AddNipToBill(IIdentifier identifier)
@@ -1216,9 +1206,7 @@ namespace zaltelin.Fiscalization.PosnetOnline
             }
 
             var bytes = frame.ToArray();
-            string respose = Send(CRC16CCITT.PrepareMessage(bytes));
-
-            return respose;
+            return Send(CRC16CCITT.PrepareMessage(bytes));
         }
 
         private string TransactionEnd(decimal valueToPay, decimal? returnPackageValue = null, decimal? customerDeposit = null, decimal? rest = null, bool printAdditionalLines = false)
@@ -1241,33 +1229,25 @@ namespace zaltelin.Fiscalization.PosnetOnline
             }
 
             var bytes = frame.ToArray();
-            string respose = Send(CRC16CCITT.PrepareMessage(bytes));
-
-            return respose;
+            return Send(CRC16CCITT.PrepareMessage(bytes));
         }
 
         private string AddReceiptFooterLine(string content)
         {
             var frame = Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(new List<byte>() { }, CRC16CCITT.GetBytes(@"trftrln")).AddTab(), CRC16CCITT.GetBytes(@"id")).AddBytes(CRC16CCITT.GetBytes("25")).AddTab(), CRC16CCITT.GetBytes(@"na")).AddBytes(CRC16CCITT.GetBytes(content)).AddTab().ToArray();
-            string respose = Send(CRC16CCITT.PrepareMessage(frame));
-
-            return respose;
+            return Send(CRC16CCITT.PrepareMessage(frame));
         }
 
         private string FinishReceiptFooter()
         {
             byte[] frame = Extensions.Extensions.AddBytes(new List<byte>() { }, CRC16CCITT.GetBytes(@"trftrend")).AddTab().ToArray();
-            string respose = Send(CRC16CCITT.PrepareMessage(frame));
-
-            return respose;
+            return Send(CRC16CCITT.PrepareMessage(frame));
         }
 
         private string InvoiceInitialize(Invoice model)
         {
             var frame = Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(new List<byte>() { }, CRC16CCITT.GetBytes(@"trfvinit")).AddTab(), CRC16CCITT.GetBytes(@"cc")).AddBytes(CRC16CCITT.GetBytes((model.AdditionalCopies + 1).ToString())).AddTab(), CRC16CCITT.GetBytes(@"co")).AddByte((byte)'1').AddTab().ToArray();
-            string respose = Send(CRC16CCITT.PrepareMessage(frame));
-
-            return respose;
+            return Send(CRC16CCITT.PrepareMessage(frame));
         }
 
         private string AddInvoiceContractorData(InvoiceContractor model)
@@ -1282,27 +1262,21 @@ namespace zaltelin.Fiscalization.PosnetOnline
             }
 
             var bytes = frame.ToArray();
-            string respose = Send(CRC16CCITT.PrepareMessage(bytes));
-
-            return respose;
+            return Send(CRC16CCITT.PrepareMessage(bytes));
         }
 
         private string AddInvoiceNumber(string number)
         {
             var frame = Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(new List<byte>() { }, CRC16CCITT.GetBytes(@"trfvnumber")).AddTab(), CRC16CCITT.GetBytes(@"nb")).AddBytes(CRC16CCITT.GetBytes(number)).AddTab(), CRC16CCITT.GetBytes(@"sc")).AddBytes(CRC16CCITT.GetBytes((0).ToString())).AddTab(), CRC16CCITT.GetBytes(@"at")).AddBytes(CRC16CCITT.GetBytes((16).ToString())).AddTab().ToArray();
 
-            string respose = Send(CRC16CCITT.PrepareMessage(frame));
-
-            return respose;
+            return Send(CRC16CCITT.PrepareMessage(frame));
         }
 
         private string AddInvoiceNonFiscalData(string content)
         {
             var frame = Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(new List<byte>() { }, CRC16CCITT.GetBytes(@"trfvfreedata")).AddTab(), CRC16CCITT.GetBytes(@"tx")).AddBytes(CRC16CCITT.GetBytes(content)).AddTab(), CRC16CCITT.GetBytes(@"sc")).AddBytes(CRC16CCITT.GetBytes((2).ToString())).AddTab().ToArray();
 
-            string respose = Send(CRC16CCITT.PrepareMessage(frame));
-
-            return respose;
+            return Send(CRC16CCITT.PrepareMessage(frame));
         }
 
         private void FormInitialize(string formType, string headerType, string aditionalDescription = null)
@@ -1424,18 +1398,14 @@ namespace zaltelin.Fiscalization.PosnetOnline
             }
 
             var bytes = frame.ToArray();
-            string respose = Send(CRC16CCITT.PrepareMessage(bytes));
-
-            return respose;
+            return Send(CRC16CCITT.PrepareMessage(bytes));
         }
 
         private string PrepareQrCode(QrCode model)
         {
             byte[] frame = Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(Extensions.Extensions.AddBytes(new List<byte>() { }, CRC16CCITT.GetBytes(@"qrcode")).AddTab(), CRC16CCITT.GetBytes(@"px")).AddBytes(CRC16CCITT.GetBytes(model.SingleBarcodePointLength.ToString())).AddTab(), CRC16CCITT.GetBytes(@"el")).AddBytes(CRC16CCITT.GetBytes(model.ErrorCorrelationLevel.ToString())).AddTab(), CRC16CCITT.GetBytes(@"hx")).AddByte(model.Hex ? (byte)'1' : (byte)'0').AddTab(), CRC16CCITT.GetBytes(@"tx")).AddBytes(CRC16CCITT.GetBytes(model.QrcodeData)).AddTab().ToArray();
 
-            string respose = Send(CRC16CCITT.PrepareMessage(frame));
-
-            return respose;
+            return Send(CRC16CCITT.PrepareMessage(frame));
         }
 
         private FiscalizationError Error(string response, string ownErrorMessage = null)

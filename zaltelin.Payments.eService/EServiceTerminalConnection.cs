@@ -190,8 +190,7 @@ namespace zaltelin.Payments.eService
             var prompt = transactionContentService.LastTransactionData("1", cashRegisterNumber);
             var msg = transactionContentService.PrepareMessage(prompt);
             string response = await tcpCommunicationService.SendDataAsync(msg, _logger);
-            ITerminalData data = messageParseService.Create(response);
-            return data;
+            return messageParseService.Create(response);
         }
         public async Task<bool> CancelSellAsync(string serviceId = default)
         {
@@ -300,8 +299,7 @@ namespace zaltelin.Payments.eService
                 var prompt = transactionContentService.TransactionEnd(cashRegisterNumber);
                 var msg = transactionContentService.PrepareMessage(prompt);
                 string response = await tcpCommunicationService.SendDataAsync(msg, _logger);
-                var terminaldata = messageParseService.Create(response);
-                return terminaldata;
+                return messageParseService.Create(response);
             }
             catch (Exception)
             {
@@ -320,8 +318,7 @@ namespace zaltelin.Payments.eService
                 var prompt = transactionContentService.ReadBatchData(transactoionIndex, cashRegisterNumber);
                 var msg = transactionContentService.PrepareMessage(prompt);
                 string response = await tcpCommunicationService.SendDataAsync(msg, _logger);
-                var terminaldata = messageParseService.Create(response);
-                return terminaldata;
+                return messageParseService.Create(response);
             }
             catch (Exception)
             {
@@ -340,8 +337,7 @@ namespace zaltelin.Payments.eService
                 var prompt = transactionContentService.BatchSummary(cashRegisterNumber);
                 var msg = transactionContentService.PrepareMessage(prompt);
                 string response = await tcpCommunicationService.SendDataAsync(msg, _logger);
-                var terminaldata = messageParseService.Create(response);
-                return terminaldata;
+                return messageParseService.Create(response);
             }
             catch (Exception)
             {
@@ -360,8 +356,7 @@ namespace zaltelin.Payments.eService
                 var prompt = transactionContentService.TransactionReportAnalysisGenerate(cashRegisterNumber);
                 var msg = transactionContentService.PrepareMessage(prompt);
                 string response = await tcpCommunicationService.SendDataAsync(msg, _logger);
-                var terminaldata = messageParseService.Create(response);
-                return terminaldata;
+                return messageParseService.Create(response);
             }
             catch (Exception)
             {
@@ -380,8 +375,7 @@ namespace zaltelin.Payments.eService
                 var prompt = transactionContentService.TransactionReportCardsetsTransactions(transactoionIndex, cashRegisterNumber);
                 var msg = transactionContentService.PrepareMessage(prompt);
                 string response = await tcpCommunicationService.SendDataAsync(msg, _logger);
-                var terminaldata = messageParseService.Create(response);
-                return terminaldata;
+                return messageParseService.Create(response);
             }
             catch (Exception)
             {
@@ -400,8 +394,7 @@ namespace zaltelin.Payments.eService
                 var prompt = transactionContentService.TransactionReportTotalSummary(cashRegisterNumber);
                 var msg = transactionContentService.PrepareMessage(prompt);
                 string response = await tcpCommunicationService.SendDataAsync(msg, _logger);
-                var terminaldata = messageParseService.Create(response);
-                return terminaldata;
+                return messageParseService.Create(response);
             }
             catch (Exception)
             {
@@ -420,8 +413,7 @@ namespace zaltelin.Payments.eService
                 string prompt = transactionContentService.DataInput(sequencePromptNumber, isSignWeryfied, cashRegisterNumber);
                 var msg = transactionContentService.PrepareMessage(prompt);
                 string response = await tcpCommunicationService.SendDataAsync(msg, _logger);
-                var terminaldata = messageParseService.Create(response);
-                return terminaldata;
+                return messageParseService.Create(response);
             }
             catch (Exception)
             {
@@ -515,8 +507,7 @@ namespace zaltelin.Payments.eService
                 string response = await tcpCommunicationService.SendDataAsync(msg, _logger);
                 if (string.IsNullOrEmpty(response) || response.Length <= 1)
                     throw new WrongStatusException();
-                var terminaldata = messageParseService.Create(response);
-                return terminaldata;
+                return messageParseService.Create(response);
             }
             catch (WrongStatusException)
             {

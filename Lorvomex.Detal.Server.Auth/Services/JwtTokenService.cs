@@ -65,8 +65,7 @@ public class JwtTokenService : IJwtTokenService
 
         token = new JwtSecurityToken(issuer, audience, claims, null, expires, credentials);
 
-        var stringToken = new JwtSecurityTokenHandler().WriteToken(token);
-        return stringToken;
+        return new JwtSecurityTokenHandler().WriteToken(token);
     }
 
     public ClaimsPrincipal GetPrincipalFromExpiredToken(string token)

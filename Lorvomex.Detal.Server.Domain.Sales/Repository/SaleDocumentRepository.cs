@@ -33,9 +33,7 @@ namespace Lorvomex.Detal.Server.Domain.Sales.Repository
 
             NormalizeXmlForDeserialization(xml);
 
-            var result = XMLSerialzerHelper.DeserializeFromXDocument<XmlSaleDocument>(xml);
-
-            return result;
+            return XMLSerialzerHelper.DeserializeFromXDocument<XmlSaleDocument>(xml);
         }
         public async Task<XDocument> AddDocumentToBufferAsync(XmlSaleDocument document)
         {

@@ -23,9 +23,9 @@ namespace zaltelin.Payments.PePUDP.Services
             
             List<byte> toSend = new List<byte>();
 
-            toSend.Add(0x02);
+            toSend.Add(ConstFlgs.STX);
             toSend.AddRange(asciiBytes);
-            toSend.Add(0x03);
+            toSend.Add(ConstFlgs.ETX);
 
             var result = new BitArray(new byte[] { 0x03 });
             for (int j = 0; j < asciiBytes.Length; j++)
@@ -148,8 +148,8 @@ namespace zaltelin.Payments.PePUDP.Services
 
                 sb.Append(dataLen.ToString("X"));
 
-                sb.Append(((int)0x30).ToString("X"));
-                sb.Append(((int)0x3B).ToString("X"));
+                sb.Append(0x30.ToString("X"));
+                sb.Append(0x3B.ToString("X"));
 
                 sb.Append(hexData);
             }
@@ -244,15 +244,13 @@ namespace zaltelin.Payments.PePUDP.Services
         private static string EncodeTo64(string toEncode)
         {
             byte[] toEncodeAsBytes = Encoding.ASCII.GetBytes(toEncode);
-            string returnValue = Convert.ToBase64String(toEncodeAsBytes);
-            return returnValue;
+            return Convert.ToBase64String(toEncodeAsBytes);
         }
 
         private static string DecodeFrom64(string encodedData)
         {
             byte[] encodedDataAsBytes = Convert.FromBase64String(encodedData);
-            string returnValue = Encoding.ASCII.GetString(encodedDataAsBytes);
-            return returnValue;
+            return Encoding.ASCII.GetString(encodedDataAsBytes);
         }
     }
 }

@@ -45,8 +45,7 @@ public class MudNullableNumericFieldExt : MudNumericField<string>
                 return null;
             }
             if(decimal.TryParse(Value.TrimEnd(','), out decimal result)){
-                var decimalNumber = Math.Round(result, Decimals, MidpointRounding.ToZero);
-                return decimalNumber;
+                return Math.Round(result, Decimals, MidpointRounding.ToZero);
             }
             return null;
         }

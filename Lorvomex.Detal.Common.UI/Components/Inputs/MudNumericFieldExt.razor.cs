@@ -57,8 +57,7 @@ public class MudNumericFieldExt:MudBlazor.MudNumericField<string>
             {
 				return 0;
             }
-			var decimalNumber = Math.Round(decimalResult, Decimals, MidpointRounding.ToZero);
-			return decimalNumber;
+			return Math.Round(decimalResult, Decimals, MidpointRounding.ToZero);
 		}
 		set
 		{

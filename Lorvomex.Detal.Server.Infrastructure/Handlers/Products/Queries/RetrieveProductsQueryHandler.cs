@@ -64,9 +64,7 @@ public class RetrieveAllProductsQueryHandler : IRequestHandler<RetrieveAllProduc
 
             return pricesForProduct.Select(price =>
             {
-                var mappedPrice = this.mapper.Map<RetrieveProductsQueryResponse.Price>(price);
-
-                return mappedPrice;
+                return this.mapper.Map<RetrieveProductsQueryResponse.Price>(price);
             }).ToList();
         }
 

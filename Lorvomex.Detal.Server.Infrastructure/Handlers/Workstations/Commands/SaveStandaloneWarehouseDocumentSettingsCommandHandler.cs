@@ -34,7 +34,7 @@ public class SaveStandaloneWarehouseDocumentSettingsCommandHandler : IRequestHan
     {
         var user = _currentUserService.User();
         if (user is null)
-            return Result.Fail((int?)401);
+            return Result.Fail(401);
 
         var settings = await _repository.RetrieveAsync<WorkstationSettings>(
             "pos.WorkstationSettings_RetrieveByWorkstationId",
@@ -44,7 +44,7 @@ public class SaveStandaloneWarehouseDocumentSettingsCommandHandler : IRequestHan
             });
 
         if (settings is null)
-            return Result.Fail((int?)404);
+            return Result.Fail(404);
 
         settings.StandaloneWarehouseDocumentTypeId = request.DocumentTypeId;
         settings.StandaloneWarehouseDocumentSerieId = request.DocumentSerieId;
