@@ -73,18 +73,18 @@ namespace zaltelin.Fiscalization.ElzabSTX
 
         public IFiscalizationResult<MechanismStatus?> GetMechanismStatus() => Guard<MechanismStatus?>(() =>
         {
-            var s = ReadStatus();
-            return (s & 4) != 0 ? MechanismStatus.PaperOut : (s & 2) != 0 ? MechanismStatus.PrintingMechanismError : (s & 1) != 0 ? MechanismStatus.PrinterCoverOpen : MechanismStatus.Ok;
+            var status = ReadStatus();
+            return (status & 4) != 0 ? MechanismStatus.PaperOut : (status & 2) != 0 ? MechanismStatus.PrintingMechanismError : (status & 1) != 0 ? MechanismStatus.PrinterCoverOpen : MechanismStatus.Ok;
         });
 
         public IFiscalizationResult<DeviceMainStatus> GetMainStatus() => Guard(() =>
         {
-            var s = ReadStatus();
+            var status = ReadStatus();
             return new DeviceMainStatus
             {
-                PaperRunningOut = (s & 8) != 0,
-                CommandQueueEmpty = (s & 64) == 0,
-                DeviceStatus = (s & 16) != 0 ? DeviceStatus.PrinterInMenuMode : (s & 3) != 0 ? DeviceStatus.Error : (s & 32) != 0 ? DeviceStatus.WaitingForUser : DeviceStatus.ReadyForFiscalOperations,
+                PaperRunningOut = (status & 8) != 0,
+                CommandQueueEmpty = (status & 64) == 0,
+                DeviceStatus = (status & 16) != 0 ? DeviceStatus.PrinterInMenuMode : (status & 3) != 0 ? DeviceStatus.Error : (status & 32) != 0 ? DeviceStatus.WaitingForUser : DeviceStatus.ReadyForFiscalOperations,
             };
         });
 
@@ -224,16 +224,16 @@ namespace zaltelin.Fiscalization.ElzabSTX
 
         public IFiscalizationResult PrintTerminalReturnSellerConfirmation(TerminalReturnPrintModel model) => throw new NotSupportedException();
 
-        public IFiscalizationResult TerminalDailyReport(TerminalDailyRaportData d) => Print(p =>
+        public IFiscalizationResult TerminalDailyReport(TerminalDailyRaportData terminalDailyRaportData) => Print(p =>
         {
             p.Line("ZAMKNIĘCIE DNIA", true, true);
             var rows = new (string Text, int Quantity, decimal Value)[]
             {
-                (d.SalesText, d.SalesQuantity, d.SalesValue), (d.SalesVoidsText, d.SalesVoidsQuantity, d.SalesVoidsValue),
-                (d.RefundsText, d.RefundsQuantity, d.RefundsValue), (d.RefundsVoidsText, d.RefundsVoidsQuantity, d.RefundsVoidsValue),
-                (d.CompletionsText, d.CompletionsQuantity, d.CompletionsValue), (d.CompletionsVoidsText, d.CompletionsVoidsQuantity, d.CompletionsVoidsValue),
-                (d.TotalText, d.TotalQuantity, d.TotalValue),
-                (d.PreAuthText, d.PreAuthQuantity, d.PreAuthValue), (d.IncPreAuthText, d.IncPreAuthQuantity, d.IncPreAuthValue), (d.PreAuthVoidText, d.PreAuthVoidQuantity, d.PreAuthVoidValue),
+                (terminalDailyRaportData.SalesText, terminalDailyRaportData.SalesQuantity, terminalDailyRaportData.SalesValue), (terminalDailyRaportData.SalesVoidsText, terminalDailyRaportData.SalesVoidsQuantity, terminalDailyRaportData.SalesVoidsValue),
+                (terminalDailyRaportData.RefundsText, terminalDailyRaportData.RefundsQuantity, terminalDailyRaportData.RefundsValue), (terminalDailyRaportData.RefundsVoidsText, terminalDailyRaportData.RefundsVoidsQuantity, terminalDailyRaportData.RefundsVoidsValue),
+                (terminalDailyRaportData.CompletionsText, terminalDailyRaportData.CompletionsQuantity, terminalDailyRaportData.CompletionsValue), (terminalDailyRaportData.CompletionsVoidsText, terminalDailyRaportData.CompletionsVoidsQuantity, terminalDailyRaportData.CompletionsVoidsValue),
+                (terminalDailyRaportData.TotalText, terminalDailyRaportData.TotalQuantity, terminalDailyRaportData.TotalValue),
+                (terminalDailyRaportData.PreAuthText, terminalDailyRaportData.PreAuthQuantity, terminalDailyRaportData.PreAuthValue), (terminalDailyRaportData.IncPreAuthText, terminalDailyRaportData.IncPreAuthQuantity, terminalDailyRaportData.IncPreAuthValue), (terminalDailyRaportData.PreAuthVoidText, terminalDailyRaportData.PreAuthVoidQuantity, terminalDailyRaportData.PreAuthVoidValue),
             };
             if (rows.All(x => x.Quantity == 0))
             {
@@ -241,8 +241,8 @@ namespace zaltelin.Fiscalization.ElzabSTX
             }
             else
             {
-                p.Line($"OD RACH NR: {d.NumberOfFirstTransaction} DO RACH NR: {d.NumberOfLastTransaction}", center: true)
-                    .Line("WYSYŁKA OK", true, true).Line("").Line(d.SummaryText, true).Line("")
+                p.Line($"OD RACH NR: {terminalDailyRaportData.NumberOfFirstTransaction} DO RACH NR: {terminalDailyRaportData.NumberOfLastTransaction}", center: true)
+                    .Line("WYSYŁKA OK", true, true).Line("").Line(terminalDailyRaportData.SummaryText, true).Line("")
                     .Columns("", "ILOŚĆ", "KWOTA");
                 for (int i = 0; i < rows.Length; i++)
                 {
@@ -254,39 +254,39 @@ namespace zaltelin.Fiscalization.ElzabSTX
             p.Line("").Line("SALDA UZGODNIONE", center: true).Line("PROSIMY ZACHOWAĆ WYDRUK", center: true);
         });
 
-        private IFiscalizationResult PrintTerminalPayment(TerminalPaymentDetails m, bool seller, bool printSecondPayment) => Print(p =>
+        private IFiscalizationResult PrintTerminalPayment(TerminalPaymentDetails model, bool seller, bool printSecondPayment) => Print(p =>
         {
-            var payten = m.TerminalType == TerminalType.Payten;
-            var accepted = m.TransactionResult == TransactionResult.Success;
-            var chargeText = m.IsRefund ? "Proszę uznać mój rachunek" : "Proszę obciążyć mój rachunek";
+            var payten = model.TerminalType == TerminalType.Payten;
+            var accepted = model.TransactionResult == TransactionResult.Success;
+            var chargeText = model.IsRefund ? "Proszę uznać mój rachunek" : "Proszę obciążyć mój rachunek";
             void SignatureLines() => p.Line("").Line("").Line(new string('.', 40), center: true).Line("Podpis posiadacza karty", center: true);
 
-            p.Line("POS ID: " + m.TerminalId);
-            if (payten && !string.IsNullOrEmpty(m.PTID)) p.Line("PTID: " + m.PTID);
-            if (!string.IsNullOrEmpty(m.Mid)) p.Line("MID: " + m.Mid);
-            if (string.IsNullOrEmpty(m.BlikEnteredCode)) p.Columns(m.MaskedCardNumber ?? "", $"Ważna do: {m.CardExpiryDate?.Month:00}/{m.CardExpiryDate?.Year % 100:00}");
-            else if (!string.IsNullOrWhiteSpace(m.MaskedCardNumber) && !m.IsRefund) p.Line(m.MaskedCardNumber);
-            if (m.CardReaderType == CardReaderType.Contactless || m.CardReaderType == CardReaderType.Fallback) p.Line("AID: " + m.EmvApplicationId);
-            if (payten && !string.IsNullOrEmpty(m.PanSeq)) p.Line("PAN seq: " + m.PanSeq);
-            if (payten && !string.IsNullOrEmpty(m.PreferredName)) p.Line("Pref. nazwa: " + m.PreferredName);
-            p.Line(m.CardBrandName + " " + (string.IsNullOrEmpty(m.BlikEnteredCode) ? $"({(char)m.CardReaderType})" : m.BlikEnteredCode));
-            if (payten && !string.IsNullOrEmpty(m.CardReaderTypeString)) p.Line("Tryb wprowadzania: " + m.CardReaderTypeString);
-            p.Line(m.IsRefund ? "ZWROT" : "SPRZEDAŻ", true, true);
-            if (payten && !string.IsNullOrEmpty(m.CurrencyRateString)) p.Columns("Kurs:", m.CurrencyRateString);
-            p.Columns("Kwota:", (m.ValuePLN / 100m).ToString("N2", Pl) + " " + m.TransactionCurrency);
+            p.Line("POS ID: " + model.TerminalId);
+            if (payten && !string.IsNullOrEmpty(model.PTID)) p.Line("PTID: " + model.PTID);
+            if (!string.IsNullOrEmpty(model.Mid)) p.Line("MID: " + model.Mid);
+            if (string.IsNullOrEmpty(model.BlikEnteredCode)) p.Columns(model.MaskedCardNumber ?? "", $"Ważna do: {model.CardExpiryDate?.Month:00}/{model.CardExpiryDate?.Year % 100:00}");
+            else if (!string.IsNullOrWhiteSpace(model.MaskedCardNumber) && !model.IsRefund) p.Line(model.MaskedCardNumber);
+            if (model.CardReaderType == CardReaderType.Contactless || model.CardReaderType == CardReaderType.Fallback) p.Line("AID: " + model.EmvApplicationId);
+            if (payten && !string.IsNullOrEmpty(model.PanSeq)) p.Line("PAN seq: " + model.PanSeq);
+            if (payten && !string.IsNullOrEmpty(model.PreferredName)) p.Line("Pref. nazwa: " + model.PreferredName);
+            p.Line(model.CardBrandName + " " + (string.IsNullOrEmpty(model.BlikEnteredCode) ? $"({(char)model.CardReaderType})" : model.BlikEnteredCode));
+            if (payten && !string.IsNullOrEmpty(model.CardReaderTypeString)) p.Line("Tryb wprowadzania: " + model.CardReaderTypeString);
+            p.Line(model.IsRefund ? "ZWROT" : "SPRZEDAŻ", true, true);
+            if (payten && !string.IsNullOrEmpty(model.CurrencyRateString)) p.Columns("Kurs:", model.CurrencyRateString);
+            p.Columns("Kwota:", (model.ValuePLN / 100m).ToString("N2", Pl) + " " + model.TransactionCurrency);
             if (!seller) p.Line("RACHUNEK DLA KLIENTA", center: true);
 
-            if (accepted && m.AuthorizationMethod == AuthorizationMethod.PIN)
+            if (accepted && model.AuthorizationMethod == AuthorizationMethod.PIN)
             {
-                p.Line(m.BlikEnteredCode?.Length == 9 ? "HASŁO PRAWIDŁOWE" : "ZWERYFIKOWANO KOD PIN", true, true);
+                p.Line(model.BlikEnteredCode?.Length == 9 ? "HASŁO PRAWIDŁOWE" : "ZWERYFIKOWANO KOD PIN", true, true);
             }
-            else if (accepted && m.AuthorizationMethod == AuthorizationMethod.NoSignature)
+            else if (accepted && model.AuthorizationMethod == AuthorizationMethod.NoSignature)
             {
                 p.Line("PODPIS NIEWYMAGANY", center: true);
-                if (seller && !m.IsRefund) p.Line("PROSZĘ OBCIĄŻYĆ MÓJ RACHUNEK", center: true);
-                else if (seller && string.IsNullOrEmpty(m.BlikReferenceCode)) p.Line("PROSZĘ UZNAĆ MÓJ RACHUNEK", center: true);
+                if (seller && !model.IsRefund) p.Line("PROSZĘ OBCIĄŻYĆ MÓJ RACHUNEK", center: true);
+                else if (seller && string.IsNullOrEmpty(model.BlikReferenceCode)) p.Line("PROSZĘ UZNAĆ MÓJ RACHUNEK", center: true);
             }
-            else if (accepted && m.AuthorizationMethod == AuthorizationMethod.Signature)
+            else if (accepted && model.AuthorizationMethod == AuthorizationMethod.Signature)
             {
                 if (!seller && payten) p.Line("Zweryfikowano", center: true);
                 else
@@ -295,13 +295,13 @@ namespace zaltelin.Fiscalization.ElzabSTX
                     SignatureLines();
                 }
             }
-            else if (!accepted && m.AuthorizationMethod == AuthorizationMethod.Signature && !string.IsNullOrEmpty(m.AuthorizationCode)
-                && (seller || m.CardReaderType == CardReaderType.Contact))
+            else if (!accepted && model.AuthorizationMethod == AuthorizationMethod.Signature && !string.IsNullOrEmpty(model.AuthorizationCode)
+                && (seller || model.CardReaderType == CardReaderType.Contact))
             {
                 if (seller && !printSecondPayment) { p.Line(chargeText, center: true); SignatureLines(); }
                 else
                 {
-                    if (seller && !m.IsRefund) p.Line(chargeText, center: true);
+                    if (seller && !model.IsRefund) p.Line(chargeText, center: true);
                     p.Line("Transakcja unieważniona", center: true);
                 }
             }
@@ -311,27 +311,27 @@ namespace zaltelin.Fiscalization.ElzabSTX
             }
 
             p.Line("");
-            if (!string.IsNullOrEmpty(m.AuthorizationCode) && (m.TransactionResult != TransactionResult.Failed || m.CardReaderType != CardReaderType.Contactless))
-                p.Line($"KOD AUTORYZACYJNY: ({m.PrintingIndicator}) {m.AuthorizationCode}");
-            if (!string.IsNullOrEmpty(m.BlikReferenceCode))
+            if (!string.IsNullOrEmpty(model.AuthorizationCode) && (model.TransactionResult != TransactionResult.Failed || model.CardReaderType != CardReaderType.Contactless))
+                p.Line($"KOD AUTORYZACYJNY: ({model.PrintingIndicator}) {model.AuthorizationCode}");
+            if (!string.IsNullOrEmpty(model.BlikReferenceCode))
             {
-                p.Line("KOD REFERENCYJNY: " + m.BlikReferenceCode);
-                if (m.TerminalType == TerminalType.Ingenico && !m.IsRefund) p.Line("Operator: " + m.OperatorName);
-                else if (payten && !string.IsNullOrEmpty(m.AuthorizationMessageNumber)) p.Line("Tender: " + m.AuthorizationMessageNumber);
-                if (payten && !string.IsNullOrEmpty(m.TransactionReferenceNumber)) p.Line("Nr ref. transakcji: " + m.TransactionReferenceNumber);
+                p.Line("KOD REFERENCYJNY: " + model.BlikReferenceCode);
+                if (model.TerminalType == TerminalType.Ingenico && !model.IsRefund) p.Line("Operator: " + model.OperatorName);
+                else if (payten && !string.IsNullOrEmpty(model.AuthorizationMessageNumber)) p.Line("Tender: " + model.AuthorizationMessageNumber);
+                if (payten && !string.IsNullOrEmpty(model.TransactionReferenceNumber)) p.Line("Nr ref. transakcji: " + model.TransactionReferenceNumber);
             }
-            if (accepted && !m.IsRefund)
+            if (accepted && !model.IsRefund)
             {
-                if (m.CardReaderType == CardReaderType.Contactless && !string.IsNullOrEmpty(m.EmvTransactionCryptogram)) p.Line("ARQC: " + m.EmvTransactionCryptogram);
-                else if (m.CardReaderType != CardReaderType.Contact && m.CardBrandName?.ToLower().Contains("blik") != true && m.EmvCardTransactionCounter > 0) p.Line($"TC: {m.EmvCardTransactionCounter}");
+                if (model.CardReaderType == CardReaderType.Contactless && !string.IsNullOrEmpty(model.EmvTransactionCryptogram)) p.Line("ARQC: " + model.EmvTransactionCryptogram);
+                else if (model.CardReaderType != CardReaderType.Contact && model.CardBrandName?.ToLower().Contains("blik") != true && model.EmvCardTransactionCounter > 0) p.Line($"TC: {model.EmvCardTransactionCounter}");
             }
-            else if ((m.TransactionResult == TransactionResult.Failed || m.IsRefund)
-                && (m.CardReaderType == CardReaderType.Contactless || m.CardReaderType == CardReaderType.Fallback) && !string.IsNullOrEmpty(m.EmvTransactionCryptogram))
+            else if ((model.TransactionResult == TransactionResult.Failed || model.IsRefund)
+                && (model.CardReaderType == CardReaderType.Contactless || model.CardReaderType == CardReaderType.Fallback) && !string.IsNullOrEmpty(model.EmvTransactionCryptogram))
             {
-                p.Line("AAC: " + m.EmvTransactionCryptogram);
+                p.Line("AAC: " + model.EmvTransactionCryptogram);
             }
 
-            p.Line("").Columns($"DATA: {m.TransactionDate.ToShortDateString()}", $"GODZINA: {m.TransactionTime}")
+            p.Line("").Columns($"DATA: {model.TransactionDate.ToShortDateString()}", $"GODZINA: {model.TransactionTime}")
                 .Line("DZIĘKUJEMY ZA UŻYCIE KARTY", center: true).Line("PROSIMY ZACHOWAĆ RACHUNEK", center: true);
         });
 
@@ -357,9 +357,9 @@ namespace zaltelin.Fiscalization.ElzabSTX
 
         private void SendLine(ReceiptLine line)
         {
-            var d = line.DiscountMarkup;
+            var discount = line.DiscountMarkup;
             Command(StxCommand.ReceiptLine, line.ProductName, line.ProductQuantity, line.VatRate.ToString(), line.PriceGross, Math.Round(line.PriceGross * line.ProductQuantity, 2, MidpointRounding.AwayFromZero),
-                line.Storno.HasValue ? true : null, d == null ? null : d.Type == DiscountType.Markup, d?.PercentAmount, d?.ValueAmount, line.UnitOfMeasure, line.ProductDescription);
+                line.Storno.HasValue ? true : null, discount == null ? null : discount.Type == DiscountType.Markup, discount?.PercentAmount, discount?.ValueAmount, line.UnitOfMeasure, line.ProductDescription);
         }
 
         private CountersStatus Counters() => new() { LastReceiptNumber = int.Parse(Query(StxCommand.LastReceiptNumber)), IdentificationNumber = uniqueNumber };

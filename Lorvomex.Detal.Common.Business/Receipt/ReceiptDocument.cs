@@ -422,13 +422,13 @@ namespace Lorvomex.Detal.Common.Business.Receipt
                 var expected = RoundValue(item.Sum(x => x.ValueGrossAfterDiscount) * item.Key.VatRateValue / (1 + item.Key.VatRateValue));
 
                 var vatRates = positions.Where(x => x.VatRateId == item.Key.VatRate).ToList();
-                var real = vatRates.Sum(x => x.ValueVat) - expected;
+                var vatDifference = vatRates.Sum(x => x.ValueVat) - expected;
 
-                if (real != 0)
+                if (vatDifference != 0)
                 {
                     var posToCorrect = vatRates.FirstOrDefault(x => x.ValueGross == vatRates.Max(y => y.ValueGross));
 
-                    posToCorrect.ValueVat -= real;
+                    posToCorrect.ValueVat -= vatDifference;
                     posToCorrect.ValueNet = posToCorrect.ValueGross - posToCorrect.ValueVat;
                 }
             }
@@ -514,15 +514,15 @@ namespace Lorvomex.Detal.Common.Business.Receipt
                     var expected = RoundValue(item.Sum(x => x.ValueGrossAfterDiscount) * item.Key.VatRateValue / (1 + item.Key.VatRateValue));
 
                     var vatRates = positions.Where(x => x.VatRateId == item.Key.VatRate).ToList();
-                    var real = vatRates.Sum(x => x.ValueVat) - expected;
+                    var vatDifference = vatRates.Sum(x => x.ValueVat) - expected;
 
-                    if (real != 0)
+                    if (vatDifference != 0)
                     {
                         var posToCorrect = vatRates.FirstOrDefault(x => x.ValueGross == vatRates.Max(y => y.ValueGross));
 
                         if (posToCorrect is null) continue;
 
-                        posToCorrect.ValueVat -= real;
+                        posToCorrect.ValueVat -= vatDifference;
                         posToCorrect.ValueNet = posToCorrect.ValueGross - posToCorrect.ValueVat;
                     }
                 }

@@ -112,9 +112,9 @@ public class ReceiptPosition : BusinessEntity, IFiscalReceiptPosition
     public void ChangeDiscount(int discount)
     {
         int discountToSet = discount < 0 ? 0 : discount > 99 ? 99 : discount;
-        var valuetoroun = Calculator.RoundValue(ValueGross * ((decimal)discountToSet / 100));
+        var discountValue = Calculator.RoundValue(ValueGross * ((decimal)discountToSet / 100));
 
-        if (valuetoroun == ValueGross)
+        if (discountValue == ValueGross)
         {
             discountToSet = ValueGross == 0
               ? 0 : (int)Math.Floor((ValueGross - 0.01M) / ValueGross * 100);

@@ -121,12 +121,12 @@ namespace Lorvomex.Detal.Common.Infrastructure.Services
                                         .PaymentType
                                         .AnyOther;
                         }
-                        var eq = _mapper.Map<IssueReceiptCommand>(element);
+                        var issueReceiptCommand = _mapper.Map<IssueReceiptCommand>(element);
                         receiptQueue.Enqueue(
                             new ReceiptQueueModel()
                             {
                                 CurrentState = SaleDocumentSendState.StatusQueued,
-                                ReceiptModel = eq,
+                                ReceiptModel = issueReceiptCommand,
                                 Id = element.Id
                             }
                         );
@@ -157,12 +157,12 @@ namespace Lorvomex.Detal.Common.Infrastructure.Services
                                         .PaymentType
                                         .AnyOther;
                         }
-                        var eq = _mapper.Map<IssueReceiptCommand>(element);
+                        var issueReceiptCommand = _mapper.Map<IssueReceiptCommand>(element);
                         receiptQueue.Enqueue(
                             new ReceiptQueueModel()
                             {
                                 CurrentState = SaleDocumentSendState.StatusError,
-                                ReceiptModel = eq,
+                                ReceiptModel = issueReceiptCommand,
                                 Id = element.Id
                             }
                         );
@@ -249,8 +249,8 @@ namespace Lorvomex.Detal.Common.Infrastructure.Services
                                 SaleDocumentSendState.StatusSend,
                                 resultReceipt.Data?.Guid
                             );
-                    var eh = await _mediator.Send(command);
-                    if (!eh.IsSuccess)
+                    var updateResult = await _mediator.Send(command);
+                    if (!updateResult.IsSuccess)
                         _logger.LogCritical(
                             $"Nie udało się zapisać statusu {command.NewSendState} dla dokumentu o id {elementToProceed.Id}"
                         );
@@ -266,8 +266,8 @@ namespace Lorvomex.Detal.Common.Infrastructure.Services
                     );
                     try
                     {
-                        var eh = await _mediator.Send(command);
-                        if (!eh.IsSuccess)
+                        var updateResult = await _mediator.Send(command);
+                        if (!updateResult.IsSuccess)
                             _logger.LogCritical(
                                 $"Nie udało się zapisać statusu {command.NewSendState} dla dokumentu o id {elementToProceed.Id}"
                             );

@@ -518,16 +518,16 @@ public partial class SaleDocumentList : ComponentBase
 
     private async Task<Lorvomex.Detal.Common.Application.Interfaces.PaymentResult> RealiseRefund(decimal value)
     {
-        MudBlazor.DialogReference ds = null;
+        MudBlazor.DialogReference dialogReference = null;
 
         try
         {
-            var iprogress = new SynchronousProgress<Lorvomex.Detal.Common.Application.Interfaces.PaymentStatusMessage>();
-            iprogress.ProgressChanged += (sender, e) =>
+            var progress = new SynchronousProgress<Lorvomex.Detal.Common.Application.Interfaces.PaymentStatusMessage>();
+            progress.ProgressChanged += (sender, e) =>
             {
                 InvokeAsync(() =>
                 {
-                    if (ds.Dialog is Lorvomex.Detal.Common.UI.Components.Dialogs.CardPaymentStatus cps)
+                    if (dialogReference.Dialog is Lorvomex.Detal.Common.UI.Components.Dialogs.CardPaymentStatus cps)
                     {
                         cps.ChangeMessage(e.Message, e.IsLongMessage);
                     }
@@ -535,7 +535,7 @@ public partial class SaleDocumentList : ComponentBase
             };
 
             var cts = new CancellationTokenSource();
-            ds = (MudBlazor.DialogReference)DialogMessageService.ShowNotification<Lorvomex.Detal.Common.UI.Components.Dialogs.CardPaymentStatus>(null, new DialogParameters
+            dialogReference = (MudBlazor.DialogReference)DialogMessageService.ShowNotification<Lorvomex.Detal.Common.UI.Components.Dialogs.CardPaymentStatus>(null, new DialogParameters
             {
                 ["Title"] = "Zwrot na kartę",
                 ["Message"] = "Realizacja zwrotu w toku...",
@@ -546,10 +546,10 @@ public partial class SaleDocumentList : ComponentBase
                 NoHeader = true,
             });
 
-            var result = await PaymentService.SendCardRefundAsync(value, iprogress, cts.Token);
+            var result = await PaymentService.SendCardRefundAsync(value, progress, cts.Token);
 
-            if (ds != null)
-                DialogMessageService.HideNotification(ds);
+            if (dialogReference != null)
+                DialogMessageService.HideNotification(dialogReference);
 
             return result;
         }
@@ -575,8 +575,8 @@ public partial class SaleDocumentList : ComponentBase
         }
         finally
         {
-            if (ds != null)
-                DialogMessageService.HideNotification(ds);
+            if (dialogReference != null)
+                DialogMessageService.HideNotification(dialogReference);
         }
     }
 }

@@ -126,7 +126,7 @@ public class SearchingItemListComponent : ComponentBase, IDisposable
                 {
                     return;
                 }
-                var p = result.Data.Products.Select(x => new ProductViewModel
+                var products = result.Data.Products.Select(x => new ProductViewModel
                 {
                     ProductId = x.Id,
                     ProductName = x.Name,
@@ -139,7 +139,7 @@ public class SearchingItemListComponent : ComponentBase, IDisposable
                     AmountToSale = x.AmountToSale,
                     ProductType = x.Type
                 });
-                Products.AddRange(p);
+                Products.AddRange(products);
             }
         }
         catch (OperationCanceledException) when (search.Token.IsCancellationRequested)

@@ -64,11 +64,11 @@ public partial class CompanyAddCreatror
 			if (ActiveStepControl is null)
 				return 400;
 
-			var iface = ActiveStepControl.Instance as ICompanyWizardStep;
-			if (iface is null)
+			var step = ActiveStepControl.Instance as ICompanyWizardStep;
+			if (step is null)
 				return 400;
 
-			return iface.Columns * 550;
+			return step.Columns * 550;
 		}
 	}
 

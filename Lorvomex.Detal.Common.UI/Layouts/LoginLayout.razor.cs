@@ -104,7 +104,7 @@ namespace Lorvomex.Detal.Common.UI.Layouts
 				if (organisation.IsSuccess)
 				foreach (var item in organisation.Data.Companies)
 				{
-					var pom = new CompanyDataModel()
+					var company = new CompanyDataModel()
 					{
 						Id = item.Id,
 						No = index++,
@@ -114,7 +114,7 @@ namespace Lorvomex.Detal.Common.UI.Layouts
 						WorkstationId = item.WorkstationId
 					};
 
-					CompaniesList.Add(pom);
+					CompaniesList.Add(company);
 				}
 
 				var lastLoggedResult = await Mediator.Send(new RetrieveSettingByGuidQuery() { Guid = ClientSetting.COMPANY_LAST_LOGGED });

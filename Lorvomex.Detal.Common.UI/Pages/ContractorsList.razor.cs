@@ -180,10 +180,10 @@ public class ContractorsList : ComponentBase, IDisposable
 		{
 			return;
 		}
-		var isData = result.Data as ContractorViewModel;
-		if (isData is not null)
+		var addedContractor = result.Data as ContractorViewModel;
+		if (addedContractor is not null)
 		{
-			Contractors.Add(isData);
+			Contractors.Add(addedContractor);
 		}
 
 		StateHasChanged();

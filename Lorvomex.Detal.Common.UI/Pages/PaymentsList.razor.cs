@@ -96,22 +96,22 @@ public partial class PaymentsList
 				}
 			}
 
-			var response2 = await Mediator.Send(new RetrieveCashBalanceByDateQuery(DateTime.Now));
+			var cashBalanceResponse = await Mediator.Send(new RetrieveCashBalanceByDateQuery(DateTime.Now));
 
-			if (response2.IsSuccess)
+			if (cashBalanceResponse.IsSuccess)
 			{
-				if (response2.Data.CashBalances.Count > 1)
+				if (cashBalanceResponse.Data.CashBalances.Count > 1)
 				{
-					AddData(response2.Data.CashBalances.Sum(x => x.Deposits), response2.Data.CashBalances.Sum(x => x.Withdrawals), 0, 0, "RAZEM", true);
-					foreach (var item in response2.Data.CashBalances)
+					AddData(cashBalanceResponse.Data.CashBalances.Sum(x => x.Deposits), cashBalanceResponse.Data.CashBalances.Sum(x => x.Withdrawals), 0, 0, "RAZEM", true);
+					foreach (var item in cashBalanceResponse.Data.CashBalances)
 					{
 						AddData(item.Deposits, item.Withdrawals, item.OpeningValue, item.ClosingValue, item.RegistryName);
 					}
 				}
-				else if (response2.Data.CashBalances.Count == 1)
+				else if (cashBalanceResponse.Data.CashBalances.Count == 1)
 				{
-					var response3 = response2.Data.CashBalances.Take(1);
-					foreach (var item in response3)
+					var firstCashBalance = cashBalanceResponse.Data.CashBalances.Take(1);
+					foreach (var item in firstCashBalance)
 					{
 						AddData(item.Deposits, item.Withdrawals, item.OpeningValue, item.ClosingValue);
 					}

@@ -45,16 +45,16 @@ public class ContractorFactory : IContractorFactory
 
     public XDocument Update(XDocument xContractor, Business.Contractor contractor)
     {
-        var xc = xContractor.Element("Contractor");
-        xc.SetElementValue("Subject", contractor.ContractorKindType.GetDescription());
-        xc.SetElementValue("FirstName", contractor.FirstName);
-        xc.SetElementValue("SurName", contractor.Surname);
-        xc.SetElementValue("Name", contractor.Name);
-        xc.SetElementValue("Nip", contractor.Nip);
-        xc.SetElementValue("Pesel", contractor.Pesel);
-        xc.SetElementValue("Regon", contractor.Regon);
+        var xContractorElement = xContractor.Element("Contractor");
+        xContractorElement.SetElementValue("Subject", contractor.ContractorKindType.GetDescription());
+        xContractorElement.SetElementValue("FirstName", contractor.FirstName);
+        xContractorElement.SetElementValue("SurName", contractor.Surname);
+        xContractorElement.SetElementValue("Name", contractor.Name);
+        xContractorElement.SetElementValue("Nip", contractor.Nip);
+        xContractorElement.SetElementValue("Pesel", contractor.Pesel);
+        xContractorElement.SetElementValue("Regon", contractor.Regon);
 
-        var xMainAddress = xc.Element("MainAddress");
+        var xMainAddress = xContractorElement.Element("MainAddress");
         xMainAddress.SetElementValue("Street", contractor.MainAddress.Street);
         xMainAddress.SetElementValue("HouseNo", contractor.MainAddress.HouseNo);
         xMainAddress.SetElementValue("ApartmentNo", contractor.MainAddress.ApartmentNo);
@@ -64,9 +64,9 @@ public class ContractorFactory : IContractorFactory
         xMainAddress.SetElementValue("Province", contractor.MainAddress.Province);
         xMainAddress.SetElementValue("Country", contractor.MainAddress.Country.ToUpper());
 
-        var xcp = xc.Element("ContactPerson");
-        xcp.SetElementValue("Email", contractor.ContactPerson.Email);
-        xcp.SetElementValue("Telephone1", contractor.ContactPerson.Phone);
+        var xContactPerson = xContractorElement.Element("ContactPerson");
+        xContactPerson.SetElementValue("Email", contractor.ContactPerson.Email);
+        xContactPerson.SetElementValue("Telephone1", contractor.ContactPerson.Phone);
 
         return xContractor;
     }

@@ -150,14 +150,14 @@ public class GiftCardSettings : ComponentBase, ICompanyWizardStep
         }
 
         var warehouseDocumentCharacter = LorvomexEnums.DocumentCharacter.WarehouseReleaseDocument;
-        var responseMMMwarehouseDocumentTypes =
+        var responseWarehouseDocumentTypes =
             await Mediator.Send(new RetrieveDocumentTypesByCharacterQuery(warehouseDocumentCharacter));
 
-        success = success && responseMMMwarehouseDocumentTypes.IsSuccess;
+        success = success && responseWarehouseDocumentTypes.IsSuccess;
 
-        if (responseMMMwarehouseDocumentTypes.IsSuccess)
+        if (responseWarehouseDocumentTypes.IsSuccess)
         {
-            GiftCardWarehouseDocumentTypeDataSource = responseMMMwarehouseDocumentTypes.Data.DocumentTypes;
+            GiftCardWarehouseDocumentTypeDataSource = responseWarehouseDocumentTypes.Data.DocumentTypes;
         }
         else
         {

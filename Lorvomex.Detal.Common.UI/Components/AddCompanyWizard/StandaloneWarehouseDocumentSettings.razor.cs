@@ -42,50 +42,50 @@ public class StandaloneWarehouseDocumentSettings : ComponentBase, ICompanyWizard
     public IReadOnlyList<RetrieveAllSaleMarkersQueryResponse.Marker> MarkersDataSource { get; set; }
     protected async override Task OnInitializedAsync()
     {
-        var dtres = await Mediator.Send(new RetrieveDocumentTypesByCharacterQuery(LorvomexEnums.DocumentCharacter.WzRozchodWewnetrzny));
-        if (dtres.IsSuccess)
+        var documentTypesResult = await Mediator.Send(new RetrieveDocumentTypesByCharacterQuery(LorvomexEnums.DocumentCharacter.WzRozchodWewnetrzny));
+        if (documentTypesResult.IsSuccess)
         {
-            DocumentTypesDataSource = dtres.Data.DocumentTypes;
+            DocumentTypesDataSource = documentTypesResult.Data.DocumentTypes;
         }
         else
         {
             SelectedDocumentTypeError = "Nie udało się pobrać typów dokumentów WZ";
         }
 
-        var dres = await Mediator.Send(new RetrieveAllDepartmentsQuery());
-        if (dres.IsSuccess)
+        var departmentsResult = await Mediator.Send(new RetrieveAllDepartmentsQuery());
+        if (departmentsResult.IsSuccess)
         {
-            DepartmentsDataSource = dres.Data.Departments;
+            DepartmentsDataSource = departmentsResult.Data.Departments;
         }
         else
         {
             SelectedDepartmentError = "Nie udało się pobrać działów";
         }
 
-        var kres = await Mediator.Send(new RetrieveWarehouseDocumentKindsQuery());
-        if (kres.IsSuccess)
+        var kindsResult = await Mediator.Send(new RetrieveWarehouseDocumentKindsQuery());
+        if (kindsResult.IsSuccess)
         {
-            KindsDataSource = kres.Data.Kinds;
+            KindsDataSource = kindsResult.Data.Kinds;
         }
         else
         {
             SelectedKindError = "Nie udało się pobrać rodzajów";
         }
 
-        var cres = await Mediator.Send(new RetrieveWarehouseDocumentCatalogsQuery());
-        if (cres.IsSuccess)
+        var catalogsResult = await Mediator.Send(new RetrieveWarehouseDocumentCatalogsQuery());
+        if (catalogsResult.IsSuccess)
         {
-            CatalogsDataSource = cres.Data.Catalogs;
+            CatalogsDataSource = catalogsResult.Data.Catalogs;
         }
         else
         {
             SelectedCatalogError = "Nie udało się pobrać katalogów";
         }
 
-        var mres = await Mediator.Send(new RetrieveAllSaleMarkersQuery());
-        if (mres.IsSuccess)
+        var markersResult = await Mediator.Send(new RetrieveAllSaleMarkersQuery());
+        if (markersResult.IsSuccess)
         {
-            MarkersDataSource = mres.Data.Markers;
+            MarkersDataSource = markersResult.Data.Markers;
             WizardModel.StandaloneWarehouseSelectedMarker ??= MarkersDataSource.FirstOrDefault(x => x.Name == ".pusty");
         }
         else

@@ -101,10 +101,10 @@ public partial class AddDiscountToDocument : ComponentBase
 
             if (!string.IsNullOrEmpty(position.VatRateCode) && position.VatRateCode.Equals("NP"))
             {
-                var positionValueAfterDiscount = Calculator.RoundValue(position.Value * (discountPercent/100));
+                var positionDiscount = Calculator.RoundValue(position.Value * (discountPercent/100));
                 if (position.Quantity != 0)
                 {
-                    discountToAdd = Calculator.RoundValue(Calculator.RoundValue(positionValueAfterDiscount / position.Quantity) * position.Quantity);
+                    discountToAdd = Calculator.RoundValue(Calculator.RoundValue(positionDiscount / position.Quantity) * position.Quantity);
                 }
                 else
                 {
@@ -114,15 +114,15 @@ public partial class AddDiscountToDocument : ComponentBase
             }
             else
             {
-                var positionValueAfterDiscount = Calculator.RoundValue(position.Value * (discountPercent / 100));
-                if(positionValueAfterDiscount == position.Value)
+                var positionDiscount = Calculator.RoundValue(position.Value * (discountPercent / 100));
+                if(positionDiscount == position.Value)
                 {
                     decimal proportion = ValueGross == 0 ? 0 : (int)Math.Floor((ValueGross - 0.01M) / ValueGross * 100);
                     discountToAdd = Calculator.RoundValue(position.Value * (proportion / 100));
                 }
                 else
                 {
-                    discountToAdd = positionValueAfterDiscount;
+                    discountToAdd = positionDiscount;
                 }
 
             }

@@ -33,9 +33,9 @@ public partial class SelectQuickSaleProduct
     protected override async Task OnInitializedAsync()
     {
         var request = new RetrieveProductsForQucikSaleQuery();
-        var r = await Mediator.Send(request);
+        var result = await Mediator.Send(request);
 
-        if (!r.IsSuccess)
+        if (!result.IsSuccess)
         {
 	        await DialogMessageService.Message("Nie udało się pobrać towarów do szybkiej sprzedaży.", null, null);
             return;
@@ -43,17 +43,17 @@ public partial class SelectQuickSaleProduct
 
 		Products = new();
 
-        foreach (var q in r.Data.Products.OrderByDescending(x => x.Order).ThenBy((x => x.Name)))
+        foreach (var product in result.Data.Products.OrderByDescending(x => x.Order).ThenBy((x => x.Name)))
         {
 	        Products.Add(new()
 	        {
-				Price = q.Price,
-				ProductName = q.Name,
-				ProductCode = q.Code,
-				UnitOfMeasure = q.RecordUnitMeasure,
-				ProductId = q.Id,
-				AmountToSale = q.AmountToSale,
-				ProductType = q.Type
+				Price = product.Price,
+				ProductName = product.Name,
+				ProductCode = product.Code,
+				UnitOfMeasure = product.RecordUnitMeasure,
+				ProductId = product.Id,
+				AmountToSale = product.AmountToSale,
+				ProductType = product.Type
 	        });
         }
 

@@ -38,8 +38,8 @@ public class WaitForWeight : ComponentBase, IDisposable
 		await Task.Delay(10);
 		try
 		{
-			var v = await ScaleService.WaitUntilStable(CancellationTokenSource.Token, delay: 400);
-			MudDialog.Close(v);
+			var weight = await ScaleService.WaitUntilStable(CancellationTokenSource.Token, delay: 400);
+			MudDialog.Close(weight);
 		}
 		catch (TaskCanceledException)
 		{

@@ -35,7 +35,7 @@ internal class SaveAdyenTerminalTransactionCommandHandler : IRequestHandler<Save
         return Result.Success();
     }
 
-    private async Task<int> InsertAdyenTransaction(SaveAdyenTerminalTransactionCommand request, int id)
+    private async Task<int> InsertAdyenTransaction(SaveAdyenTerminalTransactionCommand request, int userId)
     {
         return await dapperRepository.InsertOrUpdateAsync(new AdyenTerminalRequest
         {

@@ -115,8 +115,8 @@ public class SaveProductGroupCommandHandler : IRequestHandler<SaveProductGroupCo
                 .AddParameter("@ElementId", SqlDbType.Int, elementId));
     }
 
-    private async Task SaveProductGroup(ProductGroup pr)
+    private async Task SaveProductGroup(ProductGroup productGroup)
     {
-        await this.dapperRepository.InsertOrUpdateAsync(pr);
+        await this.dapperRepository.InsertOrUpdateAsync(productGroup);
     }
 }
