@@ -17,6 +17,7 @@ using zaltelin.Fiscalization.Abstractions.Models;
 using Lorvomex.Detal.Common.Infrastructure.Services;
 using zaltelin.Payments.eService.Exceptions;
 using Microsoft.AspNetCore.Components.Web;
+using Lorvomex.Detal.Server.Application.Features;
 using ProductType = Lorvomex.Detal.Server.Shared.WellKnown.LorvomexEnums.ProductType;
 using ReturnKind = Lorvomex.Detal.Server.Shared.WellKnown.AppEnums.ReturnKind;
 using RefundType = Lorvomex.Detal.Server.Shared.WellKnown.AppEnums.RefundType;
@@ -183,12 +184,12 @@ public partial class SaleDocumentList : ComponentBase
             var verifyResult = await Mediator.Send(new VerifySaleDocumentCorrectionWithdrawalQuery(saleDocument.Id, dialogResult.RefundType, refundValue));
             if (!verifyResult.IsSuccess)
             {
-                if (verifyResult.ErrorCode == 40409)
+                if (verifyResult.ErrorCode == ErrorCode.WITHDRAWAL_IN_MINUS)
                 {
                     await DialogMessageService.Message("Brak wystarczającej ilości gotówki w kasie. Nie można dokonać zwrotu.");
                     return;
                 }
-                if (verifyResult.ErrorCode == 40419)
+                if (verifyResult.ErrorCode == ErrorCode.WITHDRAWAL_EXCEED_LIMIT)
                 {
                     await DialogMessageService.Message("Wystawienie korekty spowodowałoby przekroczenie limitu kredytu rejestru");
                     return;
@@ -209,12 +210,12 @@ public partial class SaleDocumentList : ComponentBase
 
             if (!wystawienieKorektyResult.IsSuccess)
             {
-                if (wystawienieKorektyResult.ErrorCode == 40409)
+                if (wystawienieKorektyResult.ErrorCode == ErrorCode.WITHDRAWAL_IN_MINUS)
                 {
                     await DialogMessageService.Message("Brak wystarczającej ilości gotówki w kasie. Nie można dokonać zwrotu.");
                     return;
                 }
-                if (wystawienieKorektyResult.ErrorCode == 40419)
+                if (wystawienieKorektyResult.ErrorCode == ErrorCode.WITHDRAWAL_EXCEED_LIMIT)
                 {
                     await DialogMessageService.Message("Wystawienie korekty spowodowałoby przekroczenie limitu kredytu rejestru");
                     return;

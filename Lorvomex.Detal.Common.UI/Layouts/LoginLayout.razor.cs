@@ -22,6 +22,7 @@ using Lorvomex.Detal.Common.UI.Models;
 using Lorvomex.Detal.Server.Application.Features.Common.Queries;
 using Lorvomex.Detal.Server.Shared.CacheEntities;
 using Lorvomex.Detal.Server.Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 
 
 namespace Lorvomex.Detal.Common.UI.Layouts
@@ -282,7 +283,7 @@ namespace Lorvomex.Detal.Common.UI.Layouts
 
 				return true;
 			}
-			else if (result.ErrorCode == 30400)
+			else if (result.ErrorCode == ErrorCode.SETTINGS_NOT_INIT)
 			{
 				await DialogMessageService.Message("Serwer nie został poprawnie skonfigurowany. Najpierw dokończ konfiguracje serwera Lorvomex Detal.");
 			}

@@ -5,6 +5,7 @@ using Lorvomex.Detal.DataAccess.Repositories;
 using Lorvomex.Detal.Server.Auth.Services;
 using Lorvomex.Detal.Server.Domain.Payments.Entities;
 using Lorvomex.Detal.Server.Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Payments.Commands;
 
@@ -27,7 +28,7 @@ internal class SaveAdyenTerminalTransactionCommandHandler : IRequestHandler<Save
     {
         var user = currentPrincipalService.User();
         if (user == null)
-            return Result.Fail("Unable to authenticate user", 401);
+            return Result.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
 
         if (await InsertAdyenTransaction(request, user.Id) <= 0)
             return Result.Fail("Error occured while saving transaction data");

@@ -9,6 +9,7 @@ using Lorvomex.Detal.Server.Shared.WellKnown;
 using Lorvomex.Detal.Server.Shared.Wrappers;
 using System.Data;
 using System.Data.SqlClient;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Products.Commands;
 
@@ -29,7 +30,7 @@ public class SaveProductGroupCommandHandler : IRequestHandler<SaveProductGroupCo
 
         if (user == null)
         {
-            return Result.Fail("Unable to authenticate user", 401);
+            return Result.Fail("Unable to authenticate user", ErrorCode.UNAUTHORIZED);
         }
 
         var tran = await this.dapperRepository.BeginScope();

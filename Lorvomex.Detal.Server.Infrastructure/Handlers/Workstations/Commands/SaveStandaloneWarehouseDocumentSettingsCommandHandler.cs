@@ -9,6 +9,7 @@ using Lorvomex.Detal.Server.Auth.Services;
 using Lorvomex.Detal.Server.Domain.Common.Entities;
 using Lorvomex.Detal.Server.Infrastructure.Cache;
 using Lorvomex.Detal.Server.Shared.Wrappers;
+using Lorvomex.Detal.Server.Application.Features;
 
 namespace Lorvomex.Detal.Server.Infrastructure.Handlers.Workstations.Commands;
 
@@ -34,7 +35,7 @@ public class SaveStandaloneWarehouseDocumentSettingsCommandHandler : IRequestHan
     {
         var user = _currentUserService.User();
         if (user is null)
-            return Result.Fail(401);
+            return Result.Fail(ErrorCode.UNAUTHORIZED);
 
         var settings = await _repository.RetrieveAsync<WorkstationSettings>(
             "pos.WorkstationSettings_RetrieveByWorkstationId",
@@ -44,7 +45,7 @@ public class SaveStandaloneWarehouseDocumentSettingsCommandHandler : IRequestHan
             });
 
         if (settings is null)
-            return Result.Fail(404);
+            return Result.Fail(ErrorCode.NOT_FOUND);
 
         settings.StandaloneWarehouseDocumentTypeId = request.DocumentTypeId;
         settings.StandaloneWarehouseDocumentSerieId = request.DocumentSerieId;
