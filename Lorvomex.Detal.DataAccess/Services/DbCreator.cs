@@ -118,7 +118,7 @@ public class DbCreator : IDbCreator
         var sqlObjectTypes = new ArrayList(Enum.GetValues(typeof(SqlObject)));
         var fillVersion = version.ToString().PadLeft(3, '0');
         var allNamaes = assembly.GetManifestResourceNames();
-        if (allNamaes.Any(x => x.Contains($"{sqlNamespace}._{version}") || x.Contains($"{sqlNamespace}._{fillVersion}")))
+        if (allNamaes.Any(x => x.Contains($"{sqlNamespace}._{version}.") || x.Contains($"{sqlNamespace}._{fillVersion}.")))
         {
             foreach (SqlObject objType in sqlObjectTypes)
             {
@@ -127,9 +127,13 @@ public class DbCreator : IDbCreator
                 {
                     resourceManager = new ResourceManager($"{sqlNamespace}._{fillVersion}.{objType}", assembly);
                 }
-                else
+                else if (allNamaes.Any(x => x.Contains($"{sqlNamespace}._{version}.{objType}")))
                 {
                     resourceManager = new ResourceManager($"{sqlNamespace}._{version}.{objType}", assembly);
+                }
+                else
+                {
+                    continue;
                 }
 
                 InstallSqlObject(resourceManager);
