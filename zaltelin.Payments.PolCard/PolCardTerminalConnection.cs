@@ -458,9 +458,7 @@ namespace zaltelin.Payments.PolCard
 
                 var responseMessage = await tcpCommunicationService.SendDataAsync(request, logger);
 
-                responseMessage?.Contains("2880300");
-
-                if (responseMessage == null)
+                if (responseMessage?.Contains("2880300") != true)
                 {
                     return new DailyReport() { IsSuccess = false };
                 }

@@ -71,6 +71,31 @@ public class PolCardTests
     }
 
     [Fact]
+    public async Task Day_close_succeeds_only_on_the_report_finish_frame()
+    {
+        var (listener, connection) = Start();
+        var peer = Task.Run(async () =>
+        {
+            using var client = await listener.AcceptTcpClientAsync();
+            var s = client.GetStream();
+            await Read(s);
+            await Write(s, "|2840100|0|0|");
+            await Read(s);
+            await Write(s, "|2830010|0|0|");
+            await Read(s);
+            await Write(s, "|2880300|000|0|0000|0|0|");
+            s.ReadByte();
+        });
+
+        Assert.True(await connection.InitializeAsync(IPAddress.Loopback, IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port));
+        Assert.False(((DailyReport)await connection.RetrieveDaylyReport()).IsSuccess);
+        Assert.True(((DailyReport)await connection.RetrieveDaylyReport()).IsSuccess);
+        connection.Dispose();
+        await peer;
+        listener.Stop();
+    }
+
+    [Fact]
     public async Task Hello_with_a_blocking_diagnostic_state_does_not_connect()
     {
         var (listener, connection) = Start();
