@@ -25,7 +25,7 @@ public class PepTests
     [Fact]
     public void Transaction_end_frame_is_parsed_and_its_lrc_checked()
     {
-        var frame = Stx($"UP0151{FS}0{FS}DF010101DF02050000001234DF0406" + Convert.ToHexString(Encoding.ASCII.GetBytes("123456")));
+        var frame = Stx($"UP0151{FS}0{FS}DF010101DF02050000001234DF03030000DFDF0406" + Convert.ToHexString(Encoding.ASCII.GetBytes("123456")));
 
         var data = new PepMessageParseService().Create(frame);
 
@@ -34,6 +34,7 @@ public class PepTests
         Assert.Equal(TransactionCompletionStatus.CompletedCorectly, data.TransactionCompletionType);
         Assert.Equal(12.34m, data.TransactionCompletionData.TransactionAmount);
         Assert.Equal("123456", data.TransactionCompletionData.AuthorizationCode);
+        Assert.Equal(0xDF, data.TransactionCompletionData.STANNumber);
 
         frame[^1] ^= 1;
         Assert.False(new PepMessageParseService().Create(frame).IsValid);

@@ -77,7 +77,7 @@ namespace zaltelin.Payments.PePUDP.Services
 		}
 
 		/// <summary>
-		/// Разделяем строку на массив, данные разделяются по признаку DF
+		/// Разделяем строку на массив полей DF: тег (4 знака), длина в байтах (2 знака hex), данные
 		/// </summary>
 		/// <param name="data">
 		/// Строка с данными для разделения
@@ -87,15 +87,13 @@ namespace zaltelin.Payments.PePUDP.Services
 		/// </returns>
 		private string[] BodySplit(string data)
 		{
-			Regex rgx = new Regex("DF");
-			string[] split = rgx.Split(data).Where(s => s != String.Empty).ToArray();
-
-			foreach (var item in split.Select((value, i) => new { i, value }))
+			var split = new List<string>();
+			for (int i = 0; i + 6 <= data.Length && int.TryParse(data.AsSpan(i + 4, 2), NumberStyles.HexNumber, null, out int length); i += 6 + 2 * length)
 			{
-				split[item.i] = "DF" + item.value;
+				split.Add(data.Substring(i, Math.Min(6 + 2 * length, data.Length - i)));
 			}
 
-			return split;
+			return split.ToArray();
 		}
 
 		/// <summary>
