@@ -410,12 +410,16 @@ namespace zaltelin.Fiscalization.ElzabSTX
                 var result = action();
                 return new FiscalizationResult<T>(lastResponse, result, null);
             }
-            catch (Exception ex) when (!throwOnPrinterError && ex is ElzabResponseException or UnknownResponseFrameException)
+            catch (Exception ex) when (ex is ElzabResponseException or UnknownResponseFrameException)
             {
                 var response = lastResponse;
                 if (cancelOnError)
                 {
                     CancelTransaction();
+                }
+                if (throwOnPrinterError)
+                {
+                    throw;
                 }
                 var code = ex is ElzabResponseException error ? error.ErrorCode : (int)ElzabError.UnknownFrame;
                 return new FiscalizationResult<T>(response, default, new FiscalizationError(code));

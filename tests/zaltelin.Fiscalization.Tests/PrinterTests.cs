@@ -149,11 +149,11 @@ public class PrinterTests
         return STX + number.ToString() + FS + (answer(number) ?? "") + "0000" + ETX;
     });
 
-    private static async Task<Elzab.FiscalizationService> ElzabAsync(PrinterPeer peer)
+    private static async Task<Elzab.FiscalizationService> ElzabAsync(PrinterPeer peer, bool throwOnPrinterError = false)
     {
         var tcp = new Elzab.Services.TCPCommunicationService();
         Assert.True(await tcp.InitializeAsync(IPAddress.Loopback, peer.Port, IPAddress.Loopback));
-        return new Elzab.FiscalizationService(tcp, PageCoding.DrukarkaWindows1250, new Elzab.Services.ResponseParser(), false);
+        return new Elzab.FiscalizationService(tcp, PageCoding.DrukarkaWindows1250, new Elzab.Services.ResponseParser(), throwOnPrinterError);
     }
 
     private static string ElzabCounters(int number) => number switch { 4 => GS + "ABC123", 3 => GS + "45", _ => null };
@@ -189,6 +189,11 @@ public class PrinterTests
         Assert.Equal(9, result.Error.Number);
         Assert.Equal("Nieznana stawka PTU", result.Error.Description);
         Assert.StartsWith($"{STX}17{FS}", peer.Frames[^1]);
+
+        using var throwingPeer = ElzabPeer(number => number == 11 ? "9" : ElzabCounters(number));
+        using var throwing = await ElzabAsync(throwingPeer, throwOnPrinterError: true);
+        Assert.Throws<Elzab.Exceptions.ElzabResponseException>(() => throwing.PrintReceipt(MilkForCash()));
+        Assert.StartsWith($"{STX}17{FS}", throwingPeer.Frames[^1]);
     }
 
     [Fact]
